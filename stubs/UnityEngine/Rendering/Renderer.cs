@@ -1,0 +1,122 @@
+// Stand-in for UnityEngine.Renderer, MeshRenderer and SkinnedMeshRenderer (Unity engine): state
+// only. A renderer holds its materials; reading `material`/`materials` gives the renderer its own
+// copies as Unity does ("<name> (Instance)"), `sharedMaterial(s)` gives the assets themselves.
+// Nothing is drawn. Own implementation.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Renderer : Component
+    {
+        [SerializeField] bool m_Enabled = true;
+        [SerializeField] Material[] m_Materials = new Material[0];
+        public int lightmapIndex = -1;
+        public Vector4 lightmapScaleOffset = new Vector4(1f, 1f, 0f, 0f);
+        /// <summary>The material copies this renderer made for itself.</summary>
+        [NonSerialized] readonly List<Material> m_Instances = new List<Material>();
+
+        public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
+
+        public Material sharedMaterial
+        {
+            get { return m_Materials.Length > 0 ? m_Materials[0] : null; }
+            set
+            {
+                if (m_Materials.Length == 0) m_Materials = new Material[1];
+                m_Materials[0] = value;
+            }
+        }
+        public Material[] sharedMaterials
+        {
+            get { return (Material[])m_Materials.Clone(); }
+            set { m_Materials = value == null ? new Material[0] : (Material[])value.Clone(); }
+        }
+
+        /// <summary>The first material, copied for this renderer on first use. A renderer with no
+        /// material gets a blank placeholder (missing art), so callers can still set values.</summary>
+        public Material material
+        {
+            get
+            {
+                if (m_Materials.Length == 0)
+                {
+                    Material blank = new Material(Shader.Find("Standard"));
+                    blank.name = "Default-Material (Instance)";
+                    m_Materials = new[] { blank };
+                    m_Instances.Add(blank);
+                }
+                return InstanceAt(0);
+            }
+            set { sharedMaterial = value; }
+        }
+        public Material[] materials
+        {
+            get
+            {
+                Material[] a = new Material[m_Materials.Length];
+                for (int i = 0; i < a.Length; i++) a[i] = InstanceAt(i);
+                return a;
+            }
+            set { sharedMaterials = value; }
+        }
+
+        Material InstanceAt(int i)
+        {
+            Material m = m_Materials[i];
+            if (ReferenceEquals(m, null) || m_Instances.Contains(m) || m == null) return m;
+            Material copy = (Material)Instantiate(m);
+            copy.name = m.name + " (Instance)";
+            m_Materials[i] = copy;
+            m_Instances.Add(copy);
+            return copy;
+        }
+
+        /// <summary>The box in the object's own space that the renderer covers.</summary>
+        internal virtual Bounds LocalBounds { get { return new Bounds(Vector3.zero, Vector3.zero); } }
+        internal virtual Transform BoundsSpace { get { return transform; } }
+
+        /// <summary>The world-space box around LocalBounds.</summary>
+        public Bounds bounds
+        {
+            get
+            {
+                Bounds lb = LocalBounds;
+                Transform t = BoundsSpace ?? transform;
+                Matrix4x4 m = t.localToWorldMatrix;
+                Vector3 c = lb.center, h = lb.extents;
+                Vector3 min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue), max = -min;
+                for (int i = 0; i < 8; i++)
+                {
+                    Vector3 p = m.MultiplyPoint3x4(c + new Vector3((i & 1) == 0 ? -h.x : h.x, (i & 2) == 0 ? -h.y : h.y, (i & 4) == 0 ? -h.z : h.z));
+                    min = Vector3.Min(min, p); max = Vector3.Max(max, p);
+                }
+                return new Bounds((min + max) * 0.5f, max - min);
+            }
+        }
+    }
+
+    public class MeshRenderer : Renderer
+    {
+        internal override Bounds LocalBounds
+        {
+            get
+            {
+                MeshFilter f = GetComponent<MeshFilter>();
+                Mesh mesh = f != null ? f.sharedMesh : null;
+                return mesh != null ? mesh.bounds : base.LocalBounds;
+            }
+        }
+    }
+
+    public class SkinnedMeshRenderer : Renderer
+    {
+        public Mesh sharedMesh;
+        public Transform[] bones = new Transform[0];
+        public Transform rootBone;
+        public Bounds localBounds;
+
+        internal override Bounds LocalBounds { get { return localBounds; } }
+        internal override Transform BoundsSpace { get { return rootBone != null ? rootBone : transform; } }
+    }
+}
