@@ -287,7 +287,7 @@ public class BookSelect : ClassBase
             // Only unlocked stories show a title. Locked stories, and stories with no case here,
             // show the placeholder.
             switch(BookIconList[ModeSelCur].StoryIndex){
-                case Define.eStory.eKF1000:
+                case Define.eStory.eHQXXXX:
                     Mgr.mMsgWnd.SetMsg("[ff0000]VS[-] 覆面阪急");
                     break;
                 case Define.eStory.eE233:

@@ -43,6 +43,45 @@ public class BtlTrain: MonoBehaviour
 		eCONT_CPU,
 		eSCRIPT,
 	};
+
+	/// <summary>
+	/// Bits of m_Flg as TrainOrg names them. They are Define.TRAIN_PARAM_* where one fits; other
+	/// code uses some of them by number: 16384 (eNoUpdate, script 126 with Sleep, CPURoot,
+	/// TrainSound), 1024 (eBridge, TrainSound's bridge sound) and 131072 (eSafety, script 171).
+	/// eBoost and eDosanJump have no counterpart and take bits above Define's, which end at bit 30.
+	/// </summary>
+	public static class eBtlTrainFlg
+	{
+		public const ulong eBreaking = Define.TRAIN_PARAM_BREAKE;
+		public const ulong eFireBreaking = Define.TRAIN_PARAM_SP_BREAKE;	// BreakeSP
+		public const ulong eClash = Define.TRAIN_PARAM_CLASH;
+		public const ulong eTopOut = Define.TRAIN_PARAM_TOP_OUTRUN;
+		public const ulong eOtherOut = Define.TRAIN_PARAM_OTHER_OUTRUN;
+		public const ulong eBridge = Define.TRAIN_PARAM_BRIDGE_TOP;
+		public const ulong eNoUpdate = Define.TRAIN_PARAM_SLEEP;
+		public const ulong eKuten = Define.TRAIN_PARAM_SC_KUTEN;
+		public const ulong eTrainStop = Define.TRAIN_PARAM_SC_STOP;
+		public const ulong eSafety = Define.TRAIN_PARAM_SC_GO;
+		public const ulong eKutenStart = Define.TRAIN_PARAM_DRIFT2;		// set by TrainOrg.SetDrift2
+		public const ulong eOneDriftFalse = Define.TRAIN_PARAM_ONE_DRIFT_FALSE;
+		public const ulong eBack = Define.TRAIN_PARAM_BACK;
+		public const ulong eStop = Define.TRAIN_PARAM_FRONT_STOP;
+		public const ulong eBoost = 1ul << 31;
+		public const ulong eDosanJump = 1ul << 32;
+	}
+
+	/// <summary>
+	/// More bits of m_Flg, used by TrainBody with a (ulong) cast; above eBtlTrainFlg's bits.
+	/// </summary>
+	public enum eFlg : ulong
+	{
+		sudo_stop_50 = 1ul << 33,
+		force_outrun = 1ul << 34,
+		no_outrun = 1ul << 35,
+		eCheck_Jump = 1ul << 36,
+		NoLeftColision = 1ul << 37,
+		QTEOn = 1ul << 38,
+	}
 	public float Tlk;
 
 	public float NotchPer = 1;	//ノッチごとに何倍の力になるか
@@ -50,7 +89,7 @@ public class BtlTrain: MonoBehaviour
 	public float add_per = 0;
 	public float old_add_per = 0;
 
-	public void SetCPUFlg(ulong flg, bool f)
+	public void SetCPUFlg(ulong flg, bool f = true)
 	{
 		this.m_CPUProc.SetFlg(flg, f);
 	}

@@ -15,6 +15,16 @@ public class CPUProc
 	public float m_ModeChangeFrame = 0;
 	public float m_BreakeSpeed = -1f;
 
+	/// <summary>
+	/// m_CPUFlg bits as TrainBody names them; script 480 sets RIGHT_LINE for a positive side and
+	/// LEFT_LINE for a negative one.
+	/// </summary>
+	public enum eFlg : ulong
+	{
+		eFlg_LeftPriority = Define.CPU_FLG_LEFT_LINE,
+		eFlg_RightPriority = Define.CPU_FLG_RIGHT_LINE,
+	}
+
 	public void Init()
 	{
 		this.m_CPUFlg.Set(0ul);

@@ -103,7 +103,7 @@ public class IconRot : MonoBehaviour {
 	/// デモ用　操作プレイヤー側のキーが押されたかを変更
 	/// 　　　　　これから決定キーを押される状態に変更
 	/// </summary>
-	public void Select (int no, bool flg) {
+	public void Select (int no, bool flg = true) {
 		if (no == 0) {
 			Select1P = flg;
 		} else {

@@ -32,6 +32,8 @@ public class Rail : JointMdl//レール1本に対応する情報
 
 	public	cBit32Array		mRailFlg	=	new cBit32Array( 1 ) ;				// 16 : 木を表示するか
 																				// 17 : 木を表示するか
+	// Bit positions in mRailFlg, numbered as Define.eRailFlg; BrokenFlg rails let a drift jump across to a near one.
+	public	enum	RailFlg	{ ShowFlg_OFF = (int)Define.eRailFlg.RAIL_FLG_NO_DRAW , DisableFlg = (int)Define.eRailFlg.RAIL_FLG_DISABLE , BrokenFlg = (int)Define.eRailFlg.RAIL_FLG_DRIFT_FLY }
 
 	public	int				RailIndex = -1;
 	public	int				MdlIndex = -1 ;
@@ -580,6 +582,16 @@ public class Rail : JointMdl//レール1本に対応する情報
 
 	}
 
+
+	//接続されているレールのサウンド更新: the piece's own sounds (a crossing bell ...) start once it is placed
+	public	void	EnableSound( )
+	{
+		AudioSource[]	list	=	GetComponentsInChildren< AudioSource >( true ) ;
+		for( int i = 0 ; i < list.Length ; i ++ )
+		{
+			list[ i ].enabled = true ;
+		}
+	}
 
 	public	void	SearchChildKasenchu( )
 	{

@@ -168,6 +168,12 @@ public class RailChkInt	: RailChk
 		Value	=	new int[ cnt ] ;
 	}
 
+	// The value of the marker the wheel has reached, int.MaxValue when it has reached none.
+	public	new	int	Chk( int ouhuku , TrainWheel p ) {
+		int	i	=	base.Chk( ouhuku , p ) ;
+		return	i < 0 ? int.MaxValue : Value[ i ] ;
+	}
+
 	public	void	Set( int v , RailLine r , float len , float f ) {
 
 		// Shifting first keeps Value in step with the checkpoint entries.

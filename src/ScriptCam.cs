@@ -55,7 +55,7 @@ public class ScriptCam : ClassBase
     /// Two-train follow. The length is a rail distance from the top track's front wheel. The rail
     /// point is seeded there only when the train exists.
     /// </summary>
-    public void SetCam(int org1,int org2,float len1, float len2, Vector3 offset1, Vector3 offset2, float per,float sec)
+    public void SetCam(int org1,int org2,float len1, float len2, Vector3 offset1, Vector3 offset2, float per,float sec = 0f)
     {
         CamType = _eCamType.eCam_2Train;
         InitCam();

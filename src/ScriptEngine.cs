@@ -1,9 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Highspeed.Define;
 using UnityStandardAssets.ImageEffects;
-using Highspeed.MusicDefine;
 
 /// <summary>
 /// Drives every loaded comic script each frame: steps its command list, applies camera, train,
@@ -621,7 +619,7 @@ public class ScriptEngine : ClassBase
 			TrainOrg trainOrg = Mgr.GetTrainOrg((int)scriptCmdData.cmd_param[0]);
 			if (trainOrg != null)
 			{
-				if (trainOrg.mBtlTrain.OrgInfo.Org == (eTRAIN_ORG_TYPE)scriptCmdData.cmd_param[1])
+				if (trainOrg.mBtlTrain.OrgInfo.Org == (Define.eOrg)scriptCmdData.cmd_param[1])
 				{
 					GotoLabel(sc_line, scriptCmdData.cmd_param[2].ToString());
 					return false;

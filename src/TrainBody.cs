@@ -686,7 +686,7 @@ public class TrainBody : MonoBehaviour
 
     if (ChkBtlFlg(eTrailBtlFlg.eTBF_CLASH_FLY) && m_FrontJump.IsEnd() && m_RearJump.IsEnd()) ClashFryEnd();
 
-		if (SingletonMonoBehaviour<cGameMgr>.Instance.FlgChk((ulong)cGameMgr.GameOpsFlg.eGameOps_RainMode))
+		if (SingletonMonoBehaviour<cGameMgr>.Instance.FlgChk(Define.MGR_FLG_RAIN))
 		{
 			if (!ChkBtlFlg(eTrailBtlFlg.eTBF_DRIFT) && m_Body_UpDown.IsEnd() && m_Body_LR.IsEnd() && m_FrontJump.IsEnd() && m_RearJump.IsEnd())
 			{
@@ -752,7 +752,7 @@ public class TrainBody : MonoBehaviour
 		mTrainBodyData.mBodyAudio.volume = SingletonMonoBehaviour<cGameMgr>.Instance.SoundVol();
 		ChkDrift();
 		ChkRailFlg();
-		if (SingletonMonoBehaviour<cGameMgr>.Instance.FlgChk((ulong)cGameMgr.GameOpsFlg.eGameOps_RailLinkExtendMode)) ChkRailFlgEx();
+		if (SingletonMonoBehaviour<cGameMgr>.Instance.FlgChk(Define.MGR_FLG_CPU_DRIFT_CHK)) ChkRailFlgEx();
 		if (ChkBtlFlg(eTrailBtlFlg.eTBF_CNG_F_TRACK, eTrailBtlFlg.eTBF_CNG_B_TRACK))
 		{
 			m_pLineChangePer.UpDate(update_speed);

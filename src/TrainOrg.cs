@@ -410,7 +410,7 @@ public class TrainOrg : ClassBase {
 		if( GetTopTrainBody().GetTopRail() >= 0) {
 			Mgr.mRailMgr.mRailBlockMgr.ChangeBlock(Mgr.mRailMgr.GetRail(GetTopTrainBody().GetTopRail()).BlockNo,
 				1,
-				RailBlockMgr.eBlockType.eTrainRun
+				3
 			);
 		}
 	}
@@ -587,14 +587,14 @@ public class TrainOrg : ClassBase {
 					// A car at half private speed or less makes the next not-yet-flagged car
 					// behind it start stopping, and marks it so it is not stopped twice.
 					if(BodyList[i].GetPrivateSpeedPer() <= 0.5f && !BodyList[l].ChkBtlFlg(TrainBody.eTrailBtlFlg.eTBG_FRONT_TRAIN_NO_RUN)) {
-						BodyList[l].ToStop_PrivateSpeed();
+						BodyList[l].ToStop_PrivateSpeed(false);
 						BodyList[l].SetBtlFlg(TrainBody.eTrailBtlFlg.eTBG_FRONT_TRAIN_NO_RUN, true);
 						break;
 					}
 				}
 			}
 
-			if(mBtlTrain.m_CPUProc.ChkFlg(BtlTrain.eCPUFlg.eCPU_NO_RUN)) {
+			if(mBtlTrain.m_CPUProc.ChkFlg(Define.CPU_FLG_NO_OUTRUN)) {
 				BodyList[i].SetBtlFlg(TrainBody.eTrailBtlFlg.eTBF_NO_OUTRUN, true);
 				if(BodyList[i].ChkBtlFlg(TrainBody.eTrailBtlFlg.eTBF_CLASH_FLY)) {
 					BodyList[i].SetBtlFlg(TrainBody.eTrailBtlFlg.eTBF_CLASH_FLY, false);
@@ -760,7 +760,7 @@ public class TrainOrg : ClassBase {
 	/// while the game is paused. A null rail logs an error and leaves every car unplaced.
 	/// </summary>
 	public void InitPos() {
-		if(!SingletonMonoBehaviour<cGameMgr>.Instance.FlgChk(cGameMgr.eFlg.ePause)) {
+		if(!SingletonMonoBehaviour<cGameMgr>.Instance.FlgChk(Define.MGR_FLG_PAUSE)) {
 			mBtlTrain.InitAdd();
 		}
 		InitDriftParam();
@@ -778,7 +778,7 @@ public class TrainOrg : ClassBase {
 			// Each following car is set back from the rear track of the car in front by that car's
 			// back gap plus this car's front gap, against the travel direction Dir.
 			float off = (BodyList[(i-1)].BW_BJ + BodyList[ i ].FW_FJ);
-			RailTrack target = null;
+			TrainTrack target = null;
 				target = BodyList[(i-1)].m_Track[1];
 				rp = target.FrontWheel.PrevWheel.GetRailPos(-off * Dir);
 
@@ -868,7 +868,7 @@ public class TrainOrg : ClassBase {
 		// Automatic and computer control pick the notch from tractive effort: weight minus speed
 		// times None_Tlk. The notch rises while the next notch's effort exceeds it, and falls (not
 		// below 1) when the current one is under it.
-		if(mBtlTrain.m_Controll == BtlTrain.eControll.eBT || mBtlTrain.m_Controll == BtlTrain.eControll.eCONT_CPU) {
+		if(mBtlTrain.m_Controll == BtlTrain.eControll.eAT || mBtlTrain.m_Controll == BtlTrain.eControll.eCONT_CPU) {
 			Tlk = mBtlTrain.OrgInfo.Weight - GetSpeed() * mBtlTrain.OrgInfo.None_Tlk;
 
 			if(mBtlTrain.Notch < mBtlTrain.OrgInfo.Notch_Cnt && mBtlTrain.OrgInfo.pNotch_Info.tlk[ (mBtlTrain.Notch+1) ] > Tlk) {
@@ -930,7 +930,7 @@ public class TrainOrg : ClassBase {
         }
 
 		mBtlTrain.Notch = 0;
-		if(mBtlTrain.m_Controll == BtlTrain.eControll.eBT || mBtlTrain.m_Controll == BtlTrain.eControll.eCONT_CPU) {
+		if(mBtlTrain.m_Controll == BtlTrain.eControll.eAT || mBtlTrain.m_Controll == BtlTrain.eControll.eCONT_CPU) {
 			mBtlTrain.Break = 4;
 		}
 
@@ -1001,7 +1001,7 @@ public class TrainOrg : ClassBase {
         }
 
 		mBtlTrain.Notch = 0;
-		if(mBtlTrain.m_Controll == BtlTrain.eControll.eBT || mBtlTrain.m_Controll == BtlTrain.eControll.eCONT_CPU) {
+		if(mBtlTrain.m_Controll == BtlTrain.eControll.eAT || mBtlTrain.m_Controll == BtlTrain.eControll.eCONT_CPU) {
 			mBtlTrain.Break = 5;
 		}
 

@@ -31,10 +31,12 @@ namespace UnityEngine
         internal virtual Vector3 LocalCenter { get { return Vector3.zero; } }
         internal virtual Vector3 LocalSize { get { return Vector3.zero; } }
 
+        /// <summary>World bounds; empty (zero size) while the collider is disabled or its object inactive, as Unity gives.</summary>
         public Bounds bounds
         {
             get
             {
+                if (!Live) return new Bounds(Vector3.zero, Vector3.zero);
                 Matrix4x4 m = transform.localToWorldMatrix;
                 Vector3 c = LocalCenter, h = LocalSize * 0.5f;
                 Vector3 min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue), max = -min;
