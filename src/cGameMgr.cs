@@ -452,7 +452,7 @@ public class cGameMgr : SingletonMonoBehaviour<cGameMgr>
         yield return null;
         mLoadingBar.Set(0.7f, 0.1f);
         LightCam.SetGameMgr(this);
-        LightCam.CreateRenderTx();
+        StartCoroutine(LightCam.CreateRenderTx());
         yield return null;
         mLoadingBar.Set(0.8f, 0.1f);
         if (BodyHitParticle == null)
@@ -463,7 +463,7 @@ public class cGameMgr : SingletonMonoBehaviour<cGameMgr>
         if(BodyFireParticle == null)
         {
             BodyFireParticle = CreateObject("Prefab/BodyFireParticle", transform).GetComponent<BodyFireParticleEntity>();
-            BodyHitParticle.gameObject.SetActive(false);
+            BodyFireParticle.gameObject.SetActive(false);
         }
         if (PantaSparkParticle == null)
         {

@@ -139,7 +139,9 @@ public class GameRunner
             first = false;
             sb.Append(c.GetType().Name);
             if (c is UILabel l) sb.Append(" \"").Append(l.text.Replace("\n", "\\n")).Append('"');
+            if (c is UnityEngine.UI.Text x) sb.Append(" \"").Append(x.text.Replace("\n", "\\n")).Append('"');
             if (c is AudioSource s && s.isPlaying && s.clip != null) sb.Append(" playing ").Append(s.clip.name);
+            if (c is AudioSource o && o.OneShotPlaying) sb.Append(" oneshot ").Append(o.lastOneShot);
         }
         sb.Append("]\n");
         foreach (Transform ch in t)

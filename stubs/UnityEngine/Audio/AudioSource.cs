@@ -28,6 +28,8 @@ namespace UnityEngine
         /// <summary>The name of the last clip given to PlayOneShot, and how many one-shots were played.</summary>
         [NonSerialized] internal string lastOneShot;
         [NonSerialized] internal int oneShotCount;
+        /// <summary>True while a one-shot is still sounding.</summary>
+        internal bool OneShotPlaying { get { return isActiveAndEnabled && m_OneShots.Count > 0; } }
 
         /// <summary>Changing the clip stops the source, as in Unity.</summary>
         public AudioClip clip

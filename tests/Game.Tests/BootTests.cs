@@ -1,0 +1,93 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>The start: boot to the menu, the museum and quit slots, and boot's own rules.</summary>
+	public class BootTests
+	{
+		static GameRunner Boot(out StringWriter log, string root = null)
+		{
+			GameRunner g = root == null ? TestGame.New(out log) : new GameRunner(root, log = new StringWriter());
+			g.LoadScene();
+			g.Execute("wait 400");
+			return g;
+		}
+
+		[Fact]
+		public void BootsToMenuWithBgmAndSlot0Message()
+		{
+			GameRunner g = Boot(out StringWriter log);
+			g.Execute("dump");
+			string text = log.ToString();
+			Assert.Contains("GameMgr Awake", text);
+			Assert.Contains("MenuScene(Clone) [MenuSceneMgr]", text);
+			Assert.Contains("BGM0 [AudioSource playing main, BGMPlayer]", text);
+			Assert.Contains("[UILabel \"体験版を遊びます\\nキーボードは←→キーとEnterキーで\\nOptionを開いて下さい\"]", text);
+			Assert.Contains("[Text \"キーコンフィグが出来ます\"]", text);
+			Assert.Equal(0, cGameMgr.Instance.SoundMgr.BGM_Player[0].BGMNo);
+			Assert.False(cGameMgr.Instance.mLoadingBar.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void MuseumSlotOnlyPlaysCancelSE()
+		{
+			GameRunner g = Boot(out StringWriter log);
+			g.Execute("press LeftArrow");
+			g.Execute("wait 40");
+			MenuSceneMgr menu = cGameMgr.Instance.mMenuSceneMgr;
+			Assert.Equal(3, menu.mMenuMode.ModeSelCur);
+			g.Execute("press Return");
+			Assert.Equal("SE002", cGameMgr.Instance.SoundMgr.SE_Player.lastOneShot);
+			Assert.Equal(0, menu.mMenuMode.mMode);
+			Assert.False(menu.IsEnd);
+			Assert.Contains("ミュージアムモードです", cGameMgr.Instance.mMsgWnd.MsgText.text);
+		}
+
+		[Fact]
+		public void QuitSlotFadesThenQuitsAfterOneAndAHalfSeconds()
+		{
+			GameRunner g = Boot(out StringWriter log);
+			g.Execute("press RightArrow");
+			g.Execute("wait 40");
+			Assert.Equal(5, cGameMgr.Instance.mMenuSceneMgr.mMenuMode.ModeSelCur);
+			g.Execute("press Return");
+			Assert.Equal("SE003", cGameMgr.Instance.SoundMgr.SE_Player.lastOneShot);
+			g.Execute("wait 80");
+			Assert.False(g.Quit);
+			Assert.True(cGameMgr.Instance.mFade.IsFade());
+			g.Execute("wait 20");
+			Assert.True(g.Quit);
+			Assert.Contains("Application.Quit", log.ToString());
+		}
+
+		[Fact]
+		public void MissingBundleIsLoggedAndBootGoesOn()
+		{
+			string root = Path.Combine(Path.GetTempPath(), "boot-nobundle");
+			if (Directory.Exists(root)) Directory.Delete(root, true);
+			Copy(Path.Combine(TestGame.Root, "Assets"), Path.Combine(root, "Assets"));
+			Copy(Path.Combine(TestGame.Root, "InGameData"), Path.Combine(root, "InGameData"));
+			Directory.Delete(Path.Combine(root, "InGameData", "commonse.den"), true);
+
+			GameRunner g = Boot(out StringWriter log, root);
+			string text = log.ToString();
+			Assert.Contains("No AssetBundle!! commonse", text);
+			Assert.Contains("LoadCommonSEComp Err!!", text);
+			Assert.Contains("GameMgr Awake", text);
+			Assert.Null(cGameMgr.Instance.SoundMgr.SelectSE);
+			Assert.NotNull(cGameMgr.Instance.SoundMgr.BtlSE_Breake);
+			Assert.NotNull(cGameMgr.Instance.mMenuSceneMgr);
+		}
+
+		static void Copy(string from, string to)
+		{
+			foreach (string dir in Directory.GetDirectories(from, "*", SearchOption.AllDirectories))
+				Directory.CreateDirectory(dir.Replace(from, to));
+			Directory.CreateDirectory(to);
+			foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+				File.Copy(file, file.Replace(from, to), true);
+		}
+	}
+}
