@@ -20,12 +20,10 @@ public class MenuLEDBox : ClassBase
 
     private void OnDestroy()
     {
-        // This box destroys the texture it loaded and then removes it from MaterialMgr under the
-        // same "home" + Index key.
-        DestroyImmediate(home_no_tex);
-
-        if (MaterialMgr.Instance != null)
-            MaterialMgr.Instance.RemoveTex("home" + Index.ToString());
+        // The texture is shared through MaterialMgr under the name it was loaded with ("home" +
+        // home_no); removing it there destroys it, once, for every box that shows it.
+        if (MaterialMgr.Instance != null && home_no_tex != null)
+            MaterialMgr.Instance.RemoveTex(home_no_tex.name);
     }
 
     public void Init(cGameMgr mgr, int index, RenderTexture tx, int home_no)
