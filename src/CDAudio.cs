@@ -18,8 +18,8 @@ public class CDAudio : MonoBehaviour
     void Open()
     {
         _parmsOpen.wDeviceID = 0;
-        // This block is freed right after the call, so the device type it receives is never read.
-        _parmsOpen.lpstrDeviceType = Marshal.AllocHGlobal(0x204);
+        // With MCI_OPEN_TYPE_ID the field holds the device-type id itself: 0x204, MCI_DEVTYPE_CD_AUDIO.
+        _parmsOpen.lpstrDeviceType = (IntPtr)0x204;
         IntPtr pParms = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(SafeNativeMethods.MCI_OPEN_PARMS)));
         // MCI writes into unmanaged memory, so the struct is copied out before the call and read
         // back after it.
@@ -29,7 +29,6 @@ public class CDAudio : MonoBehaviour
         Debug.LogError(_err.ToString() + GetError(_err));
         _parmsOpen = (SafeNativeMethods.MCI_OPEN_PARMS)Marshal.PtrToStructure(pParms, typeof(SafeNativeMethods.MCI_OPEN_PARMS));
         Marshal.FreeHGlobal(pParms);
-        Marshal.FreeHGlobal(_parmsOpen.lpstrDeviceType);
     }
     static string GetError(uint errCode)
     {
