@@ -57,9 +57,8 @@ public class AmbMgr: ClassBase
     {
         p.SetAmbMgr(this);
         if (p.InitFlg == false) p.CallAutoSet();
-        // Recomputes only when a placement value differs from the stored old value. BasePos is
-        // compared with old_base_rot here.
-        if (p.JointDir != p.old_joint_dir || p.BaseRot != p.old_base_rot || p.BasePos != p.old_base_rot || p.LengthPer != p.old_length_per)
+        // Recomputes only when a placement value differs from the stored old value.
+        if (p.JointDir != p.old_joint_dir || p.BaseRot != p.old_base_rot || p.BasePos != p.old_base_pos || p.LengthPer != p.old_length_per)
         {
             p.UpDateDir(true);
         }

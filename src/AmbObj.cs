@@ -30,7 +30,8 @@ public class AmbObj: JointMdl
 
     public void GetKoukoku()
     {
-        this.mKoukoku = base.transform.GetComponentsInChildren<KoukokuData>();
+        // Inactive ones count: AmbMgr calls this while the new object is still inactive (MdlCreate).
+        this.mKoukoku = base.transform.GetComponentsInChildren<KoukokuData>(true);
         if(mKoukoku != null)
         {
             for (int i = 0; i < mKoukoku.Length; i++)

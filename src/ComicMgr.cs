@@ -237,6 +237,7 @@ public class ComicMgr : ClassBase {
 			t = Time.realtimeSinceStartup;
 		}
 
+		index = 0;
 		mScriptEngine.mStationCheckerMgr.mStationList.Clear();
 		for (i = 0; i < StationDataList.Count; i++) {
 			Rail	r = Mgr.mRailMgr.GetRail(StationDataList[i].Rail);
@@ -248,8 +249,9 @@ public class ComicMgr : ClassBase {
 				s.p = StationDataList[i];
 				mScriptEngine.mStationCheckerMgr.mStationList.Add(s);
 				if (mScriptEngine.mStationCheckerMgr.mStationList.Count > 1) {
-					mScriptEngine.mStationCheckerMgr.mStationList[i - 1].Next = s;
+					mScriptEngine.mStationCheckerMgr.mStationList[index - 1].Next = s;
 				}
+				index++;
 			}
 		}
 

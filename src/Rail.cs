@@ -73,8 +73,8 @@ public class Rail : JointMdl//レール1本に対応する情報
 		kasen_cnt = 0 ;
 
 		// The wires are taken from child Kasen components, so their count sets the size of
-		// LineStart and LineEnd.
-		KasenObject = transform.GetComponentsInChildren< Kasen >( ) ;
+		// LineStart and LineEnd. Inactive ones count: the rail is still inactive here (MdlCreate).
+		KasenObject = transform.GetComponentsInChildren< Kasen >( true ) ;
 		if( KasenObject != null )
 		{
 			kasen_cnt = KasenObject.Length ;
@@ -261,6 +261,7 @@ public class Rail : JointMdl//レール1本に対応する情報
 						{
 							//線があればこの中は通らない
 							Debug.LogError( "RailLineList[" + r + "," + b + "] Err!!" ) ;
+							continue ;
 						}
 						//次の線情報が、他のRail情報だったら反対側を取っておく
 						if( line.Next != null && line.Next.Count > 0 )

@@ -69,9 +69,8 @@ public class RailMgr : ClassBase {
 			RailList[i].RailMgr = this;
 			//経路長
    			if( !RailList[i].MathLength() ) Debug.LogError("Rail:"+i+"Length Err!!");
-   			// realtimeSinceStartup only grows, so rt minus the current time is never positive and
-   			// this yield is never taken; the whole loop runs in one frame.
-   			if(rt-Time.realtimeSinceStartup >= 0.016f){
+   			// Yields once 0.016 s have passed since the last yield, so the loading bar can repaint.
+   			if(Time.realtimeSinceStartup-rt >= 0.016f){
    				yield return null;
    				rt = Time.realtimeSinceStartup;
    			}
@@ -109,8 +108,8 @@ public class RailMgr : ClassBase {
 			if(RailList[i]==null)continue;
 			if(RailList[i].mRailFlg.ChkFlg( (int)Rail.RailFlg.ShowFlg_OFF ) )continue;
    			UpdateRail(i);
-   			// Same subtraction order as in MathLengthAll, so this never yields either.
-   			if(rt-Time.realtimeSinceStartup >= 0.1f){
+   			// Yields once 0.1 s have passed since the last yield.
+   			if(Time.realtimeSinceStartup-rt >= 0.1f){
    				yield return null;
    				rt = Time.realtimeSinceStartup;
    			}
@@ -217,8 +216,8 @@ public class RailMgr : ClassBase {
 				LoadProgress("Rail Init",i,RailList.Count);
 			}
 			Init(i);
-   			// Same subtraction order as the other loops, so initialisation runs without yielding.
-   			if(rt-Time.realtimeSinceStartup >= 0.1f){
+   			// Yields once 0.1 s have passed since the last yield, as the other loops do.
+   			if(Time.realtimeSinceStartup-rt >= 0.1f){
    				yield return null;
    				rt = Time.realtimeSinceStartup;
    			}
@@ -436,7 +435,7 @@ public class RailMgr : ClassBase {
 			if(RailList[i]==null)continue;
 			if(RailList[i].PrevRailIndex==prevrail_no){
 				InitPos( i );
-   				if(rt-Time.realtimeSinceStartup >= 0.016f){
+   				if(Time.realtimeSinceStartup-rt >= 0.016f){
    					yield return null;
    					rt = Time.realtimeSinceStartup;
    				}
@@ -566,7 +565,7 @@ public class RailMgr : ClassBase {
  					Debug.Log(i+"/"+Mgr.mStageTblMgr.RailList.Length);
  				}
  				//一定時間ごとに更新
- 				if(rt-Time.realtimeSinceStartup >= 0.1f){
+ 				if(Time.realtimeSinceStartup-rt >= 0.1f){
 	 				yield return null;
  					rt = Time.realtimeSinceStartup;
  				}

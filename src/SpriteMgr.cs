@@ -17,6 +17,11 @@ public class SpriteMgr : ClassBase
 		}
 
 		AssetPath = asset_path;
+		// The managers sit in the RailMgr prefab, which cannot link the scene's cGameMgr, and no one sets Mgr.
+		if(Mgr == null)
+		{
+			Mgr = SingletonMonoBehaviour<cGameMgr>.Instance;
+		}
 		yield return StartCoroutine( Mgr.Loader.LoadAsync( asset_path, LoadComp ) );
 	}
 

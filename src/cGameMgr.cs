@@ -583,6 +583,9 @@ public class cGameMgr : SingletonMonoBehaviour<cGameMgr>
         }
         yield return null;
 
+        // LoadStage(string) reads the table through mStageTblMgr, so it is made first, as toBtlScene does.
+        CreateStageMgr();
+
         LoadStageComp = (bool flg) => { _LoadStageComp(flg); };
         // Loads the stage table text from the tq300 bundle.
         LoadStage(Loader.LoadString("tq300", "stagedata"));
@@ -1087,6 +1090,8 @@ public class cGameMgr : SingletonMonoBehaviour<cGameMgr>
         {
             mStageBGM[i].Release();
         }
+        // Emptied so the next load's BGMs take indices 0.. again (LoadStageBGMComp appends).
+        mStageBGM.Clear();
     }
 
     public void PlayStageBGM(int bgm_no)
@@ -1879,7 +1884,9 @@ public class cGameMgr : SingletonMonoBehaviour<cGameMgr>
     public List<T> SearchChild<T>(Transform t) where T : UnityEngine.Object
     {
         List<T> list = new List<T>();
-        T[] com = t.GetComponentsInChildren<T>();
+        // Inactive children count too: rails are searched while they are still inactive (MdlMgr.MdlCreate
+        // makes them so), and Rail.GetRailCnt needs their R000/R100.. nodes.
+        T[] com = t.GetComponentsInChildren<T>(true);
 
         list.AddRange(com);
 
@@ -2002,9 +2009,9 @@ public class cGameMgr : SingletonMonoBehaviour<cGameMgr>
 
         // レール接続情報をみて、未接続レールを報告
         List<Rail> list = mRailMgr.ChkNullRail(false, true);
-        // A non-null list means unconnected rails were found. Creation still continues after they
-        // are logged.
-        if (list != null)
+        // ChkNullRail always returns a list; a non-empty one means unconnected rails were found,
+        // and NullRailRec relinks them from the table's next rails. Creation still continues.
+        if (list.Count > 0)
         {
             Debug.LogError("NullChk!!");
             mRailMgr.NullRailRec(list);

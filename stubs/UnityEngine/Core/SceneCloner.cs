@@ -158,7 +158,16 @@ namespace UnityEngine
         internal static void CopyFields(object from, object to, Dictionary<object, object> map)
         {
             foreach (FieldInfo f in SerializedFields(from.GetType()))
-                f.SetValue(to, CloneValue(f.GetValue(from), f.FieldType, map, 0));
+            {
+                object v = f.GetValue(from), cur = f.GetValue(to);
+                // A [Serializable] class is transferred into the instance the copy's field initializer
+                // made, as Unity does, so its unserialized fields keep their constructed values
+                // (Rail.mRailFlg = new cBit32Array(1) keeps its bit array).
+                if (v != null && cur != null && cur != v && cur.GetType() == v.GetType() && IsSerializableClass(v.GetType()) && !IsEngineType(v.GetType()))
+                    CopyFields(v, cur, map);
+                else
+                    f.SetValue(to, CloneValue(v, f.FieldType, map, 0));
+            }
         }
 
         static object CloneValue(object v, Type declared, Dictionary<object, object> map, int depth)
