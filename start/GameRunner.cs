@@ -120,7 +120,8 @@ public class GameRunner
         return null;
     }
 
-    /// <summary>The active hierarchy: names, components, label texts and playing audio.</summary>
+    /// <summary>The active hierarchy: names, components, label texts, playing audio, renderer textures
+    /// (their size) and the nodes a rail node leads on to ([rail]node, the way taken first).</summary>
     public string Dump()
     {
         StringBuilder sb = new StringBuilder();
@@ -142,6 +143,8 @@ public class GameRunner
             if (c is UnityEngine.UI.Text x) sb.Append(" \"").Append(x.text.Replace("\n", "\\n")).Append('"');
             if (c is AudioSource s && s.isPlaying && s.clip != null) sb.Append(" playing ").Append(s.clip.name);
             if (c is AudioSource o && o.OneShotPlaying) sb.Append(" oneshot ").Append(o.lastOneShot);
+            if (c is Renderer rd) foreach (Material m in rd.sharedMaterials) if (m != null && m.mainTexture != null) sb.Append(" tex ").Append(m.mainTexture.width).Append('x').Append(m.mainTexture.height);
+            if (c is RailLine rl && rl.Next.Count > 0) { sb.Append(" next"); foreach (RailLine n in rl.Next) sb.Append(" [").Append(n.Parent.RailIndex).Append(']').Append(n.name); }
         }
         sb.Append("]\n");
         foreach (Transform ch in t)
