@@ -110,6 +110,7 @@ public class MenuSceneMgr : ClassBase
 		Mgr.mLoadingBar.Set(0.3f, 0.1f);
 
 		yield return StartCoroutine(mBookSelect.CreateIcon(6));
+		yield return StartCoroutine(mTrainSelect.CreateTrainSelect());
 
 		Mgr.mLoadingBar.Set(0.4f, 0.1f);
 
