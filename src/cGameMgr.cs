@@ -2465,7 +2465,7 @@ public class cGameMgr : SingletonMonoBehaviour<cGameMgr>
                 track.SetRailW(2.3f);
             }
 
-            track.name = track + i.ToString();
+            track.name = track.name + i.ToString();
             track.gameObject.SetActive(true);
 
             // 台車フレーム属性を親に張り付け
