@@ -294,6 +294,8 @@ public class TrainBodyData : MonoBehaviour {
 	{
 		mTrainOrg = org;
 		mMgr = org.Mgr;
+		// The car's own sound source (on a child of the model), handed to the tracks below.
+		mBodyAudio = GetComponentInChildren<AudioSource>();
 		RainRate = 0.0f;
 		for ( int i = 0; i < BodyTopRain.Length; i++ ) {
 			BodyTopRain[ i ].Stop();
