@@ -121,7 +121,8 @@ public class GameRunner
     }
 
     /// <summary>The active hierarchy: names, components, label texts, playing audio, renderer textures
-    /// (their size) and the nodes a rail node leads on to ([rail]node, the way taken first).</summary>
+    /// (their size), the nodes a rail node leads on to ([rail]node, the way taken first), the rail node
+    /// a train wheel is on and how far along it, and who drives a train.</summary>
     public string Dump()
     {
         StringBuilder sb = new StringBuilder();
@@ -145,6 +146,8 @@ public class GameRunner
             if (c is AudioSource o && o.OneShotPlaying) sb.Append(" oneshot ").Append(o.lastOneShot);
             if (c is Renderer rd) foreach (Material m in rd.sharedMaterials) if (m != null && m.mainTexture != null) sb.Append(" tex ").Append(m.mainTexture.width).Append('x').Append(m.mainTexture.height);
             if (c is RailLine rl && rl.Next.Count > 0) { sb.Append(" next"); foreach (RailLine n in rl.Next) sb.Append(" [").Append(n.Parent.RailIndex).Append(']').Append(n.name); }
+            if (c is TrainWheel w && w.NowRail != null) sb.Append(" on [").Append(w.NowRail.Parent.RailIndex).Append(']').Append(w.NowRail.name).Append(" at ").Append(w.WheelPos.localPosition.z.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
+            if (c is BtlTrain bt) sb.Append(' ').Append(bt.m_Controll);
         }
         sb.Append("]\n");
         foreach (Transform ch in t)
