@@ -27,11 +27,12 @@ public class PauseUI : ClassBase
         Scale.SetEnd();
         UpdateScale();
 
-        // All three buttons start disabled; OpenWnd and _open enable them, and the enabled flags
-        // double as state checks elsewhere.
+        // The window starts closed: ReturnBtn and CloseBtn are disabled until _open enables them,
+        // OpenBtn is enabled while the window is closed; the enabled flags double as state checks
+        // elsewhere.
         ReturnBtn.enabled = false;
         CloseBtn.enabled = false;
-        OpenBtn.enabled = false;
+        OpenBtn.enabled = true;
 
         EventDelegate.Add(ReturnBtn.onClick, OnCLickMenu);
         EventDelegate.Add(CloseBtn.onClick, OnCLickClose);
@@ -171,7 +172,10 @@ public class PauseUI : ClassBase
         Scale.ReStart();
         UpdateScale();
         yield return new WaitForSeconds(0.6f);
-        // The Tree is hidden only after the shrink to 0 has had time to finish.
+        // The Tree is hidden only after the shrink to 0 has had time to finish; the window is then
+        // closed again, so OpenBtn comes back for the next open.
         Tree.gameObject.SetActive(false);
+        OpenBtn.gameObject.SetActive(true);
+        OpenBtn.enabled = true;
     }
 }

@@ -2027,6 +2027,10 @@ public class cGameMgr : SingletonMonoBehaviour<cGameMgr>
                 mMsgWnd.SetBtlMode();
             }
 
+            // toBtlScene turned the scene manager off while the stage was built; the stage is
+            // ready, so its cameras come back on.
+            mSceneMgr.gameObject.SetActive(true);
+
             // 2018.10.04 天気はゲーム中のイベント監視で使用しているイベントの有無が欲しいのだけれど
             // イベント数じゃない
             // 2018.12.02 天気を読み込むので継続
@@ -2815,6 +2819,9 @@ public class cGameMgr : SingletonMonoBehaviour<cGameMgr>
             }
             mTrainOrg = null;
         }
+        // DataMgr's list holds the same trains; it is emptied too, so the next battle loads its
+        // trains again instead of finding the destroyed ones.
+        mDataMgr.ClearBtlTrainOrg();
 
         mMsgWnd.SetMenuMode();
         StartCoroutine(_tomenu());
