@@ -68,6 +68,8 @@ public class TrainSound : ClassBase {
 		}
 	}
 
+	void	StartRain(){ RainSE( 1.0f, 1.0f);}
+
 	public	void StopRain( float t)
 	{
 		mRainAudio.Stop( t);

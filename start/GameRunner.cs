@@ -54,7 +54,7 @@ public class GameRunner
                 case "axis": Input.SetAxis(a[1], float.Parse(a[2], System.Globalization.CultureInfo.InvariantCulture)); break;
                 case "mouse": Input.SetMousePosition(new Vector3(float.Parse(a[1]), float.Parse(a[2]), 0f)); break;
                 case "click": Click(Find(a[1])); break;
-                case "button": PressButton(Find(a[1]), a[2]); break;
+                case "button": PressButton(Find(a[1], true), a[2]); break;
                 case "dump": mOut.Write(Dump()); break;
                 default: mOut.WriteLine("? unknown command: " + a[0]); break;
             }
@@ -67,17 +67,18 @@ public class GameRunner
 
     static KeyCode Key(string name) { return (KeyCode)Enum.Parse(typeof(KeyCode), name, true); }
 
-    /// <summary>An active object by its hierarchy path from a scene root, e.g. GameMgr/MenuScene/LeftBtn.</summary>
-    public static GameObject Find(string path)
+    /// <summary>An active object by its hierarchy path from a scene root, e.g. GameMgr/MenuScene/LeftBtn;
+    /// with includeInactive an inactive one too, as the inspector shows it.</summary>
+    public static GameObject Find(string path, bool includeInactive = false)
     {
         string[] parts = path.Split(new[] { '/' }, 2);
         foreach (GameObject root in EngineLoop.AllRoots())
         {
-            if (root.name != parts[0] || !root.activeInHierarchy) continue;
+            if (root.name != parts[0] || !(root.activeInHierarchy || includeInactive)) continue;
             Transform t = parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
-            if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+            if (t != null && (t.gameObject.activeInHierarchy || includeInactive)) return t.gameObject;
         }
-        throw new ArgumentException("no active object at " + path);
+        throw new ArgumentException("no " + (includeInactive ? "" : "active ") + "object at " + path);
     }
 
     /// <summary>An NGUI click as UICamera delivers it: OnPress(true), OnPress(false), OnClick.</summary>
@@ -90,7 +91,8 @@ public class GameRunner
         Frames(1);
     }
 
-    /// <summary>An inspector button: only a method that a [Button] field of the component names.</summary>
+    /// <summary>An inspector button: only a method that a [Button] field of the component names. As in
+    /// the inspector, the object may be inactive.</summary>
     public void PressButton(GameObject go, string method)
     {
         foreach (Component c in go.GetComponents<Component>())
@@ -122,7 +124,7 @@ public class GameRunner
 
     /// <summary>The active hierarchy: names, components, label texts, playing audio, renderer textures
     /// (their size), the nodes a rail node leads on to ([rail]node, the way taken first), the rail node
-    /// a train wheel is on and how far along it, and who drives a train.</summary>
+    /// a train wheel is on and how far along it, who drives a train, and a car off the rails.</summary>
     public string Dump()
     {
         StringBuilder sb = new StringBuilder();
@@ -148,6 +150,7 @@ public class GameRunner
             if (c is RailLine rl && rl.Next.Count > 0) { sb.Append(" next"); foreach (RailLine n in rl.Next) sb.Append(" [").Append(n.Parent.RailIndex).Append(']').Append(n.name); }
             if (c is TrainWheel w && w.NowRail != null) sb.Append(" on [").Append(w.NowRail.Parent.RailIndex).Append(']').Append(w.NowRail.name).Append(" at ").Append(w.WheelPos.localPosition.z.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
             if (c is BtlTrain bt) sb.Append(' ').Append(bt.m_Controll);
+            if (c is TrainBody tb && tb.IsOutRun()) sb.Append(tb.ChkBtlFlg(TrainBody.eTrailBtlFlg.eTBF_L_OUT) ? " derailed L" : " derailed R");
         }
         sb.Append("]\n");
         foreach (Transform ch in t)
