@@ -508,7 +508,8 @@ public class ComicMgr : ClassBase {
 						bgm = new BGM();
 
 						Mgr.Loader.LoadBGM(ab, bgm);
-						if (bgm != null) {
+						// An intro/loop bundle has no sound table, so no title is kept for it.
+						if (bgm.sound_table != null) {
 							bgm.sound_table.Title = ComicList[i].sc.BGMFileList[bg];
 						}
 						ComicList[i].sc.BGMList[bg].BGMData = bgm;
@@ -979,8 +980,8 @@ public class ComicMgr : ClassBase {
 		byte	con_cnt = bin[ReadIndex];
 		ReadIndex++;
 
-		// The command count takes two bytes in the stream; the cursor moves past both.
-		short	cmd_cnt = bin[ReadIndex];
+		// The command count takes two bytes in the stream, read as one 16-bit value.
+		short	cmd_cnt = System.BitConverter.ToInt16(bin, ReadIndex);
 		ReadIndex += 2;
 		sc.CreateCmd((int)cmd_cnt);
 		short		cmd_no;

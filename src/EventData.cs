@@ -322,7 +322,7 @@ public class Tag
 					sub = all.Substring(i,4);
 					if( sub=="<BR>" )
 					{
-						pos = pos+4;
+						pos = i+4;
 						dst += '\n';
 						t.Put = 3;
 						return(pos);
@@ -381,7 +381,7 @@ public class Tag
 							string	time = all.Substring(i+5,3);
 							t.Put = 1;
 							t.Param = int.Parse( time );
-							pos+=index-i;
+							pos = index+1;
 							return(pos);
 						}
 						else
@@ -393,7 +393,7 @@ public class Tag
 					if( sub=="</FC>" )
 					{
 						t.Put = 7;
-						pos+=5;
+						pos = i+5;
 						dst += "[-]";
 						return(pos);
 					}
@@ -403,7 +403,7 @@ public class Tag
 					sub = all.Substring(i,6);
 					if( sub=="<PAGE>" )
 					{
-						pos = pos+6;
+						pos = i+6;
 						t.Put = 2;
 						return(pos);
 					}

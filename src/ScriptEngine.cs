@@ -1136,20 +1136,20 @@ public class ScriptEngine : ClassBase
 			Inq(sc_line);
 			return false;
 		// Hands the view to a train's own camera. Only trains 0 and 1 get a cam mode change. An
-		// index past the train list ends the script.
+		// index past the train list ends the script and leaves ScCamTrain as it was.
 		case 472:
 			Mgr.RainVol.Set(cInter.eInter.eFlat, 1f, 0.5f);
 			InCam();
 			SetFlg(8uL, false);
 			SetFlg(8192uL);
-			ScCamTrain = (int)scriptCmdData.cmd_param[0];
-			if (Mgr.mTrainOrg == null || Mgr.mTrainOrg.Length <= ScCamTrain)
+			if (Mgr.mTrainOrg == null || Mgr.mTrainOrg.Length <= (int)scriptCmdData.cmd_param[0])
 			{
 				Debug.Log("TrainErr!!");
 				sc_line.End();
 				return true;
 			}
 
+			ScCamTrain = (int)scriptCmdData.cmd_param[0];
 			if ((int)scriptCmdData.cmd_param[0] == 0)
 			{
 				Mgr.mTrainOrg[ScCamTrain].CamModeChange(0);
@@ -1614,8 +1614,8 @@ public class ScriptEngine : ClassBase
 			return false;
 		}
 		// Starts the FVT on the first pass. Once it stops, the line lingers about 0.5 seconds
-		// before stopping it and moving on. The linger needs WaitTime below zero to begin, and a
-		// WaitTime of exactly 0, as Inq leaves it, skips straight to the countdown.
+		// before stopping it and moving on. The linger begins while WaitTime is not positive, as
+		// Inq leaves it.
 		case 252:
 			if (sc_line.Play_FVT < 0)
 			{
@@ -1629,7 +1629,7 @@ public class ScriptEngine : ClassBase
 				return true;
 			}
 
-			if (sc_line.WaitTime < 0f)
+			if (sc_line.WaitTime <= 0f)
 			{
 				sc_line.WaitTime = 0.5f;
 				return true;
