@@ -1,0 +1,237 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>Menu slot 0 to the end of the race through its comic scripts (InGameData/comic):
+	/// comic0000 opens it, comic0001 runs at the event on rail 3, comic0002 ends it on rail 5.</summary>
+	public class RaceScriptTests
+	{
+		static cGameMgr M { get { return cGameMgr.Instance; } }
+		static ScriptLine Line(int n) { return M.mComicMgr.ComicList[n]; }
+		static ScriptEngine Engine { get { return M.mComicMgr.mScriptEngine; } }
+
+		static void Until(GameRunner g, Func<bool> done, int max, string what)
+		{
+			for (int i = 0; i < max && !done(); i++) g.Execute("wait 1");
+			Assert.True(done(), what);
+		}
+
+		// Confirms slot 0 and runs until the opening comic has started.
+		static GameRunner Opening(out StringWriter log)
+		{
+			GameRunner g = TestGame.New(out log);
+			g.LoadScene();
+			g.Execute("wait 400");
+			g.Execute("press Return");
+			Until(g, () => M.mComicMgr.ComicList.Count > 0 && Line(0).IsStart, 300, "opening started");
+			return g;
+		}
+
+		// The opening up to its end (the accelerate key confirms the message), then the player holds
+		// the accelerate key.
+		static GameRunner Race(out StringWriter log)
+		{
+			GameRunner g = Opening(out log);
+			Until(g, () => Line(0).PutScliptNo == 14, 300, "opening waits for the key");
+			g.Execute("press Joystick1Button0");
+			g.Execute("wait 1");
+			Until(g, () => Line(0).IsEnd, 120, "opening ended");
+			g.Execute("hold Joystick1Button0");
+			return g;
+		}
+
+		[Fact]
+		public void Opening_PanelsShowTheMessageTypesOutTheAccelerateKeyGoesOn_ThenBtlStartAndTheHud()
+		{
+			GameRunner g = Opening(out StringWriter log);
+			Until(g, () => Line(0).PutScliptNo == 13, 120, "narration started");
+			Assert.Equal(0f, M.TrainUI.mPanel.alpha);
+			ComicScript sc = Line(0).sc;
+			Assert.Equal(2, sc.KomaList.Count);
+			Assert.Equal(new Vector3(-300f, 100f, 0f), sc.KomaList[0].transform.localPosition);
+			Assert.Equal(new Vector3(300f, -100f, 0f), sc.KomaList[1].transform.localPosition);
+			for (int i = 0; i < 2; i++)
+			{
+				Assert.True(sc.KomaList[i].Tex.gameObject.activeInHierarchy);
+				Assert.Equal(1f, sc.KomaList[i].Tex.alpha);
+				Assert.Same(sc.SpriteList[i].texture, sc.KomaList[i].Tex.mainTexture);
+			}
+			Assert.Equal(new[] { "op01", "op02" }, sc.SpriteFileList.ToArray());
+			Assert.True(Engine.BG.gameObject.activeInHierarchy);
+			Assert.Contains(M.mComicMgr.mAudioPlayerList, a => a.Player.lastOneShot == "se_op");
+			Assert.True(M.IsBGMPlay(0));
+			Assert.Contains(M.SoundMgr.BGM_Player, p => p.BGMNo == 0 && p.Loop_Player.clip == sc.BGMList[0].BGMData.loop);
+
+			// One character about every other frame, up to the whole text.
+			List<string> typed = new List<string>();
+			Until(g, () =>
+			{
+				string t = M.mMsgWnd.MsgText.text;
+				if (typed.Count == 0 || typed[typed.Count - 1] != t) typed.Add(t);
+				return Line(0).PutScliptNo == 14;
+			}, 200, "message typed out");
+			Assert.True(typed.Count > 15, string.Join("|", typed));
+			for (int i = 1; i < typed.Count; i++) Assert.StartsWith(typed[i - 1], typed[i]);
+			Assert.Equal("北駅まで一本勝負！\nアクセルで発車だ", typed[typed.Count - 1]);
+
+			g.Execute("wait 60");											// it waits for the key
+			Assert.Equal(14, Line(0).PutScliptNo);
+			Assert.False(M.FlgChk(Define.MGR_FLG_RACE_START));
+			g.Execute("press Joystick1Button0");
+			g.Execute("wait 1");
+			Assert.True(Line(0).PutScliptNo > 14);
+			Assert.False(M.mMsgWnd.ShowFlg);
+			Assert.False(sc.KomaList[0].gameObject.activeSelf);
+
+			Until(g, () => Line(0).IsEnd, 120, "opening ended");
+			Assert.True(M.FlgChk(Define.MGR_FLG_RACE_START));
+			Assert.Equal(-1, M.WinTrain);
+			Assert.True(Engine.mEventCheckerMgr.mEventCheckerList[0].gameObject.activeSelf);
+			g.Execute("wait 31");
+			Assert.Equal(1f, M.TrainUI.mPanel.alpha);
+			Assert.DoesNotContain("Exception", log.ToString());
+		}
+
+		[Fact]
+		public void Opening_TheSkipKeyJumpsToTheSkipPoint()
+		{
+			GameRunner g = Opening(out StringWriter log);
+			Until(g, () => Line(0).PutScliptNo == 13 && M.mMsgWnd.MsgText.text.Length > 2, 200, "narration typing");
+			g.Execute("press Joystick1Button6");
+			g.Execute("wait 1");
+			Assert.Contains("comic0000 Skip 15", log.ToString());
+			Assert.False(M.mMsgWnd.ShowFlg);
+			Assert.True(M.FVTMgr.SearchFVT(1).ChkFlg(FVT_Mgr.FTV_FLG_END_WAIT));
+			Until(g, () => Line(0).IsEnd, 120, "opening ended without the accelerate key");
+			Assert.True(M.FlgChk(Define.MGR_FLG_RACE_START));
+		}
+
+		[Fact]
+		public void Event_TheStationNameCutsIn_AndTheCheckerStartsItsScript_CameraBgmAndFvtCutIn()
+		{
+			GameRunner g = Race(out StringWriter log);
+			Until(g, () => Line(1).IsStart, 900, "event script started");
+			Assert.Equal(3, M.mTrainOrg[0].GetTopTrainBody().GetTopRail());
+
+			// The chase camera on both trains, then the event BGM (intro, then loop) in place of the
+			// opening's.
+			g.Execute("wait 1");
+			Assert.True(Engine.ChkFlg((ulong)eScriptFlg.eCameraMode));
+			Assert.Equal(-1, Engine.ScCamTrain);
+			Assert.Equal(ScriptCam._eCamType.eCam_2Train, Engine.mScriptCam.CamType);
+			Assert.Equal(Engine.mScriptCam.CamPos.position, M.mSceneMgr.mMainCamera.ThisCam.transform.position);
+			Assert.False(M.IsBGMPlay(0));
+			Assert.True(M.IsBGMPlay(100));
+			BGM ev = Line(1).sc.BGMList[0].BGMData;
+			BGMPlayer bgm = Array.Find(M.SoundMgr.BGM_Player, p => p.BGMNo == 100);
+			Assert.Same(ev.intro, bgm.Loop_Player.clip);
+
+			// FVT 2: face, voice and the typed text (a colour tag in it).
+			FVT fvt = M.FVTMgr.SearchFVT(2);
+			Assert.True(fvt.gameObject.activeSelf);
+			Assert.NotNull(fvt.FaceTex.mainTexture);
+			Assert.Equal("vo000", fvt.VoPlayer.clip.name);
+			Assert.True(fvt.VoPlayer.isPlaying);
+			Until(g, () => M.mMsgWnd.IsEnd(), 200, "cut-in text typed");
+			Assert.Equal("並んできたぞ、[FF0000]TQ300[-]だ！", M.mMsgWnd.MsgText.text);
+			Assert.Same(ev.loop, bgm.Loop_Player.clip);
+
+			// Voice and text done: the cut-in stays half a second more.
+			int linger = 0;
+			Until(g, () => { linger++; return Line(1).PutScliptNo > 5; }, 60, "cut-in ended");
+			Assert.InRange(linger, 28, 34);
+
+			Until(g, () => Line(1).IsEnd, 10, "event script ended");
+			Assert.False(M.mMsgWnd.ShowFlg);
+			Assert.Equal(0, Engine.ScCamTrain);
+			g.Execute("wait 31");
+			Assert.False(fvt.gameObject.activeSelf);
+			Assert.Equal("[i]北駅", M.StName.StationNameLabel.text);				// at 30 m on rail 3
+			Assert.True(M.StName.StationNameLabel.gameObject.activeInHierarchy);
+			Assert.DoesNotContain("Exception", log.ToString());
+		}
+
+		[Fact]
+		public void End_TheEndScriptTakesTheBranchOfTheTrainAheadAsThePlayerReachesIt()
+		{
+			GameRunner g = Race(out StringWriter log);
+			Until(g, () => Line(2).IsStart, 1200, "end script started");
+			Assert.Equal(5, M.mTrainOrg[0].GetTopTrainBody().GetTopRail());
+			int winner = M.mControll.mCPURoot.mTrainPos == Define.eTrainBtlPos.eTP_TOP ? 1 : 0;
+			Assert.Equal(winner, M.WinTrain);
+
+			Until(g, () => Line(2).IsEnd, 300, "end script ended");
+			Assert.Equal(winner == 0 ? "勝った！" : "負けた…", M.mMsgWnd.MsgText.text);
+			Assert.Equal(winner == 0, M.FVTMgr.SearchFVT(3).ChkFlg(FVT_Mgr.FTV_FLG_START));
+			Assert.Equal(winner != 0, M.FVTMgr.SearchFVT(4).ChkFlg(FVT_Mgr.FTV_FLG_START));
+			Assert.False(M.mMsgWnd.ShowFlg);
+			g.Execute("wait 31");
+			Assert.Equal(0f, M.TrainUI.mPanel.alpha);
+			Assert.DoesNotContain("Exception", log.ToString());
+		}
+
+		// A camera hand-over to a train that does not exist ends the script and leaves the camera
+		// on what it was following.
+		[Fact]
+		public void CameraToAMissingTrain_EndsTheScriptAndKeepsTheCamera()
+		{
+			GameRunner g = Race(out StringWriter log);
+			ComicScript sc = new ComicScript { ScriptNo = 9, IsLoad = true };
+			sc.CreateCmd(2);
+			sc.SetScriptCmd(0, 472, 1, new float[] { 5 }, null);
+			sc.SetScriptCmd(1, 57, 0, new float[0], null);
+			ScriptLine line = UnityEngine.Object.Instantiate(M.mComicMgr.ScriptPagePrefab).GetComponent<ScriptLine>();
+			line.sc = sc;
+			M.mComicMgr.ComicList.Add(line);
+			line.StartScript();
+			g.Execute("wait 3");
+			Assert.True(line.IsEnd);
+			Assert.Equal(0, line.PutScliptNo);
+			Assert.Equal(-1, Engine.ScCamTrain);
+			Assert.DoesNotContain("Exception", log.ToString());
+		}
+
+		// Tag.ChkStr copies the text up to a tag and says where to go on; the next call starts
+		// there, right after the tag.
+		[Theory]
+		[InlineData("ab<BR>cd", 3, "ab\ncd")]
+		[InlineData("ab<WAIT030>cd", 1, "abcd")]
+		[InlineData("ab<PAGE>cd", 2, "abcd")]
+		[InlineData("ab<FC#255000000>cd</FC>ef", 6, "ab[FF0000]cd[-]ef")]
+		public void EachTagResumesRightAfterItself(string all, int put, string whole)
+		{
+			Tag tag = new Tag();
+			TagCmd cmd = new TagCmd();
+			string dst = string.Empty;
+			int pos = tag.ChkStr(all, ref dst, 0, cmd);
+			Assert.Equal(put, cmd.Put);
+			while (cmd.Put != 0) pos = tag.ChkStr(all, ref dst, pos, cmd);
+			Assert.Equal(whole, dst);
+		}
+
+		// The command count is a 16-bit value: a script of 300 commands keeps all 300.
+		[Fact]
+		public void AScriptOfMoreThan255CommandsKeepsThemAll()
+		{
+			List<byte> bin = new List<byte>(System.Text.Encoding.ASCII.GetBytes("DEND_COMICSCRIPT"));
+			bin.AddRange(new byte[] { 0, 0, 0, 0, 0, 0 });			// skipped, no images, sizes, SEs, BGMs; con_cnt
+			bin.AddRange(BitConverter.GetBytes((short)300));
+			for (int i = 0; i < 300; i++)
+			{
+				bin.AddRange(BitConverter.GetBytes((short)(i < 299 ? 455 : 57)));
+				bin.Add(0);
+			}
+			EngineLoop.Reset();
+			Debug.Out = TextWriter.Null;
+			ComicMgr mgr = new GameObject("comic").AddComponent<ComicMgr>();
+			ComicScript sc = new ComicScript();
+			Assert.True(mgr.LoadComic(sc, bin.ToArray()));
+			Assert.Equal(300, sc.ScriptCmdList.Length);
+			Assert.Equal(57, sc.ScriptCmdList[299].cmd);
+		}
+	}
+}
