@@ -16,9 +16,7 @@ public class EventCheckerMgr : MonoBehaviour
 	List<EventChecker> mRainWaitList = new List<EventChecker>();
 
 	/// <summary>
-	/// Starts the comic script of each checker the player enters. The winner (cGameMgr.WinTrain,
-	/// read by script command 105) is the train ahead as the player reaches the checker, as the
-	/// CPU's CPURoot measures it: eTP_TOP is the CPU ahead.
+	/// Starts the comic script of each checker the player enters.
 	/// </summary>
 	public void EventChkUpdate( float t )
 	{
@@ -27,11 +25,6 @@ public class EventCheckerMgr : MonoBehaviour
 			EventChecker p = Chk( mEventCheckerList[i], t, true );
 			if(p != null && p.mScriptLine != null)
 			{
-				if(CPUTrain != null)
-				{
-					bool cpu_top = cGameMgr.Instance.mControll.mCPURoot.mTrainPos == Define.eTrainBtlPos.eTP_TOP;
-					cGameMgr.Instance.WinTrain = cpu_top ? CPUTrain.TrainNo : PlayerTrain.TrainNo;
-				}
 				p.mScriptLine.StartScript();
 			}
 		}

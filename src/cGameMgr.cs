@@ -246,7 +246,13 @@ public class cGameMgr : SingletonMonoBehaviour<cGameMgr>
     }
     public void BtlEnd()
     {
-
+        // BtlStart clears the winner; at the end it is the train ahead, as the CPU's root measures
+        // it (eTP_TOP: the CPU leads). Script command 105 branches on it.
+        CPURoot root = mControll.mCPURoot;
+        if (root != null)
+        {
+            WinTrain = root.mTrainPos == Define.eTrainBtlPos.eTP_TOP ? root.mCPUTrain.TrainNo : root.PlayerTrain.TrainNo;
+        }
     }
 
     public void ChangeFadeSprite(string sprite_name)

@@ -156,13 +156,14 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void End_TheEndScriptTakesTheBranchOfTheTrainAheadAsThePlayerReachesIt()
+		public void End_BtlEndDecidesTheWinnerAndTheEndScriptTakesItsBranch()
 		{
 			GameRunner g = Race(out StringWriter log);
 			Until(g, () => Line(2).IsStart, 1200, "end script started");
 			Assert.Equal(5, M.mTrainOrg[0].GetTopTrainBody().GetTopRail());
-			int winner = M.mControll.mCPURoot.mTrainPos == Define.eTrainBtlPos.eTP_TOP ? 1 : 0;
-			Assert.Equal(winner, M.WinTrain);
+			Until(g, () => Line(2).PutScliptNo > 1, 300, "BtlEnd ran");
+			int winner = M.WinTrain;
+			Assert.Equal(M.mControll.mCPURoot.mTrainPos == Define.eTrainBtlPos.eTP_TOP ? 1 : 0, winner);
 
 			Until(g, () => Line(2).IsEnd, 300, "end script ended");
 			Assert.Equal(winner == 0 ? "勝った！" : "負けた…", M.mMsgWnd.MsgText.text);
@@ -172,6 +173,19 @@ namespace Game.Tests
 			g.Execute("wait 31");
 			Assert.Equal(0f, M.TrainUI.mPanel.alpha);
 			Assert.DoesNotContain("Exception", log.ToString());
+		}
+
+		// The winner is the train ahead when the battle ends: the CPU if its root has it on top.
+		[Theory]
+		[InlineData(Define.eTrainBtlPos.eTP_TOP, 1)]
+		[InlineData(Define.eTrainBtlPos.eTP_Btm, 0)]
+		public void BtlEnd_WinnerIsTheTrainAhead(Define.eTrainBtlPos pos, int winner)
+		{
+			Race(out StringWriter log);
+			M.BtlStart();
+			M.mControll.mCPURoot.mTrainPos = pos;
+			M.BtlEnd();
+			Assert.Equal(winner, M.WinTrain);
 		}
 
 		// A camera hand-over to a train that does not exist ends the script and leaves the camera
