@@ -374,6 +374,28 @@ namespace Game.Tests
 		// Open (open) asks MCI for the CD audio device; this machine has none, so the game logs the
 		// error code and its text.
 		[Fact]
+		public void FVTMgrDebugButtons_LoadCutInAndErase()
+		{
+			GameRunner g = Race(out StringWriter log);
+			g.Execute("press Joystick1Button0");		// the opening's narration goes on
+			g.Execute("wait 120");
+			FVT_Mgr f = Mgr.FVTMgr;
+			Press(g, f, "DebugLoadStart");
+			g.Execute("wait 5");
+			Assert.Contains("FVTLoadOK!!", log.ToString());
+			Press(g, f, "DebugStart");
+			g.Execute("wait 90");
+			FVT fvt = f.SearchFVT(2);
+			Assert.True(fvt.gameObject.activeSelf);
+			Assert.True(Mgr.mMsgWnd.ShowFlg);
+			Assert.StartsWith("並んできたぞ", Mgr.mMsgWnd.MsgText.text);
+			Press(g, f, "DebugEnd");
+			g.Execute("wait 60");
+			Assert.False(fvt.gameObject.activeSelf);
+			Assert.False(Mgr.mMsgWnd.ShowFlg);
+		}
+
+		[Fact]
 		public void CDAudioOpen_LogsTheMciErrorCodeAndText()
 		{
 			GameRunner g = Menu(out StringWriter log);
