@@ -318,7 +318,8 @@ public class ComicMgr : ClassBase {
 
 	private BGM SearchBGM(string bgm_name) {
 		for (int i = 0; i < MgrBGMList.Count; i++) {
-			if (MgrBGMList[i].sound_table.Title == bgm_name) {
+			// An intro/loop BGM has no sound table (and so no title) to match.
+			if (MgrBGMList[i].sound_table != null && MgrBGMList[i].sound_table.Title == bgm_name) {
 				return MgrBGMList[i];
 			}
 		}
