@@ -89,9 +89,8 @@ public class RailChk {
 				continue ;
 			}
 			
-			// This Chk overload is not shown; it is called with two arguments before the line and
-			// length.
-			if( Chk( i, p, len ) > 0 ) {
+			// Slot i is cleared once the wheel has passed it (ouhuku is not used by the slot test).
+			if( Chk( 0, i, p, len ) ) {
 				m_pRailChk[ i ].frame = -1 ;
 			}
 		}

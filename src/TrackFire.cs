@@ -50,6 +50,10 @@ public class TrackFire : MonoBehaviour
 			mmcarv.constant = 0.02f;
 		}
 		mscarv.constant = per * xy_per * 45;
+		// The curves are copies: they take effect once written back to the particle's main module.
+		ParticleSystem.MainModule main = FireParticle.main;
+		main.startSize = mmcarv;
+		main.startSpeed = mscarv;
 
 		//縦伸縮
 		WheelFire.UpDate( t );

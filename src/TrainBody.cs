@@ -386,7 +386,7 @@ public class TrainBody : MonoBehaviour
     m_Body_LR.SetLoop(false);
     m_Body_LR.SetEnd();
     m_ZDir.Set();
-    m_HurikoRailChk.Create(8);
+    m_HurikoRailChk.CreateInt(8);
     if (DriftTrack != null)
     {
       DriftTrack.gameObject.SetActive(false);
@@ -1529,14 +1529,12 @@ public class TrainBody : MonoBehaviour
   void EndOneDrift()
   {
     SetBtlFlg(eTrailBtlFlg.eTBF_JMP_F_TRACK, false);
-		// The flags are cleared just above, so the sway branches below cannot fire.
 		if (m_OneWheelDriftX.Get() == 0)
 		{
 			//センターだったら横移動位相を戻す
 			for (int i = 0; i < m_Track.Length; i++) pTrack(i).OutBone.localPosition = Vector3.zero;
 			//車輪をレールに戻す処理とうフラグの解消処理
 			RideOnTrack(0);
-			SetBtlFlg(eTrailBtlFlg.eTBF_1WHEEL_DRIFT_L, eTrailBtlFlg.eTBF_1WHEEL_DRIFT_R, false);
 
 			if (!IsOutRun())
 			{
@@ -1546,6 +1544,7 @@ public class TrainBody : MonoBehaviour
 				if (ChkBtlFlg(eTrailBtlFlg.eTBF_1WHEEL_DRIFT_L)) Set_BodyLR(-1);
 				else if (ChkBtlFlg(eTrailBtlFlg.eTBF_1WHEEL_DRIFT_R)) Set_BodyLR(1);
 			}
+			SetBtlFlg(eTrailBtlFlg.eTBF_1WHEEL_DRIFT_L, eTrailBtlFlg.eTBF_1WHEEL_DRIFT_R, false);
 		}
 		else
 		{
@@ -2207,7 +2206,7 @@ public class TrainBody : MonoBehaviour
   //処理開始
   public void Clash_Fly()
   {
-    if (IsClashFry > 1f)
+    if (IsClashFry >= 1f)
     {
       SetBtlFlg(eTrailBtlFlg.eTBF_CLASH_FLY, false);
       return;

@@ -458,10 +458,8 @@ public class TrainOrg : ClassBase {
 			BTrack_Suspention.UpDate(update_speed);
 		}
 
-		// The old brake frame is copied before and after the car updates so UpdateInit can tell
-		// next frame whether braking added time; an unchanged value resets m_Breake_Frame to zero.
-		mBtlTrain.m_OldBreake_Frame = mBtlTrain.m_Breake_Frame;
-
+		// The old brake frame is copied after the car updates so UpdateInit can tell next frame
+		// whether braking added time; an unchanged value resets m_Breake_Frame to zero.
 		UpdateInit(update_speed);
 
 		for(int i=0; i < BodyList.Length; i++) {
@@ -641,7 +639,7 @@ public class TrainOrg : ClassBase {
 				if(i == GetTopBody()) {
 					mBtlTrain.SetFlg(BtlTrain.eBtlTrainFlg.eTopOut);
 				}
-				else	if(BodyList[i].GetPrivateSpeedPer() > 1f) {
+				else	if(BodyList[i].GetPrivateSpeedPer() > 0f) {
 					mBtlTrain.SetFlg(BtlTrain.eBtlTrainFlg.eOtherOut);
 				}
 			}
@@ -1022,8 +1020,9 @@ public class TrainOrg : ClassBase {
 	}
 
 	/// <summary>
-	/// Computer acceleration eases in: the divisor ramps from 6, 4 or 2 (by distance len) toward 1,
-	/// so closer targets start more gently. Speed is capped at max after conversion by DSpeed.
+	/// Computer acceleration on top of SpeedAdd: Add_Best divided by 6, 4 or 2 by distance len
+	/// (the divisor eases over 1 time unit when len changes band), so a closer target adds more
+	/// gently. Speed is capped at max after conversion by DSpeed.
 	/// </summary>
 	public void CPUSpeedAdd(float update_speed, float max, float len) {
 		max = Mgr.DSpeed(max);
@@ -1045,8 +1044,8 @@ public class TrainOrg : ClassBase {
 	}
 
 	/// <summary>
-	/// Computer braking mirrors CPUSpeedAdd: a divisor from 4, 3 or 2 by distance, easing to 1,
-	/// with speed floored at min_spd.
+	/// Computer braking mirrors CPUSpeedAdd: First_Breake divided by 4, 3 or 2 by distance, with
+	/// speed floored at min_spd.
 	/// </summary>
 	public void CPUBreake(float update_speed, float min_spd, float len) { //毎フレーム呼んで下さい
 		min_spd = Mgr.DSpeed(min_spd);

@@ -219,7 +219,7 @@ public class TrainWheel : MonoBehaviour
 		if (WheeleStop) return;
 		if (IsBack)
 		{
-			if (WheelPos.localPosition.z >= NextRail.Length)
+			if (NextRail == null || WheelPos.localPosition.z >= NextRail.Length)
 			{
 				if (NextRail != null)
 				{
@@ -566,7 +566,7 @@ public class TrainWheel : MonoBehaviour
 		if (add >= r.Length)
 		{
 			add -= r.Length;
-			if (r.Next[0] != null)
+			if (r.Next.Count > 0 && r.Next[0] != null)
 			{
 				return (GetNext(r.Next[0], add));
 			}

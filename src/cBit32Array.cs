@@ -85,6 +85,7 @@ public class cBit32Array {
 	{
 		if (no < 0 || no >= m_Flg_Cnt) {
 			Debug.LogError("cBit32Array::GetFlg");
+			return 0;
 		}
 
 		return m_BitArray[no].GetFlg();
@@ -112,6 +113,7 @@ public class cBit32Array {
 		
 		if (no < 0 || no >= m_Flg_Cnt) {
 			Debug.LogError("cBit32Array::SetFlg");
+			return;
 		}
 
 		m_BitArray[no].SetFlg((ulong)(1 << cnt), flg);

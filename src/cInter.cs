@@ -80,9 +80,14 @@ public class cInter
 		m_Target = to;
 	}
 
-	/// <summary>Retarget to `to` (see MathChangeEnd); t is the time of the new ease.</summary>
+	/// <summary>
+	/// Retarget to `to` (see MathChangeEnd); t is the time of the new ease. A value resting at 0
+	/// (as a fresh one does) has nothing to ease from and starts at `to`, so a divisor eased with
+	/// it (TrainOrg.CPUSpeedAdd, CPUBreake) never passes through 0.
+	/// </summary>
 	public void ChangeEnd(eInter type, float to, float t)
 	{
+		if (m_Target == 0f && IsStop()) { Set(to); return; }
 		MathChangeEnd(type, to, t, false);
 	}
 

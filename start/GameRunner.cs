@@ -122,7 +122,8 @@ public class GameRunner
 
     /// <summary>The active hierarchy: names, components, label texts, playing audio, renderer textures
     /// (their size), the nodes a rail node leads on to ([rail]node, the way taken first), the rail node
-    /// a train wheel is on and how far along it, and who drives a train.</summary>
+    /// a train wheel is on and how far along it, who drives a train, the HUD's km/h, notch and brake
+    /// step, a train camera's mode, a car drifting or derailed, a car in rain, a wheel spark shown and a bogie's brake sound heard.</summary>
     public string Dump()
     {
         StringBuilder sb = new StringBuilder();
@@ -148,6 +149,12 @@ public class GameRunner
             if (c is RailLine rl && rl.Next.Count > 0) { sb.Append(" next"); foreach (RailLine n in rl.Next) sb.Append(" [").Append(n.Parent.RailIndex).Append(']').Append(n.name); }
             if (c is TrainWheel w && w.NowRail != null) sb.Append(" on [").Append(w.NowRail.Parent.RailIndex).Append(']').Append(w.NowRail.name).Append(" at ").Append(w.WheelPos.localPosition.z.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
             if (c is BtlTrain bt) sb.Append(' ').Append(bt.m_Controll);
+            if (c is TrainUI ui) sb.Append(" km ").Append((int)ui.km).Append(" notch ").Append(ui.mNotchPower).Append(" brake ").Append(ui.mBreakePower);
+            if (c is TrainCamPos cp) sb.Append(' ').Append((Define.eCamPos)cp.CamPosIndex);
+            if (c is TrainBody tb) sb.Append(tb.IsDrift() ? " drift" : "").Append(tb.IsOutRun() ? " derailed" : "");
+            if (c is TrainBodyData td && td.RainRate > 0) sb.Append(" rain");
+            if (c is TrackFire tf && tf.mMesh != null && tf.mMesh.enabled) sb.Append(" spark");
+            if (c is TrainTrack tt && tt.BrakeSound != null && tt.BrakeSound.isPlaying && tt.BrakeSound.volume > 0) sb.Append(" brake sound");
         }
         sb.Append("]\n");
         foreach (Transform ch in t)
