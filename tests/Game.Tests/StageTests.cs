@@ -35,7 +35,7 @@ namespace Game.Tests
 			Assert.True(bar.Count >= 3, "loading bar steps: " + string.Join(" ", bar));
 			Assert.Contains("AssetBundle:tq300.den", log.ToString());
 
-			Assert.Equal(8, Tbl.RailList.Length);
+			Assert.Equal(10, Tbl.RailList.Length);
 			Assert.Equal(Tbl.RailList.Length, Rails.RailList.Count);
 			for (int i = 0; i < Tbl.RailList.Length; i++)
 			{
@@ -119,8 +119,8 @@ namespace Game.Tests
 				Assert.Equal(pri.pri_rail_index, sw.Next[0].Parent.RailIndex);
 			}
 
-			// The broken rails (flag 6) 5 and 6 are grouped with each other across the gap.
-			Rail before = Rails.RailList[5], after = Rails.RailList[6];
+			// The broken rails (flag 6) 4 and 9 are grouped with each other across the gap.
+			Rail before = Rails.RailList[4], after = Rails.RailList[9];
 			Assert.Contains(before.RailLineList[0, 4].Group, n => n.Parent == after);
 			Assert.Contains(after.RailLineList[0, 0].Group, n => n.Parent == before);
 		}
