@@ -14,23 +14,7 @@ namespace Game.Tests
 		static TrainOrg Player { get { return M.mTrainOrg[0]; } }
 		static TrainOrg Cpu { get { return M.mTrainOrg[1]; } }
 
-		// Confirms slot 0, runs until comic script 0 has started (the trains stand on the rails),
-		// then starts the race as the opening script does with BtlStart (command 30) and ShowUI
-		// (command 439).
-		static GameRunner Race(out StringWriter log)
-		{
-			GameRunner g = TestGame.New(out log);
-			g.LoadScene();
-			g.Execute("wait 400");
-			g.Execute("press Return");
-			ComicMgr c = M.mComicMgr;
-			for (int i = 0; i < 300 && !(c.ComicList.Count > 0 && c.ComicList[0].IsStart); i++) g.Execute("wait 1");
-			g.Execute("wait 2");
-			M.BtlStart();
-			M.SetMgrFlg(32768uL, true);
-			M.TrainUI.ShowUI(0f);
-			return g;
-		}
+		static GameRunner Race(out StringWriter log) { return TestGame.Race(out log); }
 
 		// Runs frames until done holds, at most max; answers whether it does.
 		static bool Until(GameRunner g, Func<bool> done, int max)
@@ -119,7 +103,7 @@ namespace Game.Tests
 			Assert.True(Km(p) > 62f, "into the curve at " + Km(p));
 			Assert.True(Until(g, () => lead.IsOutRun(), 120));
 			Assert.Equal(7, On(lead, 0).Parent.RailIndex);
-			Assert.Contains("H2000_Body0 [TrainBody derailed]", g.Dump());
+			Assert.Contains("H2000_Body0 [TrainBody derailed", g.Dump());
 
 			Assert.True(Until(g, () => !lead.IsOutRun(), 300));
 			// Back on the rails, the brake slows it at brake step 4 with the bogies' brake sound;

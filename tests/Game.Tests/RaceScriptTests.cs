@@ -7,39 +7,20 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>Menu slot 0 to the end of the race through its comic scripts (InGameData/comic):
-	/// comic0000 opens it, comic0001 runs at the event on rail 3, comic0002 ends it on rail 5.</summary>
+	/// comic0000 opens it, comic0001 runs at the event on rail 3, comic0002 ends it on rail 6.</summary>
 	public class RaceScriptTests
 	{
 		static cGameMgr M { get { return cGameMgr.Instance; } }
 		static ScriptLine Line(int n) { return M.mComicMgr.ComicList[n]; }
 		static ScriptEngine Engine { get { return M.mComicMgr.mScriptEngine; } }
 
-		static void Until(GameRunner g, Func<bool> done, int max, string what)
-		{
-			for (int i = 0; i < max && !done(); i++) g.Execute("wait 1");
-			Assert.True(done(), what);
-		}
+		static void Until(GameRunner g, Func<bool> done, int max, string what) { TestGame.Until(g, done, max, what); }
+		static GameRunner Opening(out StringWriter log) { return TestGame.Opening(out log); }
 
-		// Confirms slot 0 and runs until the opening comic has started.
-		static GameRunner Opening(out StringWriter log)
-		{
-			GameRunner g = TestGame.New(out log);
-			g.LoadScene();
-			g.Execute("wait 400");
-			g.Execute("press Return");
-			Until(g, () => M.mComicMgr.ComicList.Count > 0 && Line(0).IsStart, 300, "opening started");
-			return g;
-		}
-
-		// The opening up to its end (the accelerate key confirms the message), then the player holds
-		// the accelerate key.
+		// The race as a player starts it, then the player holds the accelerate key.
 		static GameRunner Race(out StringWriter log)
 		{
-			GameRunner g = Opening(out log);
-			Until(g, () => Line(0).PutScliptNo == 14, 300, "opening waits for the key");
-			g.Execute("press Joystick1Button0");
-			g.Execute("wait 1");
-			Until(g, () => Line(0).IsEnd, 120, "opening ended");
+			GameRunner g = TestGame.Race(out log);
 			g.Execute("hold Joystick1Button0");
 			return g;
 		}
@@ -160,7 +141,7 @@ namespace Game.Tests
 		{
 			GameRunner g = Race(out StringWriter log);
 			Until(g, () => Line(2).IsStart, 1200, "end script started");
-			Assert.Equal(5, M.mTrainOrg[0].GetTopTrainBody().GetTopRail());
+			Assert.Equal(6, M.mTrainOrg[0].GetTopTrainBody().GetTopRail());
 			Until(g, () => Line(2).PutScliptNo > 1, 300, "BtlEnd ran");
 			int winner = M.WinTrain;
 			Assert.Equal(M.mControll.mCPURoot.mTrainPos == Define.eTrainBtlPos.eTP_TOP ? 1 : 0, winner);

@@ -93,8 +93,8 @@ namespace Game.Tests
 			Assert.NotNull(m.StName);
 			Assert.NotNull(m.FVTMgr);
 			Assert.NotNull(m.TrainUI.mTrainSound);
-			Assert.Equal(8, m.mStageTblMgr.RailList.Length);
-			Assert.Equal(8, m.mRailMgr.RailList.Count);
+			Assert.Equal(10, m.mStageTblMgr.RailList.Length);
+			Assert.Equal(10, m.mRailMgr.RailList.Count);
 			Assert.Equal(3, m.mAmbMgr.AmbList.Count);
 			Assert.NotNull(m.mMainCamera.SkyObject.GetComponent<YakeiDoom>());
 			Assert.Equal("FantasySky_Night1", RenderSettings.skybox.name);

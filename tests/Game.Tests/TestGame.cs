@@ -23,5 +23,36 @@ namespace Game.Tests
 			log = new StringWriter();
 			return new GameRunner(Root, log);
 		}
+
+		/// <summary>Runs frames until done holds, at most max; fails the test with what if it never does.</summary>
+		public static void Until(GameRunner g, System.Func<bool> done, int max, string what)
+		{
+			for (int i = 0; i < max && !done(); i++) g.Execute("wait 1");
+			Assert.True(done(), what);
+		}
+
+		/// <summary>Menu slot 0 confirmed: runs until the opening comic (script 0) has started.</summary>
+		public static GameRunner Opening(out StringWriter log)
+		{
+			GameRunner g = New(out log);
+			g.LoadScene();
+			g.Execute("wait 400");
+			g.Execute("press Return");
+			Until(g, () => cGameMgr.Instance.mComicMgr.ComicList.Count > 0 && cGameMgr.Instance.mComicMgr.ComicList[0].IsStart, 300, "opening started");
+			return g;
+		}
+
+		/// <summary>The race as a player starts it: the opening plays until its message waits, the
+		/// accelerate key goes on, and the opening ends with BtlStart and the HUD.</summary>
+		public static GameRunner Race(out StringWriter log)
+		{
+			GameRunner g = Opening(out log);
+			ScriptLine opening = cGameMgr.Instance.mComicMgr.ComicList[0];
+			Until(g, () => opening.PutScliptNo == 14, 300, "opening waits for the key");
+			g.Execute("press Joystick1Button0");
+			g.Execute("wait 1");
+			Until(g, () => opening.IsEnd, 120, "opening ended");
+			return g;
+		}
 	}
 }

@@ -21,20 +21,7 @@ namespace Game.Tests
 			return g;
 		}
 
-		/// <summary>
-		/// Menu slot 0, on until both trains are placed and comic script 0 has started; then the race
-		/// starts as script command 30 starts it (the opening comic here is empty).
-		/// </summary>
-		static GameRunner Race(out StringWriter log)
-		{
-			GameRunner g = Menu(out log);
-			g.Execute("press Return");
-			for (int i = 0; i < 300 && !(Mgr.mComicMgr.ComicList.Count > 0 && Mgr.mComicMgr.ComicList[0].IsStart); i++) g.Execute("wait 1");
-			g.Execute("wait 2");
-			Mgr.BtlStart();
-			g.Execute("wait 1");
-			return g;
-		}
+		static GameRunner Race(out StringWriter log) { return TestGame.Race(out log); }
 
 		/// <summary>The menu behind the trial gate (as TrialGateMenuTests enters it): the book ring.</summary>
 		static GameRunner Gate()
@@ -85,7 +72,7 @@ namespace Game.Tests
 			built.AddRange(rails.RailList);
 			built.AddRange(Mgr.mAmbMgr.AmbList);
 			built.AddRange(Mgr.mMdlMgr.MdlList);
-			Assert.Equal(8 + 3 + 6, built.Count);
+			Assert.Equal(10 + 3 + 6, built.Count);
 
 			Press(g, rails, "__Init");
 			g.Execute("wait 2");
@@ -286,13 +273,13 @@ namespace Game.Tests
 			ed.mTrack = track;
 			ed.StartPos = front.WheelPos.gameObject;
 			ed.EndPos = rear.WheelPos.gameObject;
-			ed.Rail = 1;
+			ed.Rail = 3;
 			ed.No = 1;
 			ed.len = 4;
 			ed.rail_len = 5;
 			g.Execute("wait 1");
-			RailLine node = Mgr.mRailMgr.GetRailLine(1, 1);
-			Vector3 along = Mgr.mRailMgr.GetRailLine(1, 2).transform.position - node.transform.position;
+			RailLine node = Mgr.mRailMgr.GetRailLine(3, 1);
+			Vector3 along = Mgr.mRailMgr.GetRailLine(3, 2).transform.position - node.transform.position;
 			Assert.Equal(10f, along.magnitude, 3);
 			along.Normalize();
 
@@ -377,8 +364,6 @@ namespace Game.Tests
 		public void FVTMgrDebugButtons_LoadCutInAndErase()
 		{
 			GameRunner g = Race(out StringWriter log);
-			g.Execute("press Joystick1Button0");		// the opening's narration goes on
-			g.Execute("wait 120");
 			FVT_Mgr f = Mgr.FVTMgr;
 			Press(g, f, "DebugLoadStart");
 			g.Execute("wait 5");
