@@ -65,10 +65,7 @@ namespace Game.Tests
 		[Fact]
 		public void MissingBundleIsLoggedAndBootGoesOn()
 		{
-			string root = Path.Combine(Path.GetTempPath(), "boot-nobundle");
-			if (Directory.Exists(root)) Directory.Delete(root, true);
-			Copy(Path.Combine(TestGame.Root, "Assets"), Path.Combine(root, "Assets"));
-			Copy(Path.Combine(TestGame.Root, "InGameData"), Path.Combine(root, "InGameData"));
+			string root = TestGame.CopyProject("boot-nobundle");
 			Directory.Delete(Path.Combine(root, "InGameData", "commonse.den"), true);
 
 			GameRunner g = Boot(out StringWriter log, root);
@@ -79,15 +76,6 @@ namespace Game.Tests
 			Assert.Null(cGameMgr.Instance.SoundMgr.SelectSE);
 			Assert.NotNull(cGameMgr.Instance.SoundMgr.BtlSE_Breake);
 			Assert.NotNull(cGameMgr.Instance.mMenuSceneMgr);
-		}
-
-		static void Copy(string from, string to)
-		{
-			foreach (string dir in Directory.GetDirectories(from, "*", SearchOption.AllDirectories))
-				Directory.CreateDirectory(dir.Replace(from, to));
-			Directory.CreateDirectory(to);
-			foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-				File.Copy(file, file.Replace(from, to), true);
 		}
 	}
 }

@@ -24,6 +24,24 @@ namespace Game.Tests
 			return new GameRunner(Root, log);
 		}
 
+		/// <summary>A copy of the game's data (Assets and InGameData) in a temporary project folder, for a
+		/// test that changes it; the folder is returned.</summary>
+		public static string CopyProject(string name)
+		{
+			string root = Path.Combine(Path.GetTempPath(), name);
+			if (Directory.Exists(root)) Directory.Delete(root, true);
+			foreach (string part in new[] { "Assets", "InGameData" })
+			{
+				string from = Path.Combine(Root, part), to = Path.Combine(root, part);
+				Directory.CreateDirectory(to);
+				foreach (string dir in Directory.GetDirectories(from, "*", SearchOption.AllDirectories))
+					Directory.CreateDirectory(dir.Replace(from, to));
+				foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+					File.Copy(file, file.Replace(from, to), true);
+			}
+			return root;
+		}
+
 		/// <summary>Runs frames until done holds, at most max; fails the test with what if it never does.</summary>
 		public static void Until(GameRunner g, System.Func<bool> done, int max, string what)
 		{

@@ -60,10 +60,7 @@ namespace Game.Tests
 		[Fact]
 		public void StartOnALineTheRailDoesNotHave_LogsRailPosErrAndStops()
 		{
-			string root = Path.Combine(Path.GetTempPath(), "train-badstart");
-			if (Directory.Exists(root)) Directory.Delete(root, true);
-			Copy(Path.Combine(TestGame.Root, "Assets"), Path.Combine(root, "Assets"));
-			Copy(Path.Combine(TestGame.Root, "InGameData"), Path.Combine(root, "InGameData"));
+			string root = TestGame.CopyProject("train-badstart");
 			string tbl = Path.Combine(root, "InGameData", "tq300.den", "stagedata.txt");
 			File.WriteAllText(tbl, SetStartLine(File.ReadAllText(tbl), 1, 9));
 
@@ -96,15 +93,6 @@ namespace Game.Tests
 				rows[i] = string.Join("\t", col);
 			}
 			return string.Join("\n", rows);
-		}
-
-		static void Copy(string from, string to)
-		{
-			foreach (string dir in Directory.GetDirectories(from, "*", SearchOption.AllDirectories))
-				Directory.CreateDirectory(dir.Replace(from, to));
-			Directory.CreateDirectory(to);
-			foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-				File.Copy(file, file.Replace(from, to), true);
 		}
 	}
 }
