@@ -100,7 +100,7 @@ namespace Game.Tests
 			// Too fast into the sharp curve of rail 7: the lead car comes off the rails.
 			g.Execute("hold Joystick1Button0");
 			Assert.True(Until(g, () => On(lead, 0).Parent.RailIndex == 7, 900));
-			Assert.True(Km(p) > 62f, "into the curve at " + Km(p));
+			Assert.True(Km(p) > 65f, "into the curve at " + Km(p));
 			Assert.True(Until(g, () => lead.IsOutRun(), 120));
 			Assert.Equal(7, On(lead, 0).Parent.RailIndex);
 			Assert.Contains("H2000_Body0 [TrainBody derailed", g.Dump());
@@ -121,6 +121,29 @@ namespace Game.Tests
 			g.Execute("wait 1");
 			Assert.Contains("[AudioSource oneshot BREAKE_OUT", g.Dump());
 
+			Assert.DoesNotContain("Exception", log.ToString());
+		}
+
+		// A right drift cancelled by a left one: the lead bogie goes back onto line 0 beside where
+		// it is, the bogies keep their gap and the train runs on.
+		[Fact]
+		public void ACancelledHalfDriftKeepsTheBogieGap_AndTheTrainRunsOn()
+		{
+			GameRunner g = Race(out StringWriter log);
+			TrainOrg p = Player;
+			TrainBody lead = p.BodyList[0];
+			Func<float> gap = () => Vector3.Distance(lead.pTrack(0).BodyPos.position, lead.pTrack(1).BodyPos.position);
+			g.Execute("hold Joystick1Button0");
+			g.Execute("wait 615");
+			float before = gap();
+			g.Execute("press Joystick1Button5");
+			g.Execute("wait 40");
+			g.Execute("press Joystick1Button4");
+			Assert.True(Until(g, () => Line(lead, 0) == 0 && !lead.ChkBtlFlg(TrainBody.eTrailBtlFlg.eTBF_CNG_F_TRACK), 120));
+			Assert.InRange(gap(), before - 1.5f, before + 1.5f);
+			g.Execute("wait 120");
+			Assert.False(p.mBtlTrain.ChkFlg(BtlTrain.eBtlTrainFlg.eStop));
+			Assert.True(Km(p) > 50f, "running at " + Km(p));
 			Assert.DoesNotContain("Exception", log.ToString());
 		}
 
@@ -147,14 +170,15 @@ namespace Game.Tests
 				Assert.InRange(root.train_len, 50f, 120f);
 			}
 
-			// Rail 2 is CPU_L: from line 0 the CPU's rear bogie jumps right onto line 1, so it drifts
-			// with its nose left of its tail; rail 3 is CPU_Center: it drifts back onto line 0.
-			Assert.True(Until(g, () => On(lead, 0).Parent.RailIndex == 2 && Line(lead, 1) == 1, 600));
+			// Rail 2 is CPU_L: from line 1 the CPU's front bogie jumps left onto line 0, so it drifts
+			// with its nose left of its tail; rail 3 is CPU_Center: it drifts back onto line 1.
+			Assert.True(AllOnLine(c, 1));
+			Assert.True(Until(g, () => On(lead, 0).Parent.RailIndex == 2 && Line(lead, 0) == 0, 600));
 			g.Execute("wait 1");
-			Assert.Equal(0, Line(lead, 0));
+			Assert.Equal(1, Line(lead, 1));
 			Assert.Contains("TQ300_Body0 [TrainBody drift]", g.Dump());
 			Assert.True(Until(g, () => On(lead, 0).Parent.RailIndex == 3, 120));
-			Assert.True(Until(g, () => AllOnLine(c, 0) && !lead.IsDrift(), 120));
+			Assert.True(Until(g, () => AllOnLine(c, 1) && !lead.IsDrift(), 120));
 
 			// A script's brake target (command 442, SetCpuBreake): it brakes down to 20 km/h, then
 			// the target is dropped and the band rules drive it again.
@@ -174,19 +198,7 @@ namespace Game.Tests
 			TrainOrg p = Player, c = Cpu;
 			TrainBody front = p.BodyList[0], back = p.BodyList[p.BodyList.Length - 1];
 
-			// The CPU brakes to a script target ahead of the player, who runs into it: the faster
-			// train is slowed (clash factor 0.9), the slower pushed (1.1), sparks fly at the contact
-			// and the CPU is marked for the follow-up (QTEOn).
 			g.Execute("hold Joystick1Button0");
-			g.Execute("wait 300");
-			c.mBtlTrain.SetCpuBreake(20f);
-			Assert.True(Until(g, () => p.mBtlTrain.m_ClashDownFrame.Get() < 1f, 600));
-			Assert.Equal(0.9f, p.mBtlTrain.m_ClashDownFrame.Get(), 1);
-			Assert.True(c.mBtlTrain.m_ClashDownFrame.Get() > 1f);
-			Assert.True(c.mBtlTrain.ChkFlg((ulong)BtlTrain.eFlg.QTEOn));
-			Assert.True(front.mTrainBodyData.BodyHitParticle.isPlaying);
-			Assert.Contains("H2000>TQ300", log.ToString());
-
 			// Rain starts at rail 2, 10 m in (rain_data type 1), for each car as it gets there, and
 			// stops at rail 5, 10 m in (type 0).
 			Assert.True(Until(g, () => front.mTrainBodyData.RainRate > 0f, 900));
@@ -194,6 +206,25 @@ namespace Game.Tests
 			Assert.Equal(0f, back.mTrainBodyData.RainRate);
 			Assert.True(Until(g, () => back.mTrainBodyData.RainRate > 0f, 120));
 			Assert.Contains("h2000_mdl(Clone) [H2000Body rain]", g.Dump());
+
+			// Two right drifts above the drift speed put the player on line 1, the TQ300's line.
+			Assert.True(Until(g, () => Km(p) > 56f, 900));
+			g.Execute("press Joystick1Button5");
+			Assert.True(Until(g, () => Line(front, 0) == 1 && !front.ChkBtlFlg(TrainBody.eTrailBtlFlg.eTBF_CNG_F_TRACK), 60));
+			g.Execute("wait 1");
+			g.Execute("press Joystick1Button5");
+			Assert.True(Until(g, () => AllOnLine(p, 1), 120));
+
+			// The player runs into the TQ300, held to 15 km/h from rail 2: the faster train is slowed
+			// (clash factor 0.9), the slower pushed (1.1), sparks fly at the contact and the CPU is
+			// marked for the follow-up (QTEOn).
+			Assert.True(Until(g, () => p.mBtlTrain.m_ClashDownFrame.Get() < 1f, 600));
+			Assert.Equal(0.9f, p.mBtlTrain.m_ClashDownFrame.Get(), 1);
+			Assert.True(c.mBtlTrain.m_ClashDownFrame.Get() > 1f);
+			Assert.True(c.mBtlTrain.ChkFlg((ulong)BtlTrain.eFlg.QTEOn));
+			Assert.True(front.mTrainBodyData.BodyHitParticle.isPlaying);
+			Assert.Contains("H2000>TQ300", log.ToString());
+
 			Assert.True(Until(g, () => front.mTrainBodyData.RainRate == 0f, 600));
 			Assert.Equal(5, On(front, 0).Parent.RailIndex);
 			Assert.True(Until(g, () => back.mTrainBodyData.RainRate == 0f, 120));
@@ -266,22 +297,22 @@ namespace Game.Tests
 		}
 
 		// A car leaves the rails once its lean (TrainBody.m_OutParam, summed from the curve's push)
-		// passes the train's OutParam (10 for the H2000): a positive lean throws it to the right.
+		// passes the train's OutParam (7.5 for the H2000): a positive lean throws it to the right.
 		// Under the emergency brake's fire brake only 0.8 of the lean counts.
 		[Fact]
 		public void ACarDerailsOnceItsLeanPassesOutParam_TheFireBrakeHoldsMore()
 		{
 			GameRunner g = Race(out _);
 			TrainBody lead = Player.BodyList[0];
-			Assert.Equal(10f, Player.mBtlTrain.OrgInfo.OutParam);
+			Assert.Equal(7.5f, Player.mBtlTrain.OrgInfo.OutParam);
 			// On rail 1's straight at about 50 km/h (a derailed train is held at OutRun_Speed, 40
 			// km/h, and jumps back on the rails after OutRun_Frame).
 			g.Execute("hold Joystick1Button0");
 			g.Execute("wait 450");
-			lead.m_OutParam = 9.9f;
+			lead.m_OutParam = 7.4f;
 			g.Execute("wait 1");
 			Assert.False(lead.IsOutRun());
-			lead.m_OutParam = 10.1f;
+			lead.m_OutParam = 7.6f;
 			g.Execute("wait 1");
 			Assert.True(lead.IsOutRun());
 			Assert.True(lead.ChkBtlFlg(TrainBody.eTrailBtlFlg.eTBF_R_OUT));
@@ -290,10 +321,10 @@ namespace Game.Tests
 			g.Execute("release Joystick1Button0");
 			g.Execute("hold Joystick1Button3");
 			g.Execute("wait 1");
-			lead.m_OutParam = 12.4f;
+			lead.m_OutParam = 9.3f;
 			g.Execute("wait 1");
 			Assert.False(lead.IsOutRun());
-			lead.m_OutParam = 12.6f;
+			lead.m_OutParam = 9.45f;
 			g.Execute("wait 1");
 			Assert.True(lead.IsOutRun());
 		}
@@ -310,14 +341,17 @@ namespace Game.Tests
 			g.Execute("hold Joystick1Button0");
 			g.Execute("wait 1");
 			Assert.Equal(Define.eCPU.eCPU_TOP, b.m_CPUProc.m_CPU);
-			for (int i = 0; i < 900 && b.m_CPUProc.m_CPU == Define.eCPU.eCPU_TOP; i++)
+			for (int i = 0; i < 900 && b.m_CPUProc.param[2] == 120f; i++)
 			{
 				float add = b.m_TrainOrg_Add;
 				g.Execute("wait 1");
 				Assert.True(b.m_TrainOrg_Add - add <= gain + 1e-5f, "frame " + i + ": " + add + " -> " + b.m_TrainOrg_Add);
 				Assert.True(M.ToKm(b.m_TrainOrg_Add) <= 120.01f);
 			}
-			Assert.Equal(Define.eCPU.eCPU_TOP_AND_SPEED, b.m_CPUProc.m_CPU);
+			// The last stretch's row (rail 2) holds it to 15 km/h.
+			Assert.Equal(15f, b.m_CPUProc.param[2]);
+			g.Execute("wait 1");
+			Assert.InRange(M.ToKm(b.m_TrainOrg_Add), 14f, 15.01f);
 		}
 	}
 }

@@ -91,6 +91,21 @@ namespace Game.Tests
 			Assert.True(M.FlgChk(Define.MGR_FLG_RACE_START));
 		}
 
+		// The skip key during the event script lands before the commands that stop the cut-in and
+		// hide its message.
+		[Fact]
+		public void Event_TheSkipKeyEndsTheCutIn()
+		{
+			GameRunner g = Race(out StringWriter log);
+			Until(g, () => Line(1).IsStart && M.mMsgWnd.MsgText.text.Length > 2, 900, "cut-in typing");
+			g.Execute("press Joystick1Button6");
+			g.Execute("wait 1");
+			Assert.Contains("comic0001 Skip 6", log.ToString());
+			Assert.False(M.mMsgWnd.ShowFlg);
+			Assert.True(M.FVTMgr.SearchFVT(2).ChkFlg(FVT_Mgr.FTV_FLG_END_WAIT));
+			Until(g, () => Line(1).IsEnd, 10, "event script ended");
+		}
+
 		[Fact]
 		public void Event_TheStationNameCutsIn_AndTheCheckerStartsItsScript_CameraBgmAndFvtCutIn()
 		{
@@ -136,16 +151,40 @@ namespace Game.Tests
 			Assert.DoesNotContain("Exception", log.ToString());
 		}
 
+		// From rail 2 the TQ300 is held to 15 km/h on its line: a player at full power passes it
+		// before the end event on rail 6 and wins.
 		[Fact]
-		public void End_BtlEndDecidesTheWinnerAndTheEndScriptTakesItsBranch()
+		public void End_APlayerAtFullPowerPassesAndWins()
 		{
 			GameRunner g = Race(out StringWriter log);
+			EndsWith(g, log, 0, Define.eTrainBtlPos.eTP_Btm);
+		}
+
+		// One who holds back, stopped until the TQ300 is far on beyond rail 7's curve, loses: too far for the rays, the straight-line check still finds the TQ300 ahead.
+		[Fact]
+		public void End_APlayerWhoHoldsBackLoses()
+		{
+			GameRunner g = Race(out StringWriter log);
+			Until(g, () => M.mTrainOrg[0].GetTopTrainBody().GetTopRail() == 5, 900, "on rail 5");
+			g.Execute("release Joystick1Button0");
+			g.Execute("hold Joystick1Button3");
+			TrainOrg cpu = M.mTrainOrg[1];
+			Until(g, () => cpu.GetTopTrainBody().GetTopRail() == 8 && M.mControll.mCPURoot.train_len > 300f, 2000, "TQ300 far on rail 8");
+			Assert.Equal(0f, M.mTrainOrg[0].GetSpeed());
+			g.Execute("release Joystick1Button3");
+			g.Execute("hold Joystick1Button0");
+			EndsWith(g, log, 1, Define.eTrainBtlPos.eTP_TOP);
+		}
+
+		// BtlEnd names the train ahead and the end script takes its branch: FVT 3 and "勝った！" for
+		// the player, FVT 4 and "負けた…" for the TQ300.
+		static void EndsWith(GameRunner g, StringWriter log, int winner, Define.eTrainBtlPos cpu)
+		{
 			Until(g, () => Line(2).IsStart, 1200, "end script started");
 			Assert.Equal(6, M.mTrainOrg[0].GetTopTrainBody().GetTopRail());
 			Until(g, () => Line(2).PutScliptNo > 1, 300, "BtlEnd ran");
-			int winner = M.WinTrain;
-			Assert.Equal(M.mControll.mCPURoot.mTrainPos == Define.eTrainBtlPos.eTP_TOP ? 1 : 0, winner);
-
+			Assert.Equal(cpu, M.mControll.mCPURoot.mTrainPos);
+			Assert.Equal(winner, M.WinTrain);
 			Until(g, () => Line(2).IsEnd, 300, "end script ended");
 			Assert.Equal(winner == 0 ? "勝った！" : "負けた…", M.mMsgWnd.MsgText.text);
 			Assert.Equal(winner == 0, M.FVTMgr.SearchFVT(3).ChkFlg(FVT_Mgr.FTV_FLG_START));
@@ -154,19 +193,6 @@ namespace Game.Tests
 			g.Execute("wait 31");
 			Assert.Equal(0f, M.TrainUI.mPanel.alpha);
 			Assert.DoesNotContain("Exception", log.ToString());
-		}
-
-		// The winner is the train ahead when the battle ends: the CPU if its root has it on top.
-		[Theory]
-		[InlineData(Define.eTrainBtlPos.eTP_TOP, 1)]
-		[InlineData(Define.eTrainBtlPos.eTP_Btm, 0)]
-		public void BtlEnd_WinnerIsTheTrainAhead(Define.eTrainBtlPos pos, int winner)
-		{
-			Race(out StringWriter log);
-			M.BtlStart();
-			M.mControll.mCPURoot.mTrainPos = pos;
-			M.BtlEnd();
-			Assert.Equal(winner, M.WinTrain);
 		}
 
 		// A camera hand-over to a train that does not exist ends the script and leaves the camera

@@ -1,6 +1,6 @@
 // Stand-in for Unity's physics queries and contact messages (Unity engine): box, sphere and
 // mesh colliders (a mesh collider is its bounds box), Physics.Linecast/Raycast, Collider.Raycast,
-// and, once a frame, OnCollisionEnter/Stay/Exit and OnTriggerEnter for overlapping colliders
+// and, once a frame, OnCollisionEnter/Stay/Exit and OnTriggerEnter for overlapping colliders (boxes as oriented boxes)
 // where one of the two has a Rigidbody. Own implementation.
 using System;
 using System.Collections.Generic;
@@ -235,8 +235,35 @@ namespace UnityEngine
         {
             if (a is SphereCollider sa && b is SphereCollider sb)
                 return (sa.WorldCenter - sb.WorldCenter).magnitude <= sa.WorldRadius + sb.WorldRadius;
-            Bounds x = a.bounds, y = b.bounds;
-            return x.Intersects(y);
+            if (a is SphereCollider || b is SphereCollider) return a.bounds.Intersects(b.bounds);
+            return BoxesOverlap(a, b);
+        }
+
+        /// <summary>Two oriented boxes overlap unless one of the 15 separating axes parts them.</summary>
+        static bool BoxesOverlap(Collider a, Collider b)
+        {
+            Vector3[] ua = Axes(a, out Vector3 ha), ub = Axes(b, out Vector3 hb);
+            Vector3 d = a.transform.localToWorldMatrix.MultiplyPoint3x4(a.LocalCenter) - b.transform.localToWorldMatrix.MultiplyPoint3x4(b.LocalCenter);
+            List<Vector3> test = new List<Vector3>(ua);
+            test.AddRange(ub);
+            foreach (Vector3 x in ua) foreach (Vector3 y in ub) test.Add(Vector3.Cross(x, y));
+            foreach (Vector3 n in test)
+            {
+                if (n.sqrMagnitude < 1e-9f) continue;
+                float ra = 0f, rb = 0f;
+                for (int i = 0; i < 3; i++) { ra += ha[i] * Mathf.Abs(Vector3.Dot(ua[i], n)); rb += hb[i] * Mathf.Abs(Vector3.Dot(ub[i], n)); }
+                if (Mathf.Abs(Vector3.Dot(d, n)) > ra + rb) return false;
+            }
+            return true;
+        }
+        static Vector3[] Axes(Collider c, out Vector3 half)
+        {
+            Matrix4x4 m = c.transform.localToWorldMatrix;
+            Vector3 h = c.LocalSize * 0.5f;
+            Vector3[] u = { m.MultiplyVector(Vector3.right), m.MultiplyVector(Vector3.up), m.MultiplyVector(Vector3.forward) };
+            half = new Vector3(h.x * u[0].magnitude, h.y * u[1].magnitude, h.z * u[2].magnitude);
+            for (int i = 0; i < 3; i++) u[i] = u[i].normalized;
+            return u;
         }
 
         /// <summary>The physics step: contact and trigger messages for pairs that overlap.</summary>
