@@ -148,11 +148,11 @@ public class TrainSelect : ClassBase {
 	public	void Show1P(int no)
 	{
 		RayHitIndex = no;
-		OldRayHitIndex = no;
 
 		IconList[no].Select(0);
 
 		Show1P();
+		OldRayHitIndex = no;
 	}
 	public	void Show2P(int no)
 	{

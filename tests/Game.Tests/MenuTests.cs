@@ -7,14 +7,6 @@ namespace Game.Tests
 	/// <summary>The menu carousel and the key config window, driven through the console.</summary>
 	public class MenuTests
 	{
-		static GameRunner Menu()
-		{
-			GameRunner g = TestGame.New(out StringWriter log);
-			g.LoadScene();
-			g.Execute("wait 400");
-			return g;
-		}
-
 		static MenuModeSelect Mode { get { return cGameMgr.Instance.mMenuSceneMgr.mMenuMode; } }
 
 		static void Step(GameRunner g, string command, int expectSlot, string expectMsg)
@@ -30,7 +22,7 @@ namespace Game.Tests
 		[Fact]
 		public void CarouselTurnsByKeysPadButtonsAndDragAndSkipsHiddenSlots()
 		{
-			GameRunner g = Menu();
+			GameRunner g = TestGame.Menu(out _);
 			Step(g, "press LeftArrow", 3, "ミュージアムモードです");
 			Assert.Equal(-90f, Mode.Rot.transform.localEulerAngles.y - 360f, 2);
 			Step(g, "press RightArrow", 0, "体験版を遊びます");
@@ -46,7 +38,7 @@ namespace Game.Tests
 		[Fact]
 		public void ConfirmWithSpeedUpKeyAndBackWithEscape()
 		{
-			GameRunner g = Menu();
+			GameRunner g = TestGame.Menu(out _);
 			g.Execute("press LeftArrow");
 			g.Execute("wait 30");
 			g.Execute("press Joystick1Button0");
@@ -63,7 +55,7 @@ namespace Game.Tests
 		[Fact]
 		public void KeyConfigRebindsSpeedUpAndTheNewKeyConfirms()
 		{
-			GameRunner g = Menu();
+			GameRunner g = TestGame.Menu(out _);
 			g.Execute("press LeftArrow");
 			g.Execute("wait 30");
 			g.Execute("press LeftArrow");

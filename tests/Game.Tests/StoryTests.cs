@@ -10,19 +10,14 @@ namespace Game.Tests
 	{
 		/// <summary>
 		/// A running menu with story `open` opened in the save data (story 0 is open already), then the
-		/// gate (the carousel's confirm on the hidden slot 1, from test code, as TrialGateMenuTests
-		/// does), the book ring turned by the `turns` commands, the book confirmed, and the train
-		/// select's DragBtn clicked, which calls MenuSceneMgr.toStory.
+		/// gate (TestGame.Gate), the book ring turned by the `turns` commands, the book confirmed, and
+		/// the train select's DragBtn clicked, which calls MenuSceneMgr.toStory.
 		/// </summary>
 		static GameRunner Story(out StringWriter log, Define.eStory open, string turns)
 		{
-			GameRunner g = TestGame.New(out log);
-			g.LoadScene();
-			g.Execute("wait 400");
+			GameRunner g = TestGame.Menu(out log);
 			cGameMgr.Instance.mSaveData.OpenStoryFlg.SetFlg((int)open, true);
-			Menu.mMenuMode.ModeSelCur = 1;
-			Menu.mMenuMode.OnEnter();
-			g.Execute("wait 20");
+			TestGame.Gate(g);
 			foreach (string c in turns.Split(';', System.StringSplitOptions.RemoveEmptyEntries)) g.Execute(c);
 			g.Execute("mouse 960 200");
 			g.Execute("press Return");

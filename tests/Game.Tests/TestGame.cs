@@ -49,6 +49,28 @@ namespace Game.Tests
 			Assert.True(done(), what);
 		}
 
+		/// <summary>The running menu: the boot, then the carousel.</summary>
+		public static GameRunner Menu(out StringWriter log)
+		{
+			GameRunner g = New(out log);
+			g.LoadScene();
+			g.Execute("wait 400");
+			return g;
+		}
+
+		/// <summary>
+		/// The running menu behind the trial gate: the carousel's confirm on the hidden slot 1, which
+		/// calls MenuSceneMgr.SelectMode(1) and locks the carousel, as the game does there, then the
+		/// book ring. Nothing in the console or the start reaches slot 1.
+		/// </summary>
+		public static GameRunner Gate(GameRunner g)
+		{
+			cGameMgr.Instance.mMenuSceneMgr.mMenuMode.ModeSelCur = 1;
+			cGameMgr.Instance.mMenuSceneMgr.mMenuMode.OnEnter();
+			g.Execute("wait 20");
+			return g;
+		}
+
 		/// <summary>Menu slot 0 confirmed: runs until the opening comic (script 0) has started.</summary>
 		public static GameRunner Opening(out StringWriter log)
 		{

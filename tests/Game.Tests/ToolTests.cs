@@ -13,30 +13,12 @@ namespace Game.Tests
 	{
 		static cGameMgr Mgr { get { return cGameMgr.Instance; } }
 
-		static GameRunner Menu(out StringWriter log)
-		{
-			GameRunner g = TestGame.New(out log);
-			g.LoadScene();
-			g.Execute("wait 400");
-			return g;
-		}
-
 		static GameRunner Race(out StringWriter log) { return TestGame.Race(out log); }
-
-		/// <summary>The menu behind the trial gate (as TrialGateMenuTests enters it): the book ring.</summary>
-		static GameRunner Gate()
-		{
-			GameRunner g = Menu(out _);
-			Mgr.mMenuSceneMgr.mMenuMode.ModeSelCur = 1;
-			Mgr.mMenuSceneMgr.mMenuMode.OnEnter();
-			g.Execute("wait 20");
-			return g;
-		}
 
 		/// <summary>The book ring's open book confirmed: the train grid with the 1P and 2P previews.</summary>
 		static GameRunner TrainGrid()
 		{
-			GameRunner g = Gate();
+			GameRunner g = TestGame.Gate(TestGame.Menu(out _));
 			g.Execute("mouse 960 200");
 			g.Execute("press Return");
 			g.Execute("wait 70");
@@ -383,7 +365,7 @@ namespace Game.Tests
 		[Fact]
 		public void CDAudioOpen_LogsTheMciErrorCodeAndText()
 		{
-			GameRunner g = Menu(out StringWriter log);
+			GameRunner g = TestGame.Menu(out StringWriter log);
 			g.Execute("button GameMgr Open");
 			Assert.Contains("button CDAudio.Open\nError: 263The specified device is not open or is not recognized by MCI.\n", log.ToString().Replace("\r\n", "\n"));
 		}
@@ -393,7 +375,7 @@ namespace Game.Tests
 		[Fact]
 		public void ScreeenCaptureIsCap_WritesTheScreenAsPng()
 		{
-			GameRunner g = Menu(out _);
+			GameRunner g = TestGame.Menu(out _);
 			ScreeenCapture cap = Mgr.CaptureCamera.GetComponent<ScreeenCapture>();
 			cap.IsCap = true;
 			g.Execute("wait 1");
@@ -422,7 +404,7 @@ namespace Game.Tests
 		[Fact]
 		public void DebugFadeOutAndIn_FadeTheScreenOutAndBackIn()
 		{
-			GameRunner g = Menu(out _);
+			GameRunner g = TestGame.Menu(out _);
 			FadeEntity fade = Mgr.mFade;
 			Assert.False(fade.FadeImg.gameObject.activeSelf);
 			Mgr.DebugFadeOut = true;
@@ -506,7 +488,7 @@ namespace Game.Tests
 		[Fact]
 		public void BookIconPops_HideShowEnterAndCancel()
 		{
-			GameRunner g = Gate();
+			GameRunner g = TestGame.Gate(TestGame.Menu(out _));
 			g.Execute("wait 60");
 			BookIcon book = Mgr.mMenuSceneMgr.mBookSelect.BookIconList[0];
 			float size = book.Book_Size;

@@ -7,22 +7,6 @@ namespace Game.Tests
 	/// <summary>Behind the trial gate: the book ring and the train select, driven through the console.</summary>
 	public class TrialGateMenuTests
 	{
-		/// <summary>
-		/// A running menu, then the gate: the carousel's confirm on the hidden slot 1, which calls
-		/// MenuSceneMgr.SelectMode(1) and locks the carousel, as the game does there. Nothing in the
-		/// console or the start reaches slot 1.
-		/// </summary>
-		static GameRunner Gate()
-		{
-			GameRunner g = TestGame.New(out StringWriter log);
-			g.LoadScene();
-			g.Execute("wait 400");
-			Menu.mMenuMode.ModeSelCur = 1;
-			Menu.mMenuMode.OnEnter();
-			g.Execute("wait 20");
-			return g;
-		}
-
 		static MenuSceneMgr Menu { get { return cGameMgr.Instance.mMenuSceneMgr; } }
 		static AudioSource SE { get { return cGameMgr.Instance.SoundMgr.SE_Player; } }
 		static string Msg { get { return cGameMgr.Instance.mMsgWnd.MsgText.text; } }
@@ -48,7 +32,7 @@ namespace Game.Tests
 		[Fact]
 		public void BookRingTurnsShowsOpenTitlesRefusesLockedBookAndEscapeGoesBack()
 		{
-			GameRunner g = Gate();
+			GameRunner g = TestGame.Gate(TestGame.Menu(out _));
 			BookSelect books = Menu.mBookSelect;
 			Assert.Equal(6, books.BookIconList.Count);
 			Assert.Equal("[ff0000]VS[-] 覆面阪急", Msg);
@@ -81,7 +65,7 @@ namespace Game.Tests
 		[Fact]
 		public void OpenBookShowsTrainGridMouseSelects1PAndVerticalDragGoesBack()
 		{
-			GameRunner g = Gate();
+			GameRunner g = TestGame.Gate(TestGame.Menu(out _));
 			TrainSelect trains = Menu.mTrainSelect;
 			Assert.Equal(31, trains.IconList.Count);
 			MouseOn(g, trains.IconList[2]);
@@ -116,6 +100,13 @@ namespace Game.Tests
 			Assert.Equal(-14f, trains.TrainPos[0].localPosition.z, 3);
 			Assert.Equal(1, Menu.mBookSelect.mode);
 			Assert.Equal("[ff0000]VS[-] 覆面阪急", Msg);
+
+			// The book again: row 0's preview alone, the one under the mouse before is hidden.
+			g.Execute("mouse 960 200");
+			g.Execute("press Return");
+			g.Execute("wait 70");
+			Assert.True(trains.TrainSelectList[0].TrainList[0].gameObject.activeSelf);
+			Assert.False(trains.TrainSelectList[0].TrainList[2].gameObject.activeSelf);
 		}
 	}
 }
