@@ -20,27 +20,7 @@ public class EventDelegate
     [NonSerialized] MethodInfo m_Method;
     [NonSerialized] Type m_MethodOwner;
 
-    public EventDelegate() { }
     public EventDelegate(Callback call) { Set(call); }
-    public EventDelegate(MonoBehaviour target, string methodName)
-    {
-        m_Target = target;
-        m_MethodName = methodName;
-    }
-
-    /// <summary>The object whose method is called (for prefabs: "target": "#Path:Type").</summary>
-    public MonoBehaviour target
-    {
-        get { return m_Target; }
-        set { m_Target = value; m_Callback = null; m_Method = null; }
-    }
-
-    /// <summary>The name of the parameterless method called on target.</summary>
-    public string methodName
-    {
-        get { return m_MethodName; }
-        set { m_MethodName = value; m_Callback = null; m_Method = null; }
-    }
 
     void Set(Callback call)
     {
@@ -130,11 +110,5 @@ public class EventDelegate
         EventDelegate added = new EventDelegate(callback);
         list.Add(added);
         return added;
-    }
-
-    public override string ToString()
-    {
-        if (m_Target != null) return m_Target.GetType().Name + "/" + m_MethodName;
-        return m_Callback != null ? m_Callback.Method.Name : "[delegate]";
     }
 }

@@ -7,7 +7,7 @@ using UnityEngine;
 
 public class UIButton : MonoBehaviour
 {
-    /// <summary>Run on click (prefab: [ { "target": "#Path:Type", "methodName": "Name" } ]).</summary>
+    /// <summary>Run on click.</summary>
     public List<EventDelegate> onClick = new List<EventDelegate>();
 
     /// <summary>

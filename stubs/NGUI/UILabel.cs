@@ -37,12 +37,6 @@ public class UILabel : UIWidget
         set { m_SpacingY = value; }
     }
 
-    public Overflow overflowMethod
-    {
-        get { return m_Overflow; }
-        set { m_Overflow = value; }
-    }
-
     public Color gradientTop
     {
         get { return m_GradientTop; }

@@ -1,23 +1,8 @@
-// Stand-in for TextMesh Pro's TMP_Text and TextMeshProUGUI (TMPro package): state only. The game
-// names the TMPro namespace (MenuModeSelect, KeyConfigUI) but calls no TMP member; a text component
-// keeps the string it shows and draws nothing. Own implementation.
-using UnityEngine;
-using UnityEngine.UI;
-
+// Stand-in for TextMesh Pro's TMPro namespace (TMPro package): the game only names the namespace in
+// a `using` (MenuModeSelect, KeyConfigUI) and calls no TMP member, so it holds TMP_Text alone.
 namespace TMPro
 {
-    public abstract class TMP_Text : MaskableGraphic
-    {
-        [SerializeField] string m_Text = "";
-
-        public virtual string text
-        {
-            get { return m_Text; }
-            set { m_Text = value ?? ""; }
-        }
-    }
-
-    public class TextMeshProUGUI : TMP_Text
+    public abstract class TMP_Text
     {
     }
 }

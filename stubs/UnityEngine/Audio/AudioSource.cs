@@ -18,7 +18,6 @@ namespace UnityEngine
         [SerializeField] float m_Volume = 1f;
         [SerializeField] float m_Pitch = 1f;
         [SerializeField] bool m_Loop;
-        [SerializeField] bool m_Mute;
         [SerializeField] bool m_PlayOnAwake = true;
 
         [NonSerialized] bool m_Playing;
@@ -44,9 +43,7 @@ namespace UnityEngine
             }
         }
         public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
-        public float pitch { get { return m_Pitch; } set { m_Pitch = Mathf.Clamp(value, -3f, 3f); } }
         public bool loop { get { return m_Loop; } set { m_Loop = value; } }
-        public bool mute { get { return m_Mute; } set { m_Mute = value; } }
         public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
 
         /// <summary>The play position in seconds within the clip.</summary>
@@ -148,7 +145,5 @@ namespace UnityEngine
 
     public sealed class AudioListener : Behaviour
     {
-        /// <summary>The master volume (0..1).</summary>
-        public static float volume = 1f;
     }
 }

@@ -70,7 +70,6 @@ namespace UnityEngine
             m_Width = width; m_Height = height; this.depth = depth; this.format = format;
         }
         public bool Create() { m_Created = true; return true; }
-        public bool IsCreated() { return m_Created; }
         public void Release() { m_Created = false; }
         public RenderBuffer colorBuffer { get { return new RenderBuffer { m_Owner = this }; } }
         public RenderBuffer depthBuffer { get { return new RenderBuffer { m_Owner = this, m_Depth = true }; } }
@@ -83,9 +82,6 @@ namespace UnityEngine
         [NonSerialized] float[] m_Data;
 
         public float length { get { return m_Frequency <= 0 ? 0f : (float)m_Samples / m_Frequency; } }
-        public int samples { get { return m_Samples; } }
-        public int channels { get { return m_Channels; } }
-        public int frequency { get { return m_Frequency; } }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
@@ -106,7 +102,6 @@ namespace UnityEngine
             return true;
         }
         public bool UnloadAudioData() { return true; }
-        public bool LoadAudioData() { return true; }
 
         /// <summary>A clip from a WAV file: its length comes from the header.</summary>
         internal static AudioClip FromWav(string name, byte[] wav)

@@ -199,12 +199,6 @@ namespace UnityEngine
             foreach (InvokeEntry e in s_Invokes)
                 if (ReferenceEquals(e.mb, mb) && (method == null || e.method == method)) e.dead = true;
         }
-        internal static bool IsInvoking(MonoBehaviour mb, string method)
-        {
-            foreach (InvokeEntry e in s_Invokes)
-                if (!e.dead && ReferenceEquals(e.mb, mb) && e.method == method) return true;
-            return false;
-        }
 
         // ---- the frame ----
         static void Each(string message)

@@ -15,12 +15,7 @@ namespace UnityEngine
         [NonSerialized] public int layer;
         [NonSerialized] public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
-        public GameObject(string name, params Type[] components) : this(name, false)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
         internal GameObject(string name, bool asset)
         {
             this.name = name;
@@ -53,8 +48,6 @@ namespace UnityEngine
             bool now = activeInHierarchy;
             if (was != now) EngineLoop.ActivationChanged(this, now);
         }
-
-        public bool CompareTag(string t) { return tag == t; }
 
         // ---- components ----
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
@@ -96,7 +89,6 @@ namespace UnityEngine
                 if (!c.m_Destroyed && type.IsInstanceOfType(c)) return c;
             return null;
         }
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>()
         {
             List<T> list = new List<T>();
@@ -142,21 +134,9 @@ namespace UnityEngine
                 if (c is MonoBehaviour mb && !mb.m_Destroyed) Messages.Call(mb, methodName, value);
         }
 
-        public static GameObject Find(string name)
-        {
-            foreach (GameObject go in EngineLoop.AllRoots())
-            {
-                Transform t = go.m_Transform.FindActiveByPath(name);
-                if (t != null) return t.m_GameObject;
-            }
-            return null;
-        }
-
         internal override void DestroyNow() { EngineLoop.DestroyGameObject(this); }
         internal override Object CloneObject() { return Instantiate(this); }
     }
-
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     public class Component : Object
     {
@@ -169,20 +149,15 @@ namespace UnityEngine
             get { return m_GameObject == null ? base.name : m_GameObject.name; }
             set { if (m_GameObject != null) m_GameObject.name = value; else base.name = value; }
         }
-        public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
         public bool CompareTag(string t) { return m_GameObject.tag == t; }
 
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
-        public bool TryGetComponent<T>(out T component) { return m_GameObject.TryGetComponent(out component); }
         public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
-        public void SendMessage(string methodName) { m_GameObject.SendMessage(methodName); }
-        public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
 
         internal override void DestroyNow() { EngineLoop.DestroyComponent(this); }
         internal override Object CloneObject() { return Instantiate(this); }

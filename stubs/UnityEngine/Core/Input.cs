@@ -33,7 +33,6 @@ namespace UnityEngine
         public static void Release(KeyCode key) { s_ReleaseQueue.Add(key); }
         public static void SetAxis(string name, float value) { s_Axes[name] = value; }
         public static void SetMousePosition(Vector3 p) { mousePosition = p; }
-        public static void SetScroll(float y) { mouseScrollDelta = new Vector2(0f, y); }
 
         internal static void BeginFrame()
         {
@@ -58,12 +57,10 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return s_Up.Contains(key); }
         public static bool anyKey { get { return s_Held.Count > 0; } }
-        public static bool anyKeyDown { get { return s_Down.Count > 0; } }
         public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
         public static float GetAxis(string axisName) { return s_Axes.TryGetValue(axisName, out float v) ? v : 0f; }
-        public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
     }
 
     public enum KeyCode

@@ -28,8 +28,6 @@ namespace UnityEngine
             return m;
         }
 
-        internal static bool Has(MonoBehaviour mb, string name) { return Find(mb.GetType(), name) != null; }
-
         /// <summary>Calls the message; exceptions are logged as the engine does and the frame goes on.</summary>
         internal static object Call(MonoBehaviour mb, string name, object arg)
         {

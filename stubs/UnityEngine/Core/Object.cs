@@ -22,9 +22,6 @@ namespace UnityEngine
             set { m_Name = value ?? ""; }
         }
 
-        public int GetInstanceID() { return m_InstanceID; }
-
-        public override string ToString() { return name + " (" + GetType().Name + ")"; }
         public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && m_Destroyed); }
         public override int GetHashCode() { return m_InstanceID; }
 
@@ -70,10 +67,6 @@ namespace UnityEngine
         {
             return Instantiate(original, null, false);
         }
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Instantiate(original, parent, false);
-        }
         public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
@@ -89,46 +82,13 @@ namespace UnityEngine
             GameObject copy = SceneCloner.Clone(src, parent, instantiateInWorldSpace, out Dictionary<object, object> map);
             return go != null ? copy : (Object)map[comp];
         }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Instantiate(original, position, rotation, null);
-        }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-            GameObject go = original as GameObject;
-            Component comp = original as Component;
-            if (go == null && comp == null) return Instantiate(original);
-            GameObject src = go ?? comp.gameObject;
-            GameObject copy = SceneCloner.Clone(src, parent, false, out Dictionary<object, object> map, position, rotation);
-            return go != null ? copy : (Object)map[comp];
-        }
         public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
 
         // ---- finders (scene objects only, active ones as Unity does) ----
         public static T FindObjectOfType<T>() where T : Object
         {
             foreach (Object o in EngineLoop.FindObjects(typeof(T), false)) return (T)o;
             return null;
-        }
-        public static Object FindObjectOfType(Type type)
-        {
-            foreach (Object o in EngineLoop.FindObjects(type, false)) return o;
-            return null;
-        }
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            List<T> list = new List<T>();
-            foreach (Object o in EngineLoop.FindObjects(typeof(T), false)) list.Add((T)o);
-            return list.ToArray();
-        }
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            return new List<Object>(EngineLoop.FindObjects(type, false)).ToArray();
         }
     }
 }

@@ -107,7 +107,6 @@ namespace UnityEngine
     {
         public Vector3 center = Vector3.zero;
         public Vector3 size = Vector3.one;
-        public bool convex;
         internal override Vector3 LocalCenter { get { return center; } }
         internal override Vector3 LocalSize { get { return size; } }
     }
@@ -146,8 +145,6 @@ namespace UnityEngine
     {
         public bool isKinematic;
         public bool useGravity = true;
-        public float mass = 1f;
-        public Vector3 velocity;
     }
 
     public struct RaycastHit
@@ -156,7 +153,6 @@ namespace UnityEngine
         public Vector3 normal;
         public float distance;
         public Collider collider;
-        public Transform transform { get { return collider == null ? null : collider.transform; } }
     }
 
     public struct ContactPoint
@@ -171,16 +167,12 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public GameObject gameObject { get { return collider.gameObject; } }
-        public Transform transform { get { return collider.transform; } }
-        public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
         public ContactPoint[] contacts { get; internal set; }
-        public Vector3 relativeVelocity { get; internal set; }
     }
 
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
-        public const int AllLayers = ~0;
 
         static readonly HashSet<(Collider, Collider)> s_Touching = new HashSet<(Collider, Collider)>();
 
@@ -217,18 +209,10 @@ namespace UnityEngine
         {
             return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
         }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            return Raycast(origin, direction, out RaycastHit _, maxDistance, layerMask);
-        }
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers)
         {
             Vector3 d = end - start;
             return Raycast(start, d, out hitInfo, d.magnitude, layerMask);
-        }
-        public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers)
-        {
-            return Linecast(start, end, out RaycastHit _, layerMask);
         }
 
         static bool Overlap(Collider a, Collider b)

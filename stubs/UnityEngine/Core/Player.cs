@@ -15,8 +15,6 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
         public static int frameCount { get; private set; }
-        public static float fixedDeltaTime = FrameStep;
-        public static float maximumDeltaTime = 1f / 3f;
 
         internal static void ResetClock()
         {
@@ -48,13 +46,8 @@ namespace UnityEngine
             Application.RaiseLog(text, type);
         }
         public static void Log(object message) { Write(message == null ? "Null" : message.ToString(), LogType.Log); }
-        public static void Log(object message, Object context) { Log(message); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { Write(message == null ? "Null" : message.ToString(), LogType.Warning); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Write(message == null ? "Null" : message.ToString(), LogType.Error); }
-        public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
         public static void LogException(Exception e)
         {
             string where = "";
@@ -65,11 +58,6 @@ namespace UnityEngine
             }
             Write(e.GetType().Name + ": " + e.Message + where, LogType.Exception);
         }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
     }
 
     public static class Application
@@ -78,7 +66,6 @@ namespace UnityEngine
         public static string ProjectRoot = System.IO.Directory.GetCurrentDirectory();
         public static string dataPath { get { return ProjectRoot.Replace('\\', '/').TrimEnd('/') + "/Assets"; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
         public static int targetFrameRate = -1;
 
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -99,7 +86,7 @@ namespace UnityEngine
         }
     }
 
-    public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
+    public static class SleepTimeout { public const int SystemSetting = -2; }
 
     public static class Screen
     {
@@ -112,7 +99,6 @@ namespace UnityEngine
     {
         static readonly string[] s_Names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "TrainMdl", "BlindScene" };
         int m_Mask;
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
         public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
         public static implicit operator LayerMask(int intVal) { return new LayerMask { m_Mask = intVal }; }
         public static int NameToLayer(string layerName)
@@ -120,7 +106,6 @@ namespace UnityEngine
             for (int i = 0; i < s_Names.Length; i++) if (s_Names[i] == layerName && layerName.Length > 0) return i;
             return -1;
         }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < s_Names.Length ? s_Names[layer] : ""; }
         public static int GetMask(params string[] layerNames)
         {
             int m = 0;
@@ -134,7 +119,7 @@ namespace UnityEngine
     public abstract class PropertyAttribute : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : PropertyAttribute { public TooltipAttribute(string tooltip) { } }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class HeaderAttribute : PropertyAttribute { public HeaderAttribute(string header) { } }
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class SpaceAttribute : PropertyAttribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class SpaceAttribute : PropertyAttribute { public SpaceAttribute(float height) { } }
     [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : PropertyAttribute { public RangeAttribute(float min, float max) { } }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }

@@ -23,13 +23,6 @@ namespace UnityEngine
             s_Cache[path] = o;
             return o;
         }
-        public static T Load<T>(string path) where T : Object
-        {
-            Object o = Load(path);
-            if (o is GameObject go && typeof(Component).IsAssignableFrom(typeof(T))) return go.GetComponent<T>();
-            if (typeof(T) == typeof(Sprite) && o is Texture2D tex) return ToSprite(tex) as T;
-            return o as T;
-        }
         /// <summary>An image file imported as a sprite: the whole texture, pivot at the centre.</summary>
         internal static Sprite ToSprite(Texture2D tex)
         {
@@ -37,11 +30,7 @@ namespace UnityEngine
             s.name = tex.name;
             return s;
         }
-        public static Object Load(string path, Type type) { return Load(path); }
         public static ResourceRequest LoadAsync(string path) { return new ResourceRequest { asset = Load(path) }; }
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return new ResourceRequest { asset = Load<T>(path) }; }
-        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
-        public static void UnloadAsset(Object assetToUnload) { }
     }
 
     public class ResourceRequest : AsyncOperation
@@ -136,18 +125,11 @@ namespace UnityEngine
             string f = FindAsset(name);
             return f == null ? null : LoadPath(f);
         }
-        public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name) as T; }
-        public Object LoadAsset(string name, Type type) { return LoadAsset(name); }
         public Object[] LoadAllAssets()
         {
             List<Object> list = new List<Object>();
             if (!m_Destroyed) foreach (string f in Files()) list.Add(LoadPath(f));
             return list.ToArray();
-        }
-        public AssetBundleRequest LoadAssetAsync(string name)
-        {
-            Object o = LoadAsset(name);
-            return new AssetBundleRequest { asset = o, allAssets = o == null ? new Object[0] : new[] { o } };
         }
         public AssetBundleRequest LoadAllAssetsAsync()
         {
@@ -212,8 +194,6 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         readonly byte[] m_Bytes;
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { m_Bytes = System.Text.Encoding.UTF8.GetBytes(text); }
         internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
         public byte[] bytes { get { return m_Bytes; } }
         public string text
@@ -224,6 +204,5 @@ namespace UnityEngine
                 return System.Text.Encoding.UTF8.GetString(m_Bytes, skip, m_Bytes.Length - skip);
             }
         }
-        public override string ToString() { return text; }
     }
 }

@@ -47,11 +47,6 @@ namespace UnityEngine
             get { return m_Parent == null ? m_LocalRotation : Normalize(m_Parent.rotation * m_LocalRotation); }
             set { m_LocalRotation = Normalize(m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value); }
         }
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
         public Vector3 lossyScale
         {
             get { return m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); }
@@ -70,25 +65,15 @@ namespace UnityEngine
         public Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint3x4(p); }
         public Vector3 InverseTransformPoint(Vector3 p) { return worldToLocalMatrix.MultiplyPoint3x4(p); }
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-        public Vector3 TransformVector(Vector3 v) { return localToWorldMatrix.MultiplyVector(v); }
-        public Vector3 InverseTransformVector(Vector3 v) { return worldToLocalMatrix.MultiplyVector(v); }
 
         public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
-        public void Rotate(Vector3 euler) { Rotate(euler, Space.Self); }
         public void Rotate(Vector3 euler, Space relativeTo)
         {
             Quaternion q = Quaternion.Euler(euler);
             if (relativeTo == Space.Self) localRotation = m_LocalRotation * q;
             else rotation = q * rotation;
         }
-        public void Translate(Vector3 t) { Translate(t, Space.Self); }
-        public void Translate(Vector3 t, Space relativeTo)
-        {
-            position = position + (relativeTo == Space.Self ? TransformDirection(t) : t);
-        }
         public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-        public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
         public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
         public void LookAt(Vector3 worldPosition, Vector3 worldUp)
         {
@@ -110,15 +95,10 @@ namespace UnityEngine
             get { return m_Parent; }
             set { SetParent(value, true); }
         }
-        public Transform root { get { Transform t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
         public int childCount { get { return m_Children.Count; } }
         public Transform GetChild(int index) { return m_Children[index]; }
-        public int GetSiblingIndex() { return m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this); }
-        public void SetAsLastSibling() { if (m_Parent != null) { m_Parent.m_Children.Remove(this); m_Parent.m_Children.Add(this); } }
-        public void SetAsFirstSibling() { if (m_Parent != null) { m_Parent.m_Children.Remove(this); m_Parent.m_Children.Insert(0, this); } }
         public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_Parent) if (t == p) return true; return false; }
 
-        public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (ReferenceEquals(p, m_Parent)) return;
@@ -143,11 +123,6 @@ namespace UnityEngine
         }
         static float Div(float a, float b) { return Mathf.Abs(b) < 1e-12f ? a : a / b; }
 
-        public void DetachChildren()
-        {
-            foreach (Transform c in m_Children.ToArray()) c.SetParent(null, true);
-        }
-
         /// <summary>Finds a descendant by a '/'-separated name path, inactive ones included.</summary>
         public Transform Find(string n)
         {
@@ -163,39 +138,6 @@ namespace UnityEngine
                 cur = next;
             }
             return cur;
-        }
-        public Transform FindChild(string n) { return Find(n); }
-
-        /// <summary>GameObject.Find: a path or a name, active objects only.</summary>
-        internal Transform FindActiveByPath(string n)
-        {
-            if (!m_GameObject.m_ActiveSelf) return null;
-            string[] parts = n.TrimStart('/').Split('/');
-            if (parts.Length > 1 || n.StartsWith("/"))
-            {
-                if (m_GameObject.name != parts[0]) return null;
-                Transform cur = this;
-                for (int i = 1; i < parts.Length && cur != null; i++)
-                {
-                    Transform next = null;
-                    foreach (Transform c in cur.m_Children)
-                        if (c.m_GameObject.m_ActiveSelf && c.m_GameObject.name == parts[i]) { next = c; break; }
-                    cur = next;
-                }
-                if (cur != null || n.StartsWith("/")) return cur;
-            }
-            if (m_GameObject.name == n) return this;
-            foreach (Transform c in m_Children)
-            {
-                Transform r = c.FindActiveByPath(n);
-                if (r != null) return r;
-            }
-            return null;
-        }
-
-        internal string GetPath()
-        {
-            return m_Parent == null ? m_GameObject.name : m_Parent.GetPath() + "/" + m_GameObject.name;
         }
 
         public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }

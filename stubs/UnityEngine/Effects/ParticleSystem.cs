@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.ParticleSystem, its modules and curves, and ParticleSystemRenderer
-// (Unity engine): state only. A system keeps its play state (Play/Pause/Stop, playOnAwake when
+// (Unity engine): state only. A system keeps its play state (Play/Stop, playOnAwake when
 // its object becomes active, a non-looping system ends after its duration plus the particles'
 // lifetime) and its main and emission values. As in Unity, a module is a view of its system:
 // setting a value through a copy of the module changes the system. Nothing is simulated or drawn.
@@ -45,17 +45,11 @@ namespace UnityEngine
         }
 
         public bool isPlaying { get { Sync(); return m_Playing && !m_Paused; } }
-        public bool isPaused { get { return m_Paused; } }
-        public bool isStopped { get { Sync(); return !m_Playing && !m_Paused; } }
 
         public void Play() { Play(true); }
         public void Play(bool withChildren) { foreach (ParticleSystem ps in Systems(withChildren)) ps.PlayOne(); }
-        public void Pause() { Pause(true); }
-        public void Pause(bool withChildren) { foreach (ParticleSystem ps in Systems(withChildren)) ps.PauseOne(); }
         public void Stop() { Stop(true); }
         public void Stop(bool withChildren) { foreach (ParticleSystem ps in Systems(withChildren)) ps.StopOne(); }
-        public void Clear() { Clear(true); }
-        public void Clear(bool withChildren) { }
 
         ParticleSystem[] Systems(bool withChildren)
         {
@@ -72,11 +66,6 @@ namespace UnityEngine
             m_Playing = true;
             m_Elapsed = 0f;
             m_ClockAt = Time.time;
-        }
-        void PauseOne()
-        {
-            Sync();
-            if (m_Playing) m_Paused = true;
         }
         void StopOne()
         {
@@ -151,7 +140,6 @@ namespace UnityEngine
             [SerializeField] Color m_Color;
 
             public MinMaxGradient(Color color) { m_Color = color; }
-            public Color color { get { return m_Color; } set { m_Color = value; } }
 
             public static implicit operator MinMaxGradient(Color color) { return new MinMaxGradient(color); }
         }

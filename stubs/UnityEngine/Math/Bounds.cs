@@ -5,7 +5,7 @@ namespace UnityEngine
 {
     /// <summary>Axis-aligned box stored as a centre and half-size (extents).</summary>
     [Serializable]
-    public struct Bounds : IEquatable<Bounds>
+    public struct Bounds
     {
         private Vector3 m_Center;
         private Vector3 m_Extents;
@@ -21,19 +21,6 @@ namespace UnityEngine
         {
             get => m_Center;
             set => m_Center = value;
-        }
-
-        /// <summary>Full edge lengths (twice the extents).</summary>
-        public Vector3 size
-        {
-            get => m_Extents * 2f;
-            set => m_Extents = value * 0.5f;
-        }
-
-        public Vector3 extents
-        {
-            get => m_Extents;
-            set => m_Extents = value;
         }
 
         public Vector3 min => m_Center - m_Extents;
@@ -69,54 +56,5 @@ namespace UnityEngine
                    aLo.y <= bHi.y && aHi.y >= bLo.y &&
                    aLo.z <= bHi.z && aHi.z >= bLo.z;
         }
-
-        public bool IntersectRay(Ray ray) => IntersectRay(ray, out _);
-
-        /// <summary>
-        /// Slab test. On a hit, <paramref name="distance"/> is the distance along the ray to the entry point,
-        /// or 0 when the ray starts inside the box.
-        /// </summary>
-        public bool IntersectRay(Ray ray, out float distance)
-        {
-            Vector3 o = ray.origin, d = ray.direction, lo = min, hi = max;
-            double tNear = double.NegativeInfinity, tFar = double.PositiveInfinity;
-            for (int axis = 0; axis < 3; axis++)
-            {
-                double oa = axis == 0 ? o.x : axis == 1 ? o.y : o.z;
-                double da = axis == 0 ? d.x : axis == 1 ? d.y : d.z;
-                double la = axis == 0 ? lo.x : axis == 1 ? lo.y : lo.z;
-                double ha = axis == 0 ? hi.x : axis == 1 ? hi.y : hi.z;
-                if (Math.Abs(da) < 1e-12)
-                {
-                    if (oa < la || oa > ha)
-                    {
-                        distance = 0f;
-                        return false;
-                    }
-                    continue;
-                }
-                double t1 = (la - oa) / da, t2 = (ha - oa) / da;
-                if (t1 > t2)
-                    (t1, t2) = (t2, t1);
-                if (t1 > tNear) tNear = t1;
-                if (t2 < tFar) tFar = t2;
-                if (tNear > tFar || tFar < 0.0)
-                {
-                    distance = 0f;
-                    return false;
-                }
-            }
-            distance = (float)Math.Max(tNear, 0.0);
-            return true;
-        }
-
-        public static bool operator ==(Bounds lhs, Bounds rhs) => lhs.m_Center == rhs.m_Center && lhs.m_Extents == rhs.m_Extents;
-        public static bool operator !=(Bounds lhs, Bounds rhs) => !(lhs == rhs);
-
-        public bool Equals(Bounds other) => m_Center.Equals(other.m_Center) && m_Extents.Equals(other.m_Extents);
-        public override bool Equals(object other) => other is Bounds b && Equals(b);
-        public override int GetHashCode() => HashCode.Combine(m_Center, m_Extents);
-
-        public override string ToString() => "Center: " + m_Center + ", Extents: " + m_Extents;
     }
 }

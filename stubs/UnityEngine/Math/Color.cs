@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Color (Unity engine): own implementation of the members the game calls.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -40,13 +39,6 @@ namespace UnityEngine
         public static Color magenta => new Color(1f, 0f, 1f, 1f);
         public static Color clear => new Color(0f, 0f, 0f, 0f);
 
-        /// <summary>Interpolates every channel with t clamped to [0, 1].</summary>
-        public static Color Lerp(Color a, Color b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
-        }
-
         /// <summary>Scales all four channels, alpha included.</summary>
         public static Color operator *(Color a, float f) => new Color(a.r * f, a.g * f, a.b * f, a.a * f);
 
@@ -60,14 +52,5 @@ namespace UnityEngine
         public static bool operator !=(Color lhs, Color rhs) => !(lhs == rhs);
 
         public bool Equals(Color other) => r.Equals(other.r) && g.Equals(other.g) && b.Equals(other.b) && a.Equals(other.a);
-        public override bool Equals(object other) => other is Color c && Equals(c);
-        public override int GetHashCode() => HashCode.Combine(r, g, b, a);
-
-        /// <summary>"RGBA(r, g, b, a)" with three decimals.</summary>
-        public override string ToString() => ToString("F3");
-
-        public string ToString(string format) =>
-            "RGBA(" + r.ToString(format, CultureInfo.InvariantCulture) + ", " + g.ToString(format, CultureInfo.InvariantCulture) +
-            ", " + b.ToString(format, CultureInfo.InvariantCulture) + ", " + a.ToString(format, CultureInfo.InvariantCulture) + ")";
     }
 }

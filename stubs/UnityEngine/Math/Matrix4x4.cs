@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Matrix4x4 (Unity engine): own implementation of the members the game calls.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -9,7 +8,7 @@ namespace UnityEngine
     /// the translation of an affine matrix is in m03, m13, m23.
     /// </summary>
     [Serializable]
-    public struct Matrix4x4 : IEquatable<Matrix4x4>
+    public struct Matrix4x4
     {
         public float m00, m01, m02, m03;
         public float m10, m11, m12, m13;
@@ -17,16 +16,6 @@ namespace UnityEngine
         public float m30, m31, m32, m33;
 
         public static Matrix4x4 zero => new Matrix4x4();
-
-        public static Matrix4x4 identity
-        {
-            get
-            {
-                var m = new Matrix4x4();
-                m.m00 = 1f; m.m11 = 1f; m.m22 = 1f; m.m33 = 1f;
-                return m;
-            }
-        }
 
         /// <summary>Element at (row, column).</summary>
         public float this[int row, int column]
@@ -61,9 +50,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public Vector4 GetColumn(int index) =>
-            new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
 
         // ---- construction ------------------------------------------------------------------
 
@@ -143,41 +129,7 @@ namespace UnityEngine
             return FromArray(inv);
         }
 
-        /// <summary>
-        /// Rotation part of an affine matrix: +Z along column 2 and +Y toward column 1 (scale removed).
-        /// </summary>
-        public Quaternion rotation => Quaternion.LookRotation(new Vector3(m02, m12, m22), new Vector3(m01, m11, m21));
-
-        /// <summary>
-        /// Approximate scale of an affine matrix: the diagonal of R^-1 * M, where R is <see cref="rotation"/>.
-        /// Exact when M is translation * rotation * scale with positive y and z scale (x may be negative);
-        /// for skewed matrices it is an approximation.
-        /// </summary>
-        public Vector3 lossyScale
-        {
-            get
-            {
-                Quaternion inv = Quaternion.Inverse(rotation);
-                Vector3 c0 = inv * new Vector3(m00, m10, m20);
-                Vector3 c1 = inv * new Vector3(m01, m11, m21);
-                Vector3 c2 = inv * new Vector3(m02, m12, m22);
-                return new Vector3(c0.x, c1.y, c2.z);
-            }
-        }
-
         // ---- applying the matrix -----------------------------------------------------------
-
-        /// <summary>Full projective transform of a point (divides by w).</summary>
-        public Vector3 MultiplyPoint(Vector3 point)
-        {
-            double px = point.x, py = point.y, pz = point.z;
-            double x = m00 * px + m01 * py + m02 * pz + m03;
-            double y = m10 * px + m11 * py + m12 * pz + m13;
-            double z = m20 * px + m21 * py + m22 * pz + m23;
-            double w = m30 * px + m31 * py + m32 * pz + m33;
-            double invW = w != 0.0 ? 1.0 / w : 0.0;
-            return new Vector3((float)(x * invW), (float)(y * invW), (float)(z * invW));
-        }
 
         /// <summary>Affine transform of a point (ignores the bottom row).</summary>
         public Vector3 MultiplyPoint3x4(Vector3 point)
@@ -213,42 +165,6 @@ namespace UnityEngine
                 }
             }
             return r;
-        }
-
-        /// <summary>Exact element-wise comparison.</summary>
-        public static bool operator ==(Matrix4x4 lhs, Matrix4x4 rhs) => lhs.Equals(rhs);
-        public static bool operator !=(Matrix4x4 lhs, Matrix4x4 rhs) => !lhs.Equals(rhs);
-
-        public bool Equals(Matrix4x4 other)
-        {
-            for (int i = 0; i < 16; i++)
-            {
-                if (!this[i].Equals(other[i]))
-                    return false;
-            }
-            return true;
-        }
-
-        public override bool Equals(object other) => other is Matrix4x4 m && Equals(m);
-
-        public override int GetHashCode() =>
-            HashCode.Combine(GetColumn(0).GetHashCode(), GetColumn(1).GetHashCode(), GetColumn(2).GetHashCode(), GetColumn(3).GetHashCode());
-
-        /// <summary>Four tab-separated rows, five decimals each.</summary>
-        public override string ToString()
-        {
-            var sb = new System.Text.StringBuilder();
-            for (int r = 0; r < 4; r++)
-            {
-                for (int c = 0; c < 4; c++)
-                {
-                    if (c > 0)
-                        sb.Append('\t');
-                    sb.Append(this[r, c].ToString("F5", CultureInfo.InvariantCulture));
-                }
-                sb.Append('\n');
-            }
-            return sb.ToString();
         }
 
         // ---- helpers ------------------------------------------------------------------------

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Quaternion (Unity engine): own implementation of the members the game calls.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -12,9 +11,6 @@ namespace UnityEngine
     [Serializable]
     public struct Quaternion : IEquatable<Quaternion>
     {
-        /// <summary>Tolerance of the dot-product comparison used by ==.</summary>
-        public const float kEpsilon = 1e-6f;
-
         public float x;
         public float y;
         public float z;
@@ -31,18 +27,6 @@ namespace UnityEngine
         public static Quaternion identity => new Quaternion(0f, 0f, 0f, 1f);
 
         // ---- construction ------------------------------------------------------------------
-
-        /// <summary>Rotation of <paramref name="angle"/> degrees about <paramref name="axis"/> (normalised here).</summary>
-        public static Quaternion AngleAxis(float angle, Vector3 axis)
-        {
-            double ax = axis.x, ay = axis.y, az = axis.z;
-            double len = Math.Sqrt(ax * ax + ay * ay + az * az);
-            if (len < 1e-12)
-                return identity;
-            double half = angle * (Math.PI / 180.0) * 0.5;
-            double s = Math.Sin(half) / len;
-            return new Quaternion((float)(ax * s), (float)(ay * s), (float)(az * s), (float)Math.Cos(half));
-        }
 
         /// <summary>Rotation by z degrees about Z, then x about X, then y about Y.</summary>
         public static Quaternion Euler(float x, float y, float z)
@@ -133,43 +117,6 @@ namespace UnityEngine
             return new Quaternion((float)(qx / n), (float)(qy / n), (float)(qz / n), (float)(qw / n));
         }
 
-        /// <summary>Constant-speed interpolation along the shorter arc; t clamped to [0, 1].</summary>
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            double ax = a.x, ay = a.y, az = a.z, aw = a.w;
-            double bx = b.x, by = b.y, bz = b.z, bw = b.w;
-            double na = Math.Sqrt(ax * ax + ay * ay + az * az + aw * aw);
-            double nb = Math.Sqrt(bx * bx + by * by + bz * bz + bw * bw);
-            if (na < 1e-30 || nb < 1e-30)
-                return identity;
-            ax /= na; ay /= na; az /= na; aw /= na;
-            bx /= nb; by /= nb; bz /= nb; bw /= nb;
-            double cos = ax * bx + ay * by + az * bz + aw * bw;
-            if (cos < 0.0)
-            {
-                cos = -cos;
-                bx = -bx; by = -by; bz = -bz; bw = -bw;
-            }
-            double wa, wb;
-            if (cos > 0.9999)
-            {
-                // Nearly identical: the linear blend is accurate and avoids dividing by sin(~0).
-                wa = 1.0 - t;
-                wb = t;
-            }
-            else
-            {
-                double theta = Math.Acos(Math.Min(cos, 1.0));
-                double sin = Math.Sin(theta);
-                wa = Math.Sin((1.0 - t) * theta) / sin;
-                wb = Math.Sin(t * theta) / sin;
-            }
-            double qx = ax * wa + bx * wb, qy = ay * wa + by * wb, qz = az * wa + bz * wb, qw = aw * wa + bw * wb;
-            double n = Math.Sqrt(qx * qx + qy * qy + qz * qz + qw * qw);
-            return new Quaternion((float)(qx / n), (float)(qy / n), (float)(qz / n), (float)(qw / n));
-        }
-
         // ---- operators ----------------------------------------------------------------------
 
         /// <summary>Composition: the result applies <paramref name="rhs"/> first, then <paramref name="lhs"/>.</summary>
@@ -199,19 +146,7 @@ namespace UnityEngine
                 (float)(vz + qw * tz + (qx * ty - qy * tx)));
         }
 
-        /// <summary>Approximate comparison: equal when the dot product exceeds 1 - 1e-6.</summary>
-        public static bool operator ==(Quaternion lhs, Quaternion rhs) => Dot(lhs, rhs) > 1f - kEpsilon;
-        public static bool operator !=(Quaternion lhs, Quaternion rhs) => !(lhs == rhs);
-
         public bool Equals(Quaternion other) => x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w);
-        public override bool Equals(object other) => other is Quaternion q && Equals(q);
-        public override int GetHashCode() => HashCode.Combine(x, y, z, w);
-
-        public override string ToString() => ToString("F1");
-
-        public string ToString(string format) =>
-            "(" + x.ToString(format, CultureInfo.InvariantCulture) + ", " + y.ToString(format, CultureInfo.InvariantCulture) +
-            ", " + z.ToString(format, CultureInfo.InvariantCulture) + ", " + w.ToString(format, CultureInfo.InvariantCulture) + ")";
 
         // ---- helpers ------------------------------------------------------------------------
 

@@ -28,10 +28,5 @@ namespace UnityEngine
             get => m_Direction;
             set => m_Direction = value.normalized;
         }
-
-        /// <summary>Point at <paramref name="distance"/> units along the ray.</summary>
-        public Vector3 GetPoint(float distance) => m_Origin + m_Direction * distance;
-
-        public override string ToString() => "Origin: " + m_Origin + ", Dir: " + m_Direction;
     }
 }

@@ -8,7 +8,6 @@ namespace UnityEngine
     public sealed class Light : Behaviour
     {
         public float intensity = 1f;
-        public Color color = Color.white;
     }
 
     public sealed class Projector : Behaviour

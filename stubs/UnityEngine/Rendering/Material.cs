@@ -29,7 +29,6 @@ namespace UnityEngine
             set { m_CustomRenderQueue = value; }
         }
 
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
         static string N(int id) { return Shader.IDToName(id); }
@@ -50,21 +49,11 @@ namespace UnityEngine
         public void SetFloat(int nameID, float value) { SetFloat(N(nameID), value); }
         public float GetFloat(string name) { return m_Floats.TryGetValue(name, out float f) ? f : 0f; }
         public float GetFloat(int nameID) { return GetFloat(N(nameID)); }
-        public void SetInt(string name, int value) { SetFloat(name, value); }
         public void SetInt(int nameID, int value) { SetFloat(nameID, value); }
-        public int GetInt(string name) { return (int)GetFloat(name); }
-        public int GetInt(int nameID) { return GetInt(N(nameID)); }
 
         // ---- vectors ----
         public void SetVector(string name, Vector4 value) { m_Vectors[name] = value; }
         public void SetVector(int nameID, Vector4 value) { SetVector(N(nameID), value); }
-        public Vector4 GetVector(string name)
-        {
-            if (m_Vectors.TryGetValue(name, out Vector4 v)) return v;
-            if (m_Colors.TryGetValue(name, out Color c)) return new Vector4(c.r, c.g, c.b, c.a);
-            return Vector4.zero;
-        }
-        public Vector4 GetVector(int nameID) { return GetVector(N(nameID)); }
 
         // ---- textures ----
         public void SetTexture(string name, Texture value) { m_Textures[name] = value; }
@@ -72,19 +61,13 @@ namespace UnityEngine
         public Texture GetTexture(string name) { return m_Textures.TryGetValue(name, out Texture t) ? t : null; }
         public Texture GetTexture(int nameID) { return GetTexture(N(nameID)); }
         public void SetTextureOffset(string name, Vector2 value) { m_Offsets[name] = value; }
-        public Vector2 GetTextureOffset(string name) { return m_Offsets.TryGetValue(name, out Vector2 v) ? v : Vector2.zero; }
 
         // ---- keywords and tags ----
         public void EnableKeyword(string keyword) { m_Keywords.Add(keyword); }
         public void DisableKeyword(string keyword) { m_Keywords.Remove(keyword); }
-        public bool IsKeywordEnabled(string keyword) { return m_Keywords.Contains(keyword); }
         public void SetOverrideTag(string tag, string val)
         {
             if (string.IsNullOrEmpty(val)) m_Tags.Remove(tag); else m_Tags[tag] = val;
-        }
-        public string GetTag(string tag, bool searchFallbacks, string defaultValue)
-        {
-            return m_Tags.TryGetValue(tag, out string v) ? v : defaultValue;
         }
 
         void CopyInto(Material to)

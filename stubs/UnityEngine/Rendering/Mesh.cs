@@ -46,8 +46,6 @@ namespace UnityEngine
         [SerializeField] Mesh m_Mesh;
         [NonSerialized] Mesh m_Own;
 
-        public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; } }
-
         /// <summary>The filter's own mesh: a copy of the shared one made on first use (a new empty one if none).</summary>
         public Mesh mesh
         {

@@ -71,42 +71,10 @@ namespace UnityEngine
             m_Instances.Add(copy);
             return copy;
         }
-
-        /// <summary>The box in the object's own space that the renderer covers.</summary>
-        internal virtual Bounds LocalBounds { get { return new Bounds(Vector3.zero, Vector3.zero); } }
-        internal virtual Transform BoundsSpace { get { return transform; } }
-
-        /// <summary>The world-space box around LocalBounds.</summary>
-        public Bounds bounds
-        {
-            get
-            {
-                Bounds lb = LocalBounds;
-                Transform t = BoundsSpace ?? transform;
-                Matrix4x4 m = t.localToWorldMatrix;
-                Vector3 c = lb.center, h = lb.extents;
-                Vector3 min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue), max = -min;
-                for (int i = 0; i < 8; i++)
-                {
-                    Vector3 p = m.MultiplyPoint3x4(c + new Vector3((i & 1) == 0 ? -h.x : h.x, (i & 2) == 0 ? -h.y : h.y, (i & 4) == 0 ? -h.z : h.z));
-                    min = Vector3.Min(min, p); max = Vector3.Max(max, p);
-                }
-                return new Bounds((min + max) * 0.5f, max - min);
-            }
-        }
     }
 
     public class MeshRenderer : Renderer
     {
-        internal override Bounds LocalBounds
-        {
-            get
-            {
-                MeshFilter f = GetComponent<MeshFilter>();
-                Mesh mesh = f != null ? f.sharedMesh : null;
-                return mesh != null ? mesh.bounds : base.LocalBounds;
-            }
-        }
     }
 
     public class SkinnedMeshRenderer : Renderer
@@ -115,8 +83,5 @@ namespace UnityEngine
         public Transform[] bones = new Transform[0];
         public Transform rootBone;
         public Bounds localBounds;
-
-        internal override Bounds LocalBounds { get { return localBounds; } }
-        internal override Transform BoundsSpace { get { return rootBone != null ? rootBone : transform; } }
     }
 }

@@ -16,10 +16,6 @@ namespace UnityEngine
 
         public Texture2D texture { get { return m_Texture; } }
         public Rect rect { get { return m_Rect; } }
-        public Rect textureRect { get { return m_Rect; } }
-        /// <summary>The pivot in pixels from the rectangle's lower-left corner.</summary>
-        public Vector2 pivot { get { return m_Pivot; } }
-        public float pixelsPerUnit { get { return m_PixelsPerUnit; } }
 
         /// <summary>pivot is normalised (0..1) within rect, as in Unity.</summary>
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
@@ -42,30 +38,12 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-
-        internal override Bounds LocalBounds
-        {
-            get
-            {
-                if (sprite == null) return base.LocalBounds;
-                Rect r = sprite.rect;
-                float ppu = sprite.pixelsPerUnit <= 0f ? 100f : sprite.pixelsPerUnit;
-                Vector3 size = new Vector3(r.width / ppu, r.height / ppu, 0f);
-                Vector3 center = new Vector3((r.width * 0.5f - sprite.pivot.x) / ppu, (r.height * 0.5f - sprite.pivot.y) / ppu, 0f);
-                return new Bounds(center, size);
-            }
-        }
     }
 
     public sealed class LineRenderer : Renderer
     {
         [SerializeField] Vector3[] m_Positions = new Vector3[2];
 
-        public int positionCount
-        {
-            get { return m_Positions.Length; }
-            set { Array.Resize(ref m_Positions, Math.Max(0, value)); }
-        }
         public void SetPosition(int index, Vector3 position)
         {
             if (index < 0 || index >= m_Positions.Length)
@@ -74,10 +52,6 @@ namespace UnityEngine
                 return;
             }
             m_Positions[index] = position;
-        }
-        public Vector3 GetPosition(int index)
-        {
-            return index >= 0 && index < m_Positions.Length ? m_Positions[index] : Vector3.zero;
         }
     }
 
