@@ -63,14 +63,13 @@ namespace UnityEngine
     {
         public int depth;
         public RenderTextureFormat format;
-        [NonSerialized] bool m_Created;
         public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
         {
             m_Width = width; m_Height = height; this.depth = depth; this.format = format;
         }
-        public bool Create() { m_Created = true; return true; }
-        public void Release() { m_Created = false; }
+        public bool Create() { return true; }
+        public void Release() { }
         public RenderBuffer colorBuffer { get { return new RenderBuffer { m_Owner = this }; } }
         public RenderBuffer depthBuffer { get { return new RenderBuffer { m_Owner = this, m_Depth = true }; } }
         public static RenderTexture active;
