@@ -82,11 +82,7 @@ namespace Game.Tests
 		{
 			GameRunner g = Opening(out StringWriter log);
 			Until(g, () => Line(0).PutScliptNo == 13 && M.mMsgWnd.MsgText.text.Length > 2, 200, "narration typing");
-			g.Execute("press Joystick1Button6");
-			g.Execute("wait 1");
-			Assert.Contains("comic0000 Skip 15", log.ToString());
-			Assert.False(M.mMsgWnd.ShowFlg);
-			Assert.True(M.FVTMgr.SearchFVT(1).ChkFlg(FVT_Mgr.FTV_FLG_END_WAIT));
+			SkipEndsTheCutIn(g, log, "comic0000 Skip 15", 1);
 			Until(g, () => Line(0).IsEnd, 120, "opening ended without the accelerate key");
 			Assert.True(M.FlgChk(Define.MGR_FLG_RACE_START));
 		}
@@ -98,12 +94,19 @@ namespace Game.Tests
 		{
 			GameRunner g = Race(out StringWriter log);
 			Until(g, () => Line(1).IsStart && M.mMsgWnd.MsgText.text.Length > 2, 900, "cut-in typing");
+			SkipEndsTheCutIn(g, log, "comic0001 Skip 6", 2);
+			Until(g, () => Line(1).IsEnd, 10, "event script ended");
+		}
+
+		// The skip key: the script jumps to its skip point (logged), the message is hidden and the
+		// cut-in is ending.
+		static void SkipEndsTheCutIn(GameRunner g, StringWriter log, string skipped, int fvt)
+		{
 			g.Execute("press Joystick1Button6");
 			g.Execute("wait 1");
-			Assert.Contains("comic0001 Skip 6", log.ToString());
+			Assert.Contains(skipped, log.ToString());
 			Assert.False(M.mMsgWnd.ShowFlg);
-			Assert.True(M.FVTMgr.SearchFVT(2).ChkFlg(FVT_Mgr.FTV_FLG_END_WAIT));
-			Until(g, () => Line(1).IsEnd, 10, "event script ended");
+			Assert.True(M.FVTMgr.SearchFVT(fvt).ChkFlg(FVT_Mgr.FTV_FLG_END_WAIT));
 		}
 
 		[Fact]

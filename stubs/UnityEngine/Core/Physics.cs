@@ -228,16 +228,16 @@ namespace UnityEngine
         {
             Vector3[] ua = Axes(a, out Vector3 ha), ub = Axes(b, out Vector3 hb);
             Vector3 d = a.transform.localToWorldMatrix.MultiplyPoint3x4(a.LocalCenter) - b.transform.localToWorldMatrix.MultiplyPoint3x4(b.LocalCenter);
-            List<Vector3> test = new List<Vector3>(ua);
-            test.AddRange(ub);
-            foreach (Vector3 x in ua) foreach (Vector3 y in ub) test.Add(Vector3.Cross(x, y));
-            foreach (Vector3 n in test)
+            bool Parts(Vector3 n)
             {
-                if (n.sqrMagnitude < 1e-9f) continue;
+                if (n.sqrMagnitude < 1e-9f) return false;
                 float ra = 0f, rb = 0f;
                 for (int i = 0; i < 3; i++) { ra += ha[i] * Mathf.Abs(Vector3.Dot(ua[i], n)); rb += hb[i] * Mathf.Abs(Vector3.Dot(ub[i], n)); }
-                if (Mathf.Abs(Vector3.Dot(d, n)) > ra + rb) return false;
+                return Mathf.Abs(Vector3.Dot(d, n)) > ra + rb;
             }
+            for (int i = 0; i < 3; i++)
+                if (Parts(ua[i]) || Parts(ub[i])) return false;
+            foreach (Vector3 x in ua) foreach (Vector3 y in ub) if (Parts(Vector3.Cross(x, y))) return false;
             return true;
         }
         static Vector3[] Axes(Collider c, out Vector3 half)
