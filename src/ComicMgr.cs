@@ -336,8 +336,7 @@ public class ComicMgr : ClassBase {
 	}
 
 	/// <summary>
-	/// Synchronous version of _LoadStart for editor use. It does no null bundle check before the
-	/// BGM load and no frame yielding.
+	/// Synchronous version of _LoadStart for editor use. It does no frame yielding.
 	/// </summary>
 	public void LoadStart_FromEditer() {
 
@@ -373,6 +372,9 @@ public class ComicMgr : ClassBase {
 					ComicList[i].sc.SEList.Add(se);
 				} else {
 					for (int k = 0; k < ComicSEAB.Count; k++) {
+						if (ComicSEAB[k] == null) {
+							continue;
+						}
 						se = Mgr.Loader.LoadAudioClip(ComicSEAB[k], ComicList[i].sc.SEFileList[j]);
 						if (se != null) {
 							se.name = ComicList[i].sc.SEFileList[j];
@@ -393,11 +395,18 @@ public class ComicMgr : ClassBase {
 					// The loaded BGM is cached in MgrBGMList under the file name, so the next
 					// comic that uses it skips the bundle.
 					AssetBundle	ab = Mgr.Loader.GetAssetBundle("bgm/" + ComicList[i].sc.BGMFileList[j].ToLower());
+					if (ab == null) {
+						Debug.LogError("bgm/" + ComicList[i].sc.BGMFileList[j].ToLower() + " Null!!");
+						continue;
+					}
 
 					bgm = new BGM();
 
 					Mgr.Loader.LoadBGM(ab, bgm);
-					bgm.sound_table.Title = ComicList[i].sc.BGMFileList[j];
+					// An intro/loop bundle has no sound table, so no title is kept for it.
+					if (bgm.sound_table != null) {
+						bgm.sound_table.Title = ComicList[i].sc.BGMFileList[j];
+					}
 					ComicList[i].sc.BGMList[j].BGMData = bgm;
 					MgrBGMList.Add(bgm);
 
@@ -477,6 +486,7 @@ public class ComicMgr : ClassBase {
 					for (int a = 0; a < ComicSEAB.Count; a++) {
 						if (ComicSEAB[a] == null) {
 							Debug.LogError("AssetBundle Null!! " + ComicList[i].sc.SEFileList[se]);
+							continue;
 						}
 						ac = Mgr.Loader.LoadAudioClip(ComicSEAB[a], ComicList[i].sc.SEFileList[se]);
 						if (ac != null) {
@@ -667,7 +677,9 @@ public class ComicMgr : ClassBase {
 
 		for (int i = 0; i < ComicImageAB.Count; i++) {
 
-			ComicImageAB[i].Unload(flg);
+			if (ComicImageAB[i] != null) {
+				ComicImageAB[i].Unload(flg);
+			}
 
 			if (Time.realtimeSinceStartup - t >= 0.016f) {
 				yield return null;
@@ -677,7 +689,9 @@ public class ComicMgr : ClassBase {
 
 		for (int i = 0; i < ComicSEAB.Count; i++) { 
 
-			ComicSEAB[i].Unload(flg);
+			if (ComicSEAB[i] != null) {
+				ComicSEAB[i].Unload(flg);
+			}
 
 			if (Time.realtimeSinceStartup - t >= 0.016f) {
 				yield return null;
@@ -796,9 +810,11 @@ public class ComicMgr : ClassBase {
 	//指定したアセットバンドルからデータを読む
 	public bool Open(string asset_name, int script_no) {
 
-		// Create is a coroutine, so calling it without StartCoroutine runs none of its body.
+		// Create is a coroutine; it is run through here so the page prefab is there for ReadComic.
 		if (!IsCreate) {
-			Create();
+			IEnumerator	c = Create();
+			while (c.MoveNext()) {
+			}
 		}
 
 		// "D4" pads the number to four digits, so script 7 becomes "comic0007".

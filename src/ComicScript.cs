@@ -675,9 +675,8 @@ public class Define
     public static ulong Flg(byte flg1, byte flg2, byte flg3, byte flg4)
     {
         // Packs four bytes little-endian into the low 32 bits, e.g. Flg(1,2,3,4) gives 0x04030201.
-        // Each byte is widened to int before shifting, so flg4 values of 0x80 and above set bit 31
-        // of an int, which goes negative and sign-extends through the cast to ulong.
-        return (ulong)( flg1 | flg2<<8 | flg3<<16 | flg4<<24 );
+        // The int is read as unsigned first, so a flg4 of 0x80 and above sets no bit past 31.
+        return (ulong)(uint)( flg1 | flg2<<8 | flg3<<16 | flg4<<24 );
     }
     /// <summary>
     /// Inverse of the packing overload: flg1 is the lowest byte and flg4 the byte at bits 24 to 31.

@@ -294,8 +294,15 @@ public class FVT : MonoBehaviour
 		FaceTex.uvRect = uv_rect;
 		FaceTex.MakePixelPerfect();
 
-		FaceTex.width = (int)(FaceSize.x * (uv_rect.width - uv_rect.x));
-		FaceTex.height = (int)(FaceSize.y * (uv_rect.height - uv_rect.y));
+		// The shown part of the texture at one texel a pixel: FaceSize once the face has settled.
+		Vector2 tex_size = new Vector2(1, 1);
+		if(FaceTex.mainTexture != null)
+		{
+			tex_size.x = FaceTex.mainTexture.width;
+			tex_size.y = FaceTex.mainTexture.height;
+		}
+		FaceTex.width = Mathf.RoundToInt(tex_size.x * uv_rect.width);
+		FaceTex.height = Mathf.RoundToInt(tex_size.y * uv_rect.height);
 	}
 
 	private void UpdateAlpha()

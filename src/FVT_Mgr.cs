@@ -357,7 +357,7 @@ public class FVT_Mgr : ClassBase
 
 		fvt.StartFVT(cutin_speed, prev);
 
-		if(fvt.Msg!=null && fvt.Msg.Length>1)
+		if(fvt.Msg!=null && fvt.Msg.Length>0)
 		{
 			mMsgWnd.SetMsg(fvt.Msg);
 		}

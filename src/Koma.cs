@@ -100,6 +100,7 @@ public class Koma : MonoBehaviour
 		if(!IsShake)
 		{
 			ShakeOffset = Vector2.zero;
+			ShakeObject.transform.localPosition = Vector3.zero;
 		}
 	}
 	

@@ -129,11 +129,11 @@ public class MsgWnd : ClassBase
 		}
 		
 		MsgText.text = mMsg.Substring(0,MsgPos);		
-		// When a '[' is revealed, up to 16 more characters are revealed together so that an inline
-		// markup tag never shows half-typed.
-		if(MsgText.text[MsgText.text.Length-1]=='[')
+		// When a '[' is revealed, up to 16 more characters (no more than the text has) are revealed
+		// together so that an inline markup tag never shows half-typed.
+		if(MsgText.text.Length>0 && MsgText.text[MsgText.text.Length-1]=='[')
 		{
-			for(int i=0;i<16;i++)
+			for(int i=0;i<16 && MsgPos<mMsg.Length;i++)
 			{
 				MsgPos++;
 				MsgText.text = mMsg.Substring(0,MsgPos);
@@ -300,7 +300,8 @@ public class MsgWnd : ClassBase
 			}
 		}
 		
-		MsgText.text = mMsg.Substring(0,MsgPos);	
+		// A text that starts with a tag has no character to show yet.
+		MsgText.text = mMsg.Substring(0,(int)Mathf.Min(MsgPos,mMsg.Length));	
 		
 		if(MsgPos<mMsg.Length)
 		{

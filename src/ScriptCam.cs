@@ -448,6 +448,7 @@ public class ScriptCam : ClassBase
             if (!ScriptCamList[0].target_offset.IsStop())
             {
                 ScriptCamList[0].target_offset.UpDate(t);
+                CamTargetOffset[0].localPosition = ScriptCamList[0].target_offset.Get();
             }
         }
         if (CamPer.Get() != 0.0f || TargetCamPer.Get() != 0.0f)
@@ -455,6 +456,7 @@ public class ScriptCam : ClassBase
             if (!ScriptCamList[1].target_offset.IsStop())
             {
                 ScriptCamList[1].target_offset.UpDate(t);
+                CamTargetOffset[1].localPosition = ScriptCamList[1].target_offset.Get();
             }
         }
         CamPos.position = KoteiCamTrans.position ;

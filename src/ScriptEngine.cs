@@ -364,8 +364,7 @@ public class ScriptEngine : ClassBase
 		case 57:
 			sc_line.End();
 			break;
-		// Jumps to the label, then advances once more. GotoLabel already points past the label, so
-		// this also skips the command that comes straight after it.
+		// Jumps to the label, then advances past it.
 		case 194:
 			GotoLabel(sc_line, scriptCmdData.cmd_param[0].ToString());
 			Inq(sc_line);
@@ -612,8 +611,8 @@ public class ScriptEngine : ClassBase
 			Inq(sc_line);
 			return false;
 		}
-		// Branches on the train's org type. With no train, the else label is taken. Unlike 194,
-		// this jumps with no extra advance.
+		// Branches on the train's org type. With no train, the else label is taken. As 194, it
+		// goes on past the label.
 		case 195:
 		{
 			TrainOrg trainOrg = Mgr.GetTrainOrg((int)scriptCmdData.cmd_param[0]);
@@ -622,11 +621,13 @@ public class ScriptEngine : ClassBase
 				if (trainOrg.mBtlTrain.OrgInfo.Org == (Define.eOrg)scriptCmdData.cmd_param[1])
 				{
 					GotoLabel(sc_line, scriptCmdData.cmd_param[2].ToString());
+					Inq(sc_line);
 					return false;
 				}
 			}
 
 			GotoLabel(sc_line, scriptCmdData.cmd_param[3].ToString());
+			Inq(sc_line);
 			return false;
 		}
 		case 480:
@@ -1809,7 +1810,8 @@ public class ScriptEngine : ClassBase
 
 	/// <summary>
 	/// Searches forward only, from the current command, for a 193 label with this text. It sets the
-	/// position just after the label. With no match, the position stays where it was.
+	/// position on the label, so the caller's Inq goes on with the command after it. With no match,
+	/// the position stays where it was.
 	/// </summary>
 	private void GotoLabel(ScriptLine sc_line, string label)
 	{
@@ -1817,7 +1819,7 @@ public class ScriptEngine : ClassBase
 		{
 			if (sc_line.sc.ScriptCmdList[i].cmd == 193 && sc_line.sc.ScriptCmdList[i].pStr[0] == label)
 			{
-				sc_line.PutScliptNo = i + 1;
+				sc_line.PutScliptNo = i;
 				break;
 			}
 		}

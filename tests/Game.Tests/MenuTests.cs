@@ -35,6 +35,21 @@ namespace Game.Tests
 			Step(g, "mouse 960 540;hold Mouse0;wait 2;mouse 1200 540;wait 2;release Mouse0", 0, "体験版を遊びます");
 		}
 
+		// The window types these out to the end: a '[' near the end with no ']' after it, and a
+		// text that starts with a tag.
+		[Theory]
+		[InlineData("注意[", "注意[")]
+		[InlineData("<WAIT001>注意", "注意")]
+		public void MessageTypesOutWhole(string msg, string shown)
+		{
+			GameRunner g = TestGame.Menu(out StringWriter log);
+			MsgWnd w = cGameMgr.Instance.mMsgWnd;
+			w.SetMsg(msg);
+			TestGame.Until(g, () => w.IsEnd(), 120, "typed out");
+			Assert.Equal(shown, w.MsgText.text);
+			Assert.DoesNotContain("Exception", log.ToString());
+		}
+
 		[Fact]
 		public void ConfirmWithSpeedUpKeyAndBackWithEscape()
 		{

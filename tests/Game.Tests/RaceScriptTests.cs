@@ -198,25 +198,97 @@ namespace Game.Tests
 			Assert.DoesNotContain("Exception", log.ToString());
 		}
 
+		// A script of these commands (number, then params; 193's label text is its param), started.
+		static ScriptLine Script(params float[][] cmds)
+		{
+			ComicScript sc = new ComicScript { ScriptNo = 9, IsLoad = true };
+			sc.CreateCmd(cmds.Length);
+			for (int i = 0; i < cmds.Length; i++)
+			{
+				float[] p = cmds[i][1..];
+				sc.SetScriptCmd(i, (short)cmds[i][0], (byte)p.Length, p, cmds[i][0] == 193 ? new[] { p[0].ToString() } : null);
+			}
+			ScriptLine line = UnityEngine.Object.Instantiate(M.mComicMgr.ScriptPagePrefab).GetComponent<ScriptLine>();
+			line.sc = sc;
+			M.mComicMgr.ComicList.Add(line);
+			line.StartScript();
+			return line;
+		}
+
 		// A camera hand-over to a train that does not exist ends the script and leaves the camera
 		// on what it was following.
 		[Fact]
 		public void CameraToAMissingTrain_EndsTheScriptAndKeepsTheCamera()
 		{
 			GameRunner g = Race(out StringWriter log);
-			ComicScript sc = new ComicScript { ScriptNo = 9, IsLoad = true };
-			sc.CreateCmd(2);
-			sc.SetScriptCmd(0, 472, 1, new float[] { 5 }, null);
-			sc.SetScriptCmd(1, 57, 0, new float[0], null);
-			ScriptLine line = UnityEngine.Object.Instantiate(M.mComicMgr.ScriptPagePrefab).GetComponent<ScriptLine>();
-			line.sc = sc;
-			M.mComicMgr.ComicList.Add(line);
-			line.StartScript();
+			ScriptLine line = Script(new float[] { 472, 5 }, new float[] { 57 });
 			g.Execute("wait 3");
 			Assert.True(line.IsEnd);
 			Assert.Equal(0, line.PutScliptNo);
 			Assert.Equal(-1, Engine.ScCamTrain);
 			Assert.DoesNotContain("Exception", log.ToString());
+		}
+
+		// A goto goes on with the command right after its label (here the end).
+		[Fact]
+		public void GotoRunsTheCommandAfterTheLabel()
+		{
+			GameRunner g = Race(out _);
+			ScriptLine line = Script(new float[] { 194, 1 }, new float[] { 193, 1 }, new float[] { 57 }, new float[] { 67, 600 });
+			g.Execute("wait 2");
+			Assert.True(line.IsEnd);
+			Assert.Equal(2, line.PutScliptNo);
+		}
+
+		// The fixed camera on both trains (315) eases its look-at point to the target offset (301).
+		[Fact]
+		public void PointCamera_TheTargetOffsetEasesIn()
+		{
+			GameRunner g = Race(out _);
+			Engine.mScriptCam.KoteiCamTrans = new GameObject("kotei").transform;		// as 316 sets it
+			Script(new float[] { 315, 0, 1 }, new float[] { 301, 0, 0, 4, 0, 0, 30 }, new float[] { 67, 600 });
+			g.Execute("wait 40");
+			Assert.Equal(4f, Engine.mScriptCam.CamTargetOffset[0].localPosition.y, 3);
+		}
+
+		// A comic image bundle that does not open leaves the panels blank; the load still ends.
+		[Fact]
+		public void AMissingImageBundle_TheLoadEndsAndTheCutInsAreThere()
+		{
+			string root = TestGame.CopyProject("race-noimg");
+			Directory.Delete(Path.Combine(root, "InGameData", "comic_img.den"), true);
+			StringWriter log = new StringWriter();
+			GameRunner g = new GameRunner(root, log);
+			g.LoadScene();
+			g.Execute("wait 400");
+			g.Execute("press Return");
+			Until(g, () => M.mComicMgr.ComicList.Count > 0 && Line(0).IsStart, 300, "opening started");
+			Assert.NotNull(M.FVTMgr.SearchFVT(1));
+			Assert.DoesNotContain("Exception", log.ToString());
+		}
+
+		// A face rect half the texture's size shows that half at one texel a pixel.
+		[Fact]
+		public void AHalfTextureFaceShowsAtItsRectSize()
+		{
+			TestGame.Menu(out _);
+			FVT fvt = UnityEngine.Object.Instantiate(M.FVTMgr.mFVT);
+			Sprite sp = Sprite.Create(new Texture2D(256, 128), new Rect(0, 0, 256, 128), new Vector2(0.5f, 0.5f));
+			fvt.Create(new FVTData { FVTNo = 9, FaceNo = 0, r = new Rect(0, 0, 128, 64) }, sp, null);
+			Assert.Equal(128, fvt.FaceTex.width);
+			Assert.Equal(64, fvt.FaceTex.height);
+		}
+
+		// Open reads a script from its bundle folder before anything has created the comic pages.
+		[Fact]
+		public void OpenBeforeCreate_ReadsTheScript()
+		{
+			TestGame.Menu(out _);
+			ComicMgr c = new GameObject("comic").AddComponent<ComicMgr>();
+			c.Mgr = M;
+			c.ComicKomaTree = new GameObject("tree");
+			Assert.True(c.Open("comic", 1));
+			Assert.Equal(11, c.ComicList[0].sc.ScriptCmdList.Length);
 		}
 
 		// Tag.ChkStr copies the text up to a tag and says where to go on; the next call starts
