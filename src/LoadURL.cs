@@ -20,7 +20,9 @@ public class LoadURL : MonoBehaviour {
 		while(LoadingFlg){ yield return null; }
 		LoadingFlg = true;
 		WWW www = new WWW("http://www.downloads.example/d5/"+data_path);
-		while(!www.isDone)
+		// The error is set only once the request is done, so a done request with an error goes
+		// round once more to reach the error branch.
+		while(!www.isDone || www.error != null)
 		{
 			// On error LoadingFlg is cleared before Err is called, so the next queued load can
 			// start.
