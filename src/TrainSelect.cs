@@ -156,6 +156,7 @@ public class TrainSelect : ClassBase {
 	}
 	public	void Show2P(int no)
 	{
+		TrainSelectList[1].TrainList[Train2PNo].gameObject.SetActive(false);
 		Train2PNo = no;
 
 		IconList[no].Select(1);

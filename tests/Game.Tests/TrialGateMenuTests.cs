@@ -84,6 +84,8 @@ namespace Game.Tests
 			Assert.True(trains.TrainSelectList[0].TrainList[0].gameObject.activeSelf);
 			Assert.True(trains.TrainSelectList[1].TrainList[1].gameObject.activeSelf);
 			Assert.Equal(8f, trains.TrainPos[0].localPosition.z, 3);
+			trains.Show2P(3);
+			Assert.True(trains.TrainSelectList[1].TrainList[3].gameObject.activeSelf && !trains.TrainSelectList[1].TrainList[1].gameObject.activeSelf);
 
 			SE.lastOneShot = null;
 			MouseOn(g, trains.IconList[2]);
