@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// アセットバンドル読み込みクラス
@@ -70,9 +71,9 @@ public class cAssetLoader : ClassBase
 
 			bgm.sound_table = new SoundTable ();
 			bgm.sound_table.Title = table [0];
-			bgm.sound_table.StartTime = float.Parse (table [1]);
-			bgm.sound_table.LoopTime = float.Parse (table [2]);
-			bgm.sound_table.EndTime = float.Parse (table [3]);
+			bgm.sound_table.StartTime = float.Parse (table [1], CultureInfo.InvariantCulture);
+			bgm.sound_table.LoopTime = float.Parse (table [2], CultureInfo.InvariantCulture);
+			bgm.sound_table.EndTime = float.Parse (table [3], CultureInfo.InvariantCulture);
 
 			bgm.loop = LoadBundle.LoadAsset ("main") as AudioClip;
 
@@ -112,9 +113,9 @@ public class cAssetLoader : ClassBase
 			
 			bgm.sound_table = new SoundTable ();
 			bgm.sound_table.Title = table [0];
-			bgm.sound_table.StartTime = float.Parse (table [1]);
-			bgm.sound_table.LoopTime = float.Parse (table [2]);
-			bgm.sound_table.EndTime = float.Parse (table [3]);
+			bgm.sound_table.StartTime = float.Parse (table [1], CultureInfo.InvariantCulture);
+			bgm.sound_table.LoopTime = float.Parse (table [2], CultureInfo.InvariantCulture);
+			bgm.sound_table.EndTime = float.Parse (table [3], CultureInfo.InvariantCulture);
 			
 			bgm.loop = ab.LoadAsset ("main") as AudioClip;
 			
@@ -158,9 +159,9 @@ public class cAssetLoader : ClassBase
 					moter.moter_clip[i]   = LoadBundle.LoadAsset(clip_num_name) as AudioClip;
 					moter.moter_tbl[i]    = new SoundTable();
 					moter.moter_tbl[i].Title = table[1 +i*4];
-					moter.moter_tbl[i].StartTime = float.Parse(table[2 +i*4]);
-					moter.moter_tbl[i].LoopTime = float.Parse(table[3 +i*4]);
-					moter.moter_tbl[i].EndTime = float.Parse(table[4 +i*4]);
+					moter.moter_tbl[i].StartTime = float.Parse(table[2 +i*4], CultureInfo.InvariantCulture);
+					moter.moter_tbl[i].LoopTime = float.Parse(table[3 +i*4], CultureInfo.InvariantCulture);
+					moter.moter_tbl[i].EndTime = float.Parse(table[4 +i*4], CultureInfo.InvariantCulture);
 				}
 			}
 		}
@@ -192,9 +193,9 @@ public class cAssetLoader : ClassBase
 			return null;
 		}
 		var float_data = ConvertByteToFloat (byte_data);
-		// The clip is created as 2-channel, 44100 Hz and non-streamed, using the decoded sample
-		// count.
-		var clip = AudioClip.Create(file_name, float_data.Length, 2, 44100, false, false);
+		// The clip is created as 2-channel, 44100 Hz and non-streamed; the samples are interleaved,
+		// so its length is half their count.
+		var clip = AudioClip.Create(file_name, float_data.Length / 2, 2, 44100, false, false);
 		
 		if (clip != null) {
 			clip.SetData (float_data, 0);
@@ -331,6 +332,7 @@ public class cAssetLoader : ClassBase
 		IsLoad = false;
 
 		
+		if (asset == null) { return null; }
 		return asset.bytes;
 	}
 	public byte[] LoadByte_Direct(string path) {
@@ -461,6 +463,7 @@ public class cAssetLoader : ClassBase
 	public Sprite LoadSprite(string asset_name, string file_name, FilterMode fil)
 	{
 		Texture2D tex2d = LoadTex (asset_name, file_name, fil);
+		if (tex2d == null) { return null; }
 		// The sprite covers the whole texture with a centred pivot.
 		return Sprite.Create(tex2d, new Rect(0, 0, tex2d.width, tex2d.height), new Vector2(0.5f, 0.5f));	
 	}
@@ -468,6 +471,7 @@ public class cAssetLoader : ClassBase
 	public Sprite LoadSprite(TextAsset t, FilterMode fil)
 	{
 		Texture2D tex2d = LoadTex (t, fil);
+		if (tex2d == null) { return null; }
 		return Sprite.Create(tex2d, new Rect(0, 0, tex2d.width, tex2d.height), new Vector2(0.5f, 0.5f));	
 	}
 	
