@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -76,6 +77,49 @@ namespace Game.Tests
 			Assert.Null(cGameMgr.Instance.SoundMgr.SelectSE);
 			Assert.NotNull(cGameMgr.Instance.SoundMgr.BtlSE_Breake);
 			Assert.NotNull(cGameMgr.Instance.mMenuSceneMgr);
+		}
+
+		// A clip missing from its bundle is read from the loose file beside it: interleaved stereo
+		// floats, so 8 samples are 4 frames.
+		[Fact]
+		public void LooseClipFallbackCountsFramesOfTwoChannels()
+		{
+			string root = TestGame.CopyProject("boot-looseclip");
+			Directory.CreateDirectory(Path.Combine(root, "InGameData", "commonse"));
+			File.WriteAllBytes(Path.Combine(root, "InGameData", "commonse", "loose.ogg"), new byte[32]);
+			Boot(out _, root);
+			cAssetLoader loader = cGameMgr.Instance.Loader;
+			Assert.Equal(4f / 44100, loader.LoadAudioClip(loader.GetAssetBundle("commonse"), "loose").length, 6);
+		}
+
+		// Sound tables are written with dots: a comma locale reads the opening's BGM table the same.
+		[Fact]
+		public void BgmTableReadsTheSameUnderACommaLocale()
+		{
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				TestGame.Opening(out _);
+				Assert.Equal(0.25f, cGameMgr.Instance.mComicMgr.ComicList[0].sc.BGMList[0].BGMData.sound_table.EndTime);
+			}
+			finally { CultureInfo.CurrentCulture = culture; }
+		}
+
+		// The downloader (no network here): a failed request reaches the error callback alone.
+		[Fact]
+		public void FailedDownloadCallsErrNotLoadComp()
+		{
+			EngineLoop.Reset();
+			LoadURL url = new GameObject("url").AddComponent<LoadURL>();
+			string err = null;
+			bool comp = false;
+			url.Err = s => err = s;
+			url.LoadComp = (w, f) => comp = true;
+			url.Load("file_list0.99.txt");
+			for (int i = 0; i < 3; i++) EngineLoop.Frame();
+			Assert.Equal("no network", err);
+			Assert.False(comp || url.LoadingFlg);
 		}
 	}
 }
