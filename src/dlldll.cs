@@ -53,7 +53,7 @@ public class OpenFileName
 		//既定のファイル拡張子
 		defExt = ext;		
 		//Flag関連
-		flags = 0x00080000 | 0x00001000 | 0x00000800 | 0x00000200 | 0x00000008;  
+		flags = 0x00080000 | 0x00001000 | 0x00000800 | 0x00000008;  
 	}
 	//存在しないファイル名が入力されたら、自動的に追加する 上書きのとき警告を出す
 	public void SetSaveAs(string filter,string ext)
