@@ -39,8 +39,9 @@ public class ChangeMeshTex : ClassBase {
         if (tex != null) {
             // A matching material name overrides MatIndex and is stored back for later calls.
             if (MatName != null && MatName.Length > 0) {
-                for (int i = 0; i < Target.materials.Length; i++) {
-                    if (Target.materials[i].name.CompareTo(MatName) == 0) {
+                Material[] mats = Target != null ? Target.materials : Target2.materials;
+                for (int i = 0; i < mats.Length; i++) {
+                    if (mats[i].name.CompareTo(MatName) == 0) {
                         MatIndex = i;
                         break;
                     }
@@ -75,11 +76,10 @@ public class ChangeMeshTex : ClassBase {
                 if (shader_emission_name != null && shader_emission_name.Length > 1) {
                     mat.SetTexture(shader_emission_name, tex);
                 }
-                if (Target != null) {
-                    Target.materials[MatIndex] = mat;
-                } else if (Target2 != null) {
-                    Target2.materials[MatIndex] = mat;
-                }
+                Renderer r = Target != null ? (Renderer)Target : Target2;
+                Material[] mats = r.sharedMaterials;
+                mats[MatIndex] = mat;
+                r.sharedMaterials = mats;
             }
         } else {
             UnityEngine.Debug.LogError(asset_name + " " + TexName[no] + "LoadErr!!");

@@ -135,7 +135,7 @@ public class FlashObject : MonoBehaviour {
 			if(angle_x >= AngleXY.x || angle_x <= -AngleXY.x
 			|| angle_y >= AngleXY.y || angle_y <= -AngleXY.y)
 			{
-				Ref.gameObject.SetActive(false);
+				if(Ref != null) Ref.gameObject.SetActive(false);
 				for(int j = 0;j < FlashList.Length;j++)
 				{
 					FlashList[j].gameObject.SetActive(false);
@@ -144,7 +144,7 @@ public class FlashObject : MonoBehaviour {
 			}
 			else
 			{
-				Ref.gameObject.SetActive(true);
+				if(Ref != null) Ref.gameObject.SetActive(true);
 				for(int j = 0;j < FlashList.Length;j++)
 				{
 					FlashList[j].gameObject.SetActive(true);

@@ -219,7 +219,8 @@ namespace Game.Tests
 		// ---- scenery lights ------------------------------------------------------------------
 
 		// The lamp on the pole (amb_pole) goes out (its flare's alpha to 0) and comes on again (to
-		// 1) over 0.5 s, through a 1.1 overshoot.
+		// 1) over 0.5 s, through a 1.1 overshoot; it comes on with a camera-direction transform
+		// and no reflection ray too.
 		[Fact]
 		public void FlashObjectHideAndShowLight_TheLampGoesOutAndComesOn()
 		{
@@ -234,6 +235,8 @@ namespace Game.Tests
 			g.Execute("wait 20");
 			Assert.Equal(0f, flare.ShowColor.a);
 			Assert.Equal(0f, flare.mRenderer.material.GetColor(Define.Shader_Color).a);
+			lamp.tCamDir = new GameObject("Dir").transform;
+			lamp.AngleXY = new Vector2(360, 360);
 			Press(g, lamp, "show_light");
 			g.Execute("wait 35");
 			Assert.Equal(1f, flare.ShowColor.a);

@@ -76,6 +76,22 @@ namespace Game.Tests
 			Assert.False(Started());
 		}
 
+		// A car's texture change (ChangeForTex) picked by material name, on a skinned renderer alone.
+		[Fact]
+		public void ChangeMeshTex_ByNameOnASkinnedRendererAlone_SetsTheTexture()
+		{
+			TestGame.Menu(out _);
+			ChangeMeshTex c = new GameObject("Led").AddComponent<ChangeMeshTex>();
+			c.Mgr = cGameMgr.Instance;
+			c.asset_name = "tq300_tex";
+			c.TexName = new[] { "tq300_led" };
+			c.MatName = "Led";
+			c.Target2 = c.gameObject.AddComponent<SkinnedMeshRenderer>();
+			c.Target2.sharedMaterial = new Material(Shader.Find("Standard"));
+			c.Change(0);
+			Assert.NotNull(c.Target2.sharedMaterial.GetTexture("_MainTex"));
+		}
+
 		// Puts train row `train` of [rail_pos] on line `line` (its node kept).
 		static string SetStartLine(string text, int train, int line)
 		{
