@@ -105,8 +105,6 @@ public class DustCamera : MonoBehaviour
 
 		// The chain we'll be using for the blur process.
 
-		RenderTexture.ReleaseTemporary(Buffer);
-
 		// We'll blur in realspace with incrementing distance to create the "glow"
 
 		Material_Dirtiness.SetVector("_Offset", new Vector4(1.0f / ScreenX, 1.0f / ScreenY, 0.0f, 0.0f));
@@ -119,6 +117,7 @@ public class DustCamera : MonoBehaviour
 
 			RenderTexture Temp = RenderTexture.GetTemporary(Space, Chain, 0, SourceRT.format);
 			Graphics.Blit(Buffer, Temp, Material_Dirtiness, (int)Pass.Kawase);//Kawase
+			RenderTexture.ReleaseTemporary(Buffer);
 			Buffer = Temp;
 
 			// Iterations is the most important input, it's the amount of times we'd
@@ -126,8 +125,8 @@ public class DustCamera : MonoBehaviour
 			for (int j = 1; j <= Iterations; j++)
 			{
 				// These determine the extra amount to blur.
-				float width = (BloomSize + j / Iterations) / ScreenX;
-				float height = (BloomSize + j / Iterations) / ScreenY;
+				float width = (BloomSize + (float)j / Iterations) / ScreenX;
+				float height = (BloomSize + (float)j / Iterations) / ScreenY;
 
 				// Vertical. Our chain now is doing the blurring - we blur b each temporary
 				// chain, then return to the original.
@@ -145,7 +144,7 @@ public class DustCamera : MonoBehaviour
 				Temp = New;
 			}
 
-			RenderTexture.ReleaseTemporary(Temp);
+			Buffer = Temp;
 			Material_Dirtiness.SetTexture("_Bloom", Temp);
 		}
 
@@ -156,5 +155,6 @@ public class DustCamera : MonoBehaviour
 		// This is where we compose or base sample and the bloomed version to return
 		// in the framebuffer.
 		Graphics.Blit(SourceRT, mMainCam.m_colorTex, Material_Dirtiness, (int)Pass.Compose);
+		RenderTexture.ReleaseTemporary(Buffer);
 	}
 }

@@ -83,14 +83,16 @@ public class LightCamera : ClassBase {
 	{
 		m_LightCamColorTex.Release();
 		m_LightCamColorTex = null;
+		m_Dust.Release();
+		m_Dust = null;
 		LightCam.targetTexture = null;
 		LightCam.enabled = false;
 	}
 	void OnPreCull()
 	{
 		// Uses the long-distance fog density while this camera renders; OnPostRender puts back the
-		// normal density.
-		if(Mgr.IsFog)
+		// normal density, so only once Create has finished.
+		if(IsInit && Mgr.IsFog)
 		{
 			RenderSettings.fogDensity = Mgr.LongFogDensity;
 		}

@@ -53,7 +53,7 @@ public class RefLightCamera : ClassBase {
 
 	private void OnPreCull()
 	{
-		if(Mgr.IsFog)
+		if(IsInit && Mgr.IsFog)
 		{
 			RenderSettings.fogDensity = Mgr.LongFogDensity;
 		}

@@ -30,6 +30,17 @@ namespace Game.Tests
 			Assert.False(cGameMgr.Instance.mLoadingBar.gameObject.activeSelf);
 		}
 
+		// The light cameras render from the first frame, before the boot's camera setup ends; the
+		// fog density after each frame is the normal one.
+		[Fact]
+		public void FogDensityIsTheNormalOneWhileTheCamerasAreBuilt()
+		{
+			GameRunner g = TestGame.New(out _);
+			g.LoadScene();
+			g.Execute("wait 1");
+			Assert.Equal(cGameMgr.Instance.FogDensity, RenderSettings.fogDensity);
+		}
+
 		[Fact]
 		public void MuseumSlotOnlyPlaysCancelSE()
 		{
