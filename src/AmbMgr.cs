@@ -305,8 +305,10 @@ public class AmbMgr: ClassBase
                         {
                             if (this.AmbList[i].mKoukoku[j] != null && this.AmbList[i].mKoukoku[j].KoukokuType == Define.eKoukoku.e2x1 && this.AmbList[i].mKoukoku[j].Mesh != null && this.AmbList[i].mKoukoku[j].Mesh.materials != null && this.AmbList[i].mKoukoku[j].Mesh.materials.Length > this.AmbList[i].mKoukoku[j].MatIndex)
                             {
-                                UnityEngine.Object.DestroyImmediate(this.AmbList[i].mKoukoku[j].Mesh.materials[this.AmbList[i].mKoukoku[j].MatIndex]);
-                                this.AmbList[i].mKoukoku[j].Mesh.materials[this.AmbList[i].mKoukoku[j].MatIndex] = null;
+                                var o = this.AmbList[i].mKoukoku[j].Mesh.materials;
+                                UnityEngine.Object.DestroyImmediate(o[this.AmbList[i].mKoukoku[j].MatIndex]);
+                                o[this.AmbList[i].mKoukoku[j].MatIndex] = null;
+                                this.AmbList[i].mKoukoku[j].Mesh.materials = o;
                             }
                         }
                     }

@@ -278,8 +278,8 @@ public class MaterialMgr : SingletonMonoBehaviour<MaterialMgr>
 		create_mat.SetTexture(Define.Shader_MainTex,main_tex);
 		create_mat.SetColor(Define.Shader_Color,main_color);
 		
-		create_mat.SetTexture(Define.Shader_EmissionMap,main_tex);
-		create_mat.SetColor(Define.Shader_EmissionColor,main_color);
+		create_mat.SetTexture(Define.Shader_EmissionMap,emission_tex);
+		create_mat.SetColor(Define.Shader_EmissionColor,emission_color);
 
 		create_mat.SetFloat(Define.Shader_Glossiness,smoothess);
 
@@ -422,8 +422,8 @@ public class MaterialMgr : SingletonMonoBehaviour<MaterialMgr>
 		create_mat.SetTexture(Define.Shader_MainTex,main_tex);
 		create_mat.SetColor(Define.Shader_Color,main_color);
 		
-		create_mat.SetTexture(Define.Shader_EmissionMap,main_tex);
-		create_mat.SetColor(Define.Shader_EmissionColor,main_color);
+		create_mat.SetTexture(Define.Shader_EmissionMap,emission_tex);
+		create_mat.SetColor(Define.Shader_EmissionColor,emission_color);
 		
 		//リストに登録して
 		OrgMatList.Add(create_mat);

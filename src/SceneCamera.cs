@@ -116,6 +116,7 @@ public class SceneCamera : MonoBehaviour {
 		{	
 			NoMaskTx.gameObject.SetActive(true);
 			NoMaskTx.texture = RenderTx;
+			UseMaskTx.texture = null;
 			MaskImg.gameObject.SetActive(false);
 		}
 	}
