@@ -139,7 +139,7 @@ public class TrackOutCollider : MonoBehaviour
 					}
 					else if( r.Parent.StartKnt < 0 )
 					{
-						ret += r.Parent.StartKnt * KntPer;
+						ret -= r.Parent.StartKnt * KntPer;
 					}
 					if(ret > 0) { ret = 0; }
 				}
@@ -151,7 +151,7 @@ public class TrackOutCollider : MonoBehaviour
 					}
 					else if( r.Parent.StartKnt > 0 )
 					{
-						ret += r.Parent.StartKnt * KntPer;
+						ret -= r.Parent.StartKnt * KntPer;
 					}
 					if(ret < 0) { ret = 0; }
 				}

@@ -329,6 +329,26 @@ namespace Game.Tests
 			Assert.True(lead.IsOutRun());
 		}
 
+		// A banked rail (StartKnt, its first joint's roll) eases a curve's lean toward zero by
+		// StartKnt * TrackKntPer (0.01), whichever way it leans.
+		[Fact]
+		public void ABankEitherWayEasesTheCurvesLean()
+		{
+			GameRunner g = Race(out _);
+			TrainBody lead = Player.BodyList[0];
+			g.Execute("hold Joystick1Button0");
+			Assert.True(Until(g, () => On(lead, 0).Parent.RailIndex == 7, 1500));
+			Assert.True(Until(g, () => lead.TrackCol.ChkOut(2f) > 0.2f, 30));
+			float[] lean = new float[3];
+			for (int k = 0; k < 3; k++)
+			{
+				foreach (Rail r in M.mRailMgr.RailList) r.StartKnt = (k - 1) * 10f;
+				lean[k] = Math.Abs(lead.TrackCol.ChkOut(2f));
+			}
+			Assert.InRange(lean[0], lean[1] - 0.1001f, lean[1] - 0.0999f);
+			Assert.InRange(lean[2], lean[1] - 0.1001f, lean[1] - 0.0999f);
+		}
+
 		// While the rows are eCPU_TOP, the CPU's speed moves only by its own throttle and brakes:
 		// SpeedAdd plus CPUSpeedAdd's Add_Best / 6, 4 or 2 (at most 1.5 Add_Best a frame), never
 		// past the row's max_speed (120 km/h).
