@@ -104,6 +104,9 @@ public class TrainTrack : MonoBehaviour {
         CopyParentTrack.CopyChildTrack = null;
         CopyParentTrack = null;
         cGameMgr.Instance.InitTransform(OldParent, BodyPos);
+        if (BackTrack != null) {
+            BackTrack.ParentTrack = this;
+        }
     }
 
 	private Vector3		local_pos = Vector3.zero;
