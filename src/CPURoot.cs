@@ -192,7 +192,7 @@ public class CPURoot : MonoBehaviour {
 			}
 		} else if (mCPUTrain.mBtlTrain.m_CPUProc.m_CPU == Define.eCPU.eCPU_BTM_AND_SPEED) {
 			if (mTrainPos == Define.eTrainBtlPos.eTP_TOP) {
-				add_speed = (train_len - min_len) / 120;
+				add_speed = (min_len - train_len) / 120;
 				// A leading CPU always slows by at least 0.1 relative to the player, and by at
 				// most SpdMax.
 				if (add_speed > -0.1f) {
