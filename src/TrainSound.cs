@@ -45,6 +45,7 @@ public class TrainSound : ClassBase {
 		{
 			return;
 		}
+		Mgr.LoadMoterComp -= new Action<string, MoterSound>(LoadEndMoter);
 		
 		IsMoter = true;
 	}
