@@ -244,7 +244,7 @@ public class TrainWheel : MonoBehaviour
 				}
 
 				// Keeps only the overshoot, e.g. position 12 past a length-10 rail continues at 2.
-				_pos.z = WheelPos.localPosition.z - NextRail.Length;
+				_pos.z = WheelPos.localPosition.z - NowRail.Length;
 				WheelPos.localPosition = _pos;
 				ChkRailPos();
 			}
@@ -257,7 +257,7 @@ public class TrainWheel : MonoBehaviour
 			}
 			else
 			{
-				if (NextRail.Prev == null || NextRail.Prev.Count <= 0)
+				if (NextRail == null || NextRail.Prev == null || NextRail.Prev.Count <= 0)
 				{
 					WheeleStop = true;
 					return;
@@ -411,7 +411,7 @@ public class TrainWheel : MonoBehaviour
 
 			// Past the end of the current segment, NextRail is cleared so UpdatePos picks it again
 			// before carrying over.
-			if (!IsBack && WheelPos.localPosition.z >= NowRail.Length || IsBack && WheelPos.localPosition.z >= NextRail.Length)
+			if (!IsBack && WheelPos.localPosition.z >= NowRail.Length || IsBack && NextRail != null && WheelPos.localPosition.z >= NextRail.Length)
 			{
 				NextRail = null;
 			}
@@ -580,7 +580,7 @@ public class TrainWheel : MonoBehaviour
 				{
 					// (レールの長さ - インデックス) = 反対のインデックス
 					float m = ret.r.Length - ret.p;
-					ret.r = ret.r.Next[0];
+					ret.r = ret.r.Next.Count > 0 && ret.r.Next[0] != null ? ret.r.Next[0] : ret.r;
 					ret.p = m;
 				}
 				return (ret);
@@ -595,7 +595,7 @@ public class TrainWheel : MonoBehaviour
 		{
 			// (レールの長さ - インデックス) = 反対のインデックス
 			float m = ret.r.Length - ret.p;
-			ret.r = ret.r.Next[0];
+			ret.r = ret.r.Next.Count > 0 && ret.r.Next[0] != null ? ret.r.Next[0] : ret.r;
 			ret.p = m;
 		}
 
@@ -608,7 +608,7 @@ public class TrainWheel : MonoBehaviour
 		{
 			ret = new RailPos();
 		}
-		if (r == null || r.Prev.Count <= 0)
+		if (r == null)
 		{
 			Debug.LogError("GetPrev Err!!" + r + " " + (r != null ? r.Prev.Count : 0));
 			return (null);
@@ -616,7 +616,7 @@ public class TrainWheel : MonoBehaviour
 		// Steps back into Prev rails, adding each length until the position is positive.
 		if (add <= 0)
 		{
-			if (r.Prev[0] != null)
+			if (r.Prev.Count > 0 && r.Prev[0] != null)
 			{
 				add += r.Prev[0].Length;
 				return (GetPrev(r.Prev[0], add));

@@ -329,6 +329,32 @@ namespace Game.Tests
 			Assert.True(lead.IsOutRun());
 		}
 
+		// Turned round (script command 409) and put on line 0 (ToRail), the player stands at the home
+		// straight's last node (the cars behind toward the dead end) and 10 m short of rail 1 (its
+		// camera target, 100 m on, past the track start); from rail 1's 80 m joints it runs onto
+		// rail 0's 20 m ones without a jump, and stops at the track start.
+		[Fact]
+		public void TurnedRound_TheTrainStandsAtEitherEndAndRunsBackToTheStart()
+		{
+			GameRunner g = Race(out StringWriter log);
+			TrainWheel w = Player.BodyList[0].pTrack(0).FrontWheel;
+			Func<int, int, Vector3> node = (r, n) => M.mRailMgr.GetRailLine(r, n).transform.position;
+			Player.SetDir(-1);
+			g.Execute("wait 1");
+			M.ToRail(0, 8, 4, 0);
+			Assert.Equal(0f, Vector3.Distance(node(8, 4), w.WheelPos.position), 2);
+			M.ToRail(0, 1, 0, 10);
+			Assert.Equal(10f, Vector3.Distance(node(1, 0), w.WheelPos.position), 2);
+			M.ToRail(0, 1, 1, 75);
+			RailLine on = w.NowRail;
+			g.Execute("hold Joystick1Button0");
+			Assert.True(Until(g, () => w.NowRail != on, 300));
+			Assert.InRange(Vector3.Distance(node(1, 0), w.WheelPos.position), 0f, 1f);
+			Assert.True(Until(g, () => w.WheeleStop, 600));
+			Assert.Equal(0f, Vector3.Distance(node(0, 0), w.WheelPos.position), 2);
+			Assert.DoesNotContain("Exception", log.ToString());
+		}
+
 		// While the rows are eCPU_TOP, the CPU's speed moves only by its own throttle and brakes:
 		// SpeedAdd plus CPUSpeedAdd's Add_Best / 6, 4 or 2 (at most 1.5 Add_Best a frame), never
 		// past the row's max_speed (120 km/h).
