@@ -110,7 +110,10 @@ public class RailLine : MonoBehaviour {
 			for (int j=0;j<list.Count;j++) {
 				if (i == j) continue;
 				if (list[i] == list[j]) {
+					// Slot i now holds the next entry, so it is checked again from the start.
 					list.RemoveAt(i);
+					i--;
+					break;
 				}
 			}
 		}

@@ -125,6 +125,17 @@ namespace Game.Tests
 			Assert.Contains(after.RailLineList[0, 0].Group, n => n.Parent == before);
 		}
 
+		// A link list with repeats, however they alternate, keeps one of each.
+		[Fact]
+		public void NullRemove_KeepsOneOfEachRepeatedLink()
+		{
+			EngineLoop.Reset();
+			RailLine a = new GameObject("R000").AddComponent<RailLine>(), b = new GameObject("R001").AddComponent<RailLine>();
+			List<RailLine> list = new List<RailLine> { a, b, a, b };
+			a.NullRemove(list);
+			Assert.Equal(new[] { a, b }, list);
+		}
+
 		// ChangeBlock(no, 1, 3) keeps only the blocks no-1 .. no+3 on, so a rail is shown only
 		// within that window of its table block.
 		[Fact]
