@@ -548,8 +548,12 @@ public class RailMgr : ClassBase {
  			
  			//レール生成
  			Rail rail = CreateRail( mdl_no, i );
- 			// A null rail is only logged; the flag check below then dereferences it.
- 			if( rail==null ) Debug.LogError("rail Err!!");
+ 			// A model without a Rail stops the build here, as a bad mdl_no does, so every rail
+ 			// built keeps its table index in RailList.
+ 			if( rail==null ){
+ 				Debug.LogError("rail Err!!");
+ 				break;
+ 			}
 
 	   		//無効フラグの確認
  			if( (Mgr.mStageTblMgr.RailList[i].flg & disable_flg ) > 0

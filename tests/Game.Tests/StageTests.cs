@@ -9,9 +9,10 @@ namespace Game.Tests
 	public class StageTests
 	{
 		// Confirms slot 0 and runs on until the stage is built (the train load follows).
-		static GameRunner Stage(out StringWriter log, List<string> bar = null)
+		static GameRunner Stage(out StringWriter log, List<string> bar = null, string root = null)
 		{
-			GameRunner g = TestGame.New(out log);
+			log = new StringWriter();
+			GameRunner g = new GameRunner(root ?? TestGame.Root, log);
 			g.LoadScene();
 			g.Execute("wait 400");
 			g.Execute("press Return");
@@ -123,6 +124,20 @@ namespace Game.Tests
 			Rail before = Rails.RailList[4], after = Rails.RailList[9];
 			Assert.Contains(before.RailLineList[0, 4].Group, n => n.Parent == after);
 			Assert.Contains(after.RailLineList[0, 0].Group, n => n.Parent == before);
+		}
+
+		// A row whose model has no Rail (row 8 given the pole's) stops the build there, as a bad
+		// model number does, so the rails built keep their table indices.
+		[Fact]
+		public void ARowWhoseModelHasNoRailStopsTheBuildThere()
+		{
+			string root = TestGame.CopyProject("stage-norail");
+			string tbl = Path.Combine(root, "InGameData", "tq300.den", "stagedata.txt");
+			File.WriteAllText(tbl, File.ReadAllText(tbl).Replace("\n2\t7\t6\t", "\n3\t7\t6\t"));
+			Stage(out StringWriter log, null, root);
+			Assert.Contains("rail Err!!", log.ToString());
+			Assert.Equal(8, Rails.RailList.Count);
+			for (int i = 0; i < 8; i++) Assert.Equal(i, Rails.RailList[i].RailIndex);
 		}
 
 		// A link list with repeats, however they alternate, keeps one of each.
