@@ -318,7 +318,9 @@ public class Rail : JointMdl//レール1本に対応する情報
 	{
 		if( mRailFlg.ChkFlg( 5 ) )
 		{
-			transform.rotation	=	Quaternion.Euler( 0 , 180 , 0 ) ;
+			// A turned piece faces back along the end of the piece before it, as SetUpPos turns it.
+			Rail	prev	=	RailMgr != null ? RailMgr.GetRail( PrevRailIndex ) : PrevRail ;
+			transform.rotation	=	( prev != null && prev.LastTrans != null ? prev.LastTrans.rotation : Quaternion.identity ) * Quaternion.Euler( 0 , 180 , 0 ) ;
 		}
 		if( LeftObject != null )
 		{

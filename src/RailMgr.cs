@@ -289,6 +289,8 @@ public class RailMgr : ClassBase {
 					// without LastTrans leaves this rail unplaced, with InitPosFlg still false.
 					RailList[index].transform.position = RailList[RailList[index].PrevRailIndex].LastTrans.transform.position;
 					RailList[index].transform.rotation = RailList[RailList[index].PrevRailIndex].LastTrans.transform.rotation;
+					// A turned piece (flag 5) turns on the joint now, so the pieces after it join its end.
+					RailList[index].UpdateObject();
 					
 					RailList[index].InitPosFlg = true;
 

@@ -8,11 +8,19 @@ namespace Game.Tests
 	/// <summary>Menu slot 0 builds the TQ300 stage from its table (InGameData/tq300.den/stagedata).</summary>
 	public class StageTests
 	{
-		// Confirms slot 0 and runs on until the stage is built (the train load follows).
-		static GameRunner Stage(out StringWriter log, List<string> bar = null, string root = null)
+		// Confirms slot 0 and runs on until the stage is built (the train load follows); with from,
+		// on a copy whose stage table has from replaced by to.
+		static GameRunner Stage(out StringWriter log, List<string> bar = null, string from = null, string to = null)
 		{
+			string root = TestGame.Root;
+			if (from != null)
+			{
+				root = TestGame.CopyProject("stage-table");
+				string tbl = Path.Combine(root, "InGameData", "tq300.den", "stagedata.txt");
+				File.WriteAllText(tbl, File.ReadAllText(tbl).Replace(from, to));
+			}
 			log = new StringWriter();
-			GameRunner g = new GameRunner(root ?? TestGame.Root, log);
+			GameRunner g = new GameRunner(root, log);
 			g.LoadScene();
 			g.Execute("wait 400");
 			g.Execute("press Return");
@@ -131,13 +139,21 @@ namespace Game.Tests
 		[Fact]
 		public void ARowWhoseModelHasNoRailStopsTheBuildThere()
 		{
-			string root = TestGame.CopyProject("stage-norail");
-			string tbl = Path.Combine(root, "InGameData", "tq300.den", "stagedata.txt");
-			File.WriteAllText(tbl, File.ReadAllText(tbl).Replace("\n2\t7\t6\t", "\n3\t7\t6\t"));
-			Stage(out StringWriter log, null, root);
+			Stage(out StringWriter log, null, "\n2\t7\t6\t", "\n3\t7\t6\t");
 			Assert.Contains("rail Err!!", log.ToString());
 			Assert.Equal(8, Rails.RailList.Count);
 			for (int i = 0; i < 8; i++) Assert.Equal(i, Rails.RailList[i].RailIndex);
+		}
+
+		// A turned piece (flag 5, 0x20; here rail 7) faces back along the end of the piece before
+		// it, and the piece after it joins its end.
+		[Fact]
+		public void ATurnedPieceFacesBackAlongTheEndBeforeIt_TheNextJoinsItsEnd()
+		{
+			Stage(out _, null, "\t0.6\t0\t", "\t0.6\t0x20\t");
+			Rail turned = Rails.RailList[7];
+			Assert.Equal(180f, Vector3.Angle(Rails.RailList[6].LastTrans.forward, turned.transform.forward), 1);
+			Assert.Equal(0f, Vector3.Distance(turned.LastTrans.position, Rails.RailList[8].transform.position), 2);
 		}
 
 		// A link list with repeats, however they alternate, keeps one of each.
