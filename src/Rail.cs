@@ -489,7 +489,7 @@ public class Rail : JointMdl//レール1本に対応する情報
 		}
 		for( int r = 0 ; r < RailCnt ; r ++ )
 		{
-			for( int b = 0 ; b <= JointList.Length - 2 ; b ++ )
+			for( int b = 0 ; b <= JointList.Length - 1 ; b ++ )
 			{
 				if( RailList[ r , b ] != null )
 				{
@@ -559,7 +559,7 @@ public class Rail : JointMdl//レール1本に対応する情報
 			EndLv	-=	360 ;
 		}
 		
-		LvSub	=	Vector3.Angle( JointList[ 0 ].position , LastTrans.position ) ;
+		LvSub	=	StartLv - EndLv ;
 
 		StartKnt	=	JointList[ 0 ].rotation.eulerAngles.z ;
 		EndKnt		=	LastTrans.rotation.eulerAngles.z ;

@@ -48,11 +48,11 @@ public class RailChk {
 	
 	public void UpDate( float update_frame ) {
 		for( int i = 0 ; i < m_ChkCnt ; i ++ ) {
-			// Live entries are packed at the front, so counting stops at the first expired one.
+			// Expired slots are passed over: Del can clear one between live ones.
 			if( m_pRailChk[ i ].frame > 0 ) {
 				m_pRailChk[ i ].frame -= update_frame ;
 			} else {
-				break ;
+				continue ;
 			}
 		}
 	}
@@ -66,9 +66,9 @@ public class RailChk {
 	{
 		for( int i = 0 ; i < m_ChkCnt ; i ++ )
 		{
-			// An expired slot ends the search since later slots are older or empty.
+			// An expired slot is passed over, as Del can clear one between live ones.
 			if( m_pRailChk[ i ].frame <= 0 ) {
-				return -1 ;
+				continue ;
 			}
 			
 			if( Chk( ouhuku, i, p, len ) ) {
