@@ -713,7 +713,8 @@ public class RailMgr : ClassBase {
 			rail_list rl = Mgr.mStageTblMgr.RailList[RailIndex];
 			
 			for(int next = 0;next < rl.r.Length; next++ ){
-				if(rl.r[next].next.rail>=0){
+				// Only a next rail that was built is linked (a row the build stopped at, or past the table, is not).
+				if(GetRail(rl.r[next].next.rail)!=null){
 					RailLineChk(rl.r[next].next.rail, RailIndex);
 				}
 			}

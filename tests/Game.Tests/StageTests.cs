@@ -135,7 +135,8 @@ namespace Game.Tests
 		}
 
 		// A row whose model has no Rail (row 8 given the pole's) stops the build there, as a bad
-		// model number does, so the rails built keep their table indices.
+		// model number does: the rails built keep their table indices, and rail 7, which names
+		// rail 8 as next, is left unlinked.
 		[Fact]
 		public void ARowWhoseModelHasNoRailStopsTheBuildThere()
 		{
@@ -143,6 +144,7 @@ namespace Game.Tests
 			Assert.Contains("rail Err!!", log.ToString());
 			Assert.Equal(8, Rails.RailList.Count);
 			for (int i = 0; i < 8; i++) Assert.Equal(i, Rails.RailList[i].RailIndex);
+			Assert.DoesNotContain("Exception", log.ToString());
 		}
 
 		// A turned piece (flag 5, 0x20; here rail 7) faces back along the end of the piece before
