@@ -495,11 +495,12 @@ public class TrainWheel : MonoBehaviour
 		// Dirが下り線の場合の処理
 		if (Dir < 0)
 		{
-			// Going the other way, position 0 is taken as the far end of the rail before it.
+			// Going the other way, position 0 is taken as the far end of the rail before it (the
+			// track's last line, with none after it, stays).
 			if (r.p == 0)
 			{
 				r.p = r.r.Length;
-				r.r = r.r.Next[0];
+				r.r = r.r.Next.Count > 0 && r.r.Next[0] != null ? r.r.Next[0] : r.r;
 			}
 		}
 
