@@ -318,7 +318,9 @@ public class Rail : JointMdl//レール1本に対応する情報
 	{
 		if( mRailFlg.ChkFlg( 5 ) )
 		{
-			transform.rotation	=	Quaternion.Euler( 0 , 180 , 0 ) ;
+			// A turned piece faces back along the end of the piece before it, as SetUpPos turns it.
+			Rail	prev	=	RailMgr != null ? RailMgr.GetRail( PrevRailIndex ) : PrevRail ;
+			transform.rotation	=	( prev != null && prev.LastTrans != null ? prev.LastTrans.rotation : Quaternion.identity ) * Quaternion.Euler( 0 , 180 , 0 ) ;
 		}
 		if( LeftObject != null )
 		{
@@ -487,7 +489,7 @@ public class Rail : JointMdl//レール1本に対応する情報
 		}
 		for( int r = 0 ; r < RailCnt ; r ++ )
 		{
-			for( int b = 0 ; b <= JointList.Length - 2 ; b ++ )
+			for( int b = 0 ; b <= JointList.Length - 1 ; b ++ )
 			{
 				if( RailList[ r , b ] != null )
 				{
@@ -557,7 +559,7 @@ public class Rail : JointMdl//レール1本に対応する情報
 			EndLv	-=	360 ;
 		}
 		
-		LvSub	=	Vector3.Angle( JointList[ 0 ].position , LastTrans.position ) ;
+		LvSub	=	StartLv - EndLv ;
 
 		StartKnt	=	JointList[ 0 ].rotation.eulerAngles.z ;
 		EndKnt		=	LastTrans.rotation.eulerAngles.z ;

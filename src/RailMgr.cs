@@ -289,6 +289,8 @@ public class RailMgr : ClassBase {
 					// without LastTrans leaves this rail unplaced, with InitPosFlg still false.
 					RailList[index].transform.position = RailList[RailList[index].PrevRailIndex].LastTrans.transform.position;
 					RailList[index].transform.rotation = RailList[RailList[index].PrevRailIndex].LastTrans.transform.rotation;
+					// A turned piece (flag 5) turns on the joint now, so the pieces after it join its end.
+					RailList[index].UpdateObject();
 					
 					RailList[index].InitPosFlg = true;
 
@@ -548,8 +550,12 @@ public class RailMgr : ClassBase {
  			
  			//レール生成
  			Rail rail = CreateRail( mdl_no, i );
- 			// A null rail is only logged; the flag check below then dereferences it.
- 			if( rail==null ) Debug.LogError("rail Err!!");
+ 			// A model without a Rail stops the build here, as a bad mdl_no does, so every rail
+ 			// built keeps its table index in RailList.
+ 			if( rail==null ){
+ 				Debug.LogError("rail Err!!");
+ 				break;
+ 			}
 
 	   		//無効フラグの確認
  			if( (Mgr.mStageTblMgr.RailList[i].flg & disable_flg ) > 0
@@ -707,7 +713,8 @@ public class RailMgr : ClassBase {
 			rail_list rl = Mgr.mStageTblMgr.RailList[RailIndex];
 			
 			for(int next = 0;next < rl.r.Length; next++ ){
-				if(rl.r[next].next.rail>=0){
+				// Only a next rail that was built is linked (a row the build stopped at, or past the table, is not).
+				if(GetRail(rl.r[next].next.rail)!=null){
 					RailLineChk(rl.r[next].next.rail, RailIndex);
 				}
 			}

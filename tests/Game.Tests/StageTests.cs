@@ -8,10 +8,19 @@ namespace Game.Tests
 	/// <summary>Menu slot 0 builds the TQ300 stage from its table (InGameData/tq300.den/stagedata).</summary>
 	public class StageTests
 	{
-		// Confirms slot 0 and runs on until the stage is built (the train load follows).
-		static GameRunner Stage(out StringWriter log, List<string> bar = null)
+		// Confirms slot 0 and runs on until the stage is built (the train load follows); with from,
+		// on a copy whose stage table has from replaced by to.
+		static GameRunner Stage(out StringWriter log, List<string> bar = null, string from = null, string to = null)
 		{
-			GameRunner g = TestGame.New(out log);
+			string root = TestGame.Root;
+			if (from != null)
+			{
+				root = TestGame.CopyProject("stage-table");
+				string tbl = Path.Combine(root, "InGameData", "tq300.den", "stagedata.txt");
+				File.WriteAllText(tbl, File.ReadAllText(tbl).Replace(from, to));
+			}
+			log = new StringWriter();
+			GameRunner g = new GameRunner(root, log);
 			g.LoadScene();
 			g.Execute("wait 400");
 			g.Execute("press Return");
@@ -123,6 +132,41 @@ namespace Game.Tests
 			Rail before = Rails.RailList[4], after = Rails.RailList[9];
 			Assert.Contains(before.RailLineList[0, 4].Group, n => n.Parent == after);
 			Assert.Contains(after.RailLineList[0, 0].Group, n => n.Parent == before);
+		}
+
+		// A row whose model has no Rail (row 8 given the pole's) stops the build there, as a bad
+		// model number does: the rails built keep their table indices, and rail 7, which names
+		// rail 8 as next, is left unlinked.
+		[Fact]
+		public void ARowWhoseModelHasNoRailStopsTheBuildThere()
+		{
+			Stage(out StringWriter log, null, "\n2\t7\t6\t", "\n3\t7\t6\t");
+			Assert.Contains("rail Err!!", log.ToString());
+			Assert.Equal(8, Rails.RailList.Count);
+			for (int i = 0; i < 8; i++) Assert.Equal(i, Rails.RailList[i].RailIndex);
+			Assert.DoesNotContain("Exception", log.ToString());
+		}
+
+		// A turned piece (flag 5, 0x20; here rail 7) faces back along the end of the piece before
+		// it, and the piece after it joins its end.
+		[Fact]
+		public void ATurnedPieceFacesBackAlongTheEndBeforeIt_TheNextJoinsItsEnd()
+		{
+			Stage(out _, null, "\t0.6\t0\t", "\t0.6\t0x20\t");
+			Rail turned = Rails.RailList[7];
+			Assert.Equal(180f, Vector3.Angle(Rails.RailList[6].LastTrans.forward, turned.transform.forward), 1);
+			Assert.Equal(0f, Vector3.Distance(turned.LastTrans.position, Rails.RailList[8].transform.position), 2);
+		}
+
+		// A link list with repeats, however they alternate, keeps one of each.
+		[Fact]
+		public void NullRemove_KeepsOneOfEachRepeatedLink()
+		{
+			EngineLoop.Reset();
+			RailLine a = new GameObject("R000").AddComponent<RailLine>(), b = new GameObject("R001").AddComponent<RailLine>();
+			List<RailLine> list = new List<RailLine> { a, b, a, b };
+			a.NullRemove(list);
+			Assert.Equal(new[] { a, b }, list);
 		}
 
 		// ChangeBlock(no, 1, 3) keeps only the blocks no-1 .. no+3 on, so a rail is shown only
