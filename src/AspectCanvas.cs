@@ -19,7 +19,7 @@ public class AspectCanvas : MonoBehaviour {
 		if(!IsAspectLayer){
 			return;
 		}
-		Add.x=100*SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate;
+		Add.x=100*cGameMgr.Instance.MgrUpdate;
 		for(int i=0;i<mImageU.Length;i++){
 			mImageU[i].rectTransform.localPosition-=Add;
 			// A bar that moves a full width off the left jumps right by the total width of all

@@ -19,7 +19,7 @@ public class BGMPlayer : MonoBehaviour {
 
 	void Update () {
 		if(!mVol.IsStop()){
-			mVol.UpDate(SingletonMonoBehaviour<cGameMgr>.Instance.DeltaTime);
+			mVol.UpDate(cGameMgr.Instance.DeltaTime);
 			Loop_Player.volume=mVol.Get();
 			if(mVol.IsStop()&&toStop){
 				Loop_Player.Stop();

@@ -66,7 +66,7 @@ public class BookIcon : ClassBase
     {
         if (IsPosY)
         {
-            PosY.UpDate(SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate);
+            PosY.UpDate(cGameMgr.Instance.MgrUpdate);
             // PosY2 gets the negated value, so the two parts move apart and back together
             // symmetrically.
             PosY1.localPosition = new Vector3(0, PosY.Get(), 0);
@@ -76,13 +76,13 @@ public class BookIcon : ClassBase
         // Rotation only advances while the sequence is not finished; because of SetLoop in Awake
         // it normally never finishes.
         if(!RotY.IsEnd()){
-            RotY.UpDate(SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate);
+            RotY.UpDate(cGameMgr.Instance.MgrUpdate);
             Rot.localRotation = Quaternion.Euler( 0, RotY.Get(), 0 );
         }
 
         if (!CubeScale.IsEnd())
         {
-            CubeScale.UpDate(SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate);
+            CubeScale.UpDate(cGameMgr.Instance.MgrUpdate);
             // All three axes share one value, so scaling is always uniform.
             scale.x = CubeScale.Get();
             scale.y = CubeScale.Get();

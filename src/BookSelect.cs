@@ -187,7 +187,7 @@ public class BookSelect : ClassBase
         // ring is not read again.
         if (Wait > 0)
         {
-            Wait -= SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate;
+            Wait -= cGameMgr.Instance.MgrUpdate;
             return;
         }
 
@@ -195,7 +195,7 @@ public class BookSelect : ClassBase
 
         if (!ModeRotY.IsStop())
         {
-            ModeRotY.UpDate(SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate);
+            ModeRotY.UpDate(cGameMgr.Instance.MgrUpdate);
 
             Rot.transform.localRotation = Quaternion.Euler(0, ModeRotY.Get(), 0);
         }

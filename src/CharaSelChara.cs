@@ -17,7 +17,7 @@ public class CharaSelChara : MonoBehaviour {
 
 	// Update is called once per frame
 	void Update () {
-		NamePosY.UpDate(SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate);
+		NamePosY.UpDate(cGameMgr.Instance.MgrUpdate);
 		name_pos_y.y = NamePosY.Get();
 		NameTree.transform.localPosition = name_pos_y;
 	}

@@ -174,7 +174,7 @@ public class MenuSceneMgr : ClassBase
 		{
 			Mgr.PlayEnterSE();
             IsEnd = true;
-            SingletonMonoBehaviour<cGameMgr>.Instance.SetStory(Define.eStory.eTQ300);
+            cGameMgr.Instance.SetStory(Define.eStory.eTQ300);
             Mgr.ToBtl();
 		}
 		else if (mode == 1)
@@ -194,7 +194,7 @@ public class MenuSceneMgr : ClassBase
 		else if (mode == 4)
 		{
 			Mgr.PlayEnterSE();
-			SingletonMonoBehaviour<cGameMgr>.Instance.mKeyConfigUI.OpenWnd(CloseKeyConfig);
+			cGameMgr.Instance.mKeyConfigUI.OpenWnd(CloseKeyConfig);
 		}
 		else if (mode == 5)
 		{

@@ -20,7 +20,7 @@ public class SpriteMgr : ClassBase
 		// The managers sit in the RailMgr prefab, which cannot link the scene's cGameMgr, and no one sets Mgr.
 		if(Mgr == null)
 		{
-			Mgr = SingletonMonoBehaviour<cGameMgr>.Instance;
+			Mgr = cGameMgr.Instance;
 		}
 		yield return StartCoroutine( Mgr.Loader.LoadAsync( asset_path, LoadComp ) );
 	}

@@ -264,7 +264,7 @@ public class TrainSelect : ClassBase {
 
 		if( !TrainPosZ_1P.IsStop())
 		{
-			TrainPosZ_1P.UpDate(SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate);
+			TrainPosZ_1P.UpDate(cGameMgr.Instance.MgrUpdate);
 
 			train_z1P.z = TrainPosZ_1P.Get();
 
@@ -272,7 +272,7 @@ public class TrainSelect : ClassBase {
 		}
 		if( !TrainPosZ_2P.IsStop())
 		{
-			TrainPosZ_2P.UpDate(SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate);
+			TrainPosZ_2P.UpDate(cGameMgr.Instance.MgrUpdate);
 
 			train_z2P.z = TrainPosZ_2P.Get();
 

@@ -59,7 +59,7 @@ public class TrainUI : ClassBase
 	{
 		if (Mgr == null)
 		{
-			Mgr = SingletonMonoBehaviour<cGameMgr>.Instance;
+			Mgr = cGameMgr.Instance;
 		}
 
 		NotchPer.Set();
