@@ -213,7 +213,7 @@ public class cGameMgr : SingletonMonoBehaviour<cGameMgr>
     {
         WinTrain = -1;
         // Sets the battle start flag bits before any checker starts.
-        SetMgrFlg(6ul, true);
+        SetMgrFlg(Define.MGR_FLG_RACE_START | Define.MGR_FLG_CPU_DRIFT_CHK, true);
 
         if(mComicMgr.mScriptEngine.mEventCheckerMgr.mEventCheckerList.Count > 0)
         {
