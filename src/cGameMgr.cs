@@ -1508,7 +1508,7 @@ public class cGameMgr : SingletonMonoBehaviour<cGameMgr>
         if (TrainUI != null)
         {
             // While eUI_Abs is set, only UI_Update runs and UI positions are not moved.
-            if (FlgChk((int)eMgrFlg.eUI_Abs))   // UIのズレやちゃつきを防ぐためコレが立ったのには動かさない
+            if (FlgChk((ulong)eMgrFlg.eUI_Abs))   // UIのズレやちゃつきを防ぐためコレが立ったのには動かさない
             {
                 TrainUI.UI_Update(MgrUpdate);
             }
@@ -2624,10 +2624,10 @@ public class cGameMgr : SingletonMonoBehaviour<cGameMgr>
 
     #endregion
 
-    public void SetStationPri(bool flg) { SetMgrFlg((int)eMgrFlg.eStationPri, flg); }
+    public void SetStationPri(bool flg) { SetMgrFlg((ulong)eMgrFlg.eStationPri, flg); }
     public void Stop3D(bool flg)
     {
-        SetMgrFlg((int)eMgrFlg.eStop3D, flg);
+        SetMgrFlg((ulong)eMgrFlg.eStop3D, flg);
         mMainCamera.gameObject.SetActive(!flg);
         mLineWork.gameObject.SetActive(!flg);
         // The listener is enabled while 3D is stopped, which disables the main camera.
