@@ -156,7 +156,7 @@ public class TrainUI : ClassBase
 		OldSpeed -= (OldSpeed - mTrain.GetSpeed()) * 0.1f;
 		// Converts the eased speed to the displayed km figure; a speed of 1.11 shows 60. Negative
 		// speeds (reversing) show as 0.
-		km = (OldSpeed * 60) / 1.11f;
+		km = (OldSpeed * Define.FRAME_RATE) / 1.11f;
 		if (km < 0) km = 0;
 
 		SetMeter();

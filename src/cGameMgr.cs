@@ -1391,7 +1391,7 @@ public class cGameMgr : SingletonMonoBehaviour<cGameMgr>
         MgrUpdate *= MgrUpdatePer.Get();
         // Same step expressed in 60 FPS frames. 0.0166 * 60 is about 1, so per-frame tuning values
         // can be multiplied by it.
-        MgrUpdate_FPS = MgrUpdate * 60f;
+        MgrUpdate_FPS = MgrUpdate * Define.FRAME_RATE;
 
         // カメラ表現のやつ
         if (FlyCamTime > 0f)
@@ -2990,13 +2990,13 @@ public class cGameMgr : SingletonMonoBehaviour<cGameMgr>
     {
         // Converts a display speed into per-frame movement at 60 FPS: 100 becomes 100 / 60 * 1.11,
         // about 1.85. ToKm below is the exact inverse.
-        return speed / 60f * 1.11f;
+        return speed / Define.FRAME_RATE * 1.11f;
     }
 
     public float ToKm(float speed)
     {
         // Inverse of DSpeed: 1.85 * 60 / 1.11 is about 100.
-        return speed * 60f / 1.11f;
+        return speed * Define.FRAME_RATE / 1.11f;
     }
 
     public void InitTransform(Transform parent, Transform child)
