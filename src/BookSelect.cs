@@ -78,7 +78,7 @@ public class BookSelect : ClassBase
         angle = 360f/CreateModeCnt;
 		for (int i = 0; i < CreateModeCnt; ++i)
 		{
-            Mgr.mLoadingBar.SetSub((float)i/ (float)CreateModeCnt, 0.1f);
+            Mgr.mLoadingBar.SetSub((float)i/ CreateModeCnt, 0.1f);
 
             BookIcon entity = null;
 
@@ -87,10 +87,10 @@ public class BookSelect : ClassBase
             // cover keeps its prefab texture.
             if (i < 2)
             {
-                entity = GameObject.Instantiate(one_icon) as BookIcon;
+                entity = GameObject.Instantiate(one_icon);
                 entity.ChangeImage(32 + i, TexList, NoneTexList);
             }else{
-                entity = GameObject.Instantiate(two_icon) as BookIcon;
+                entity = GameObject.Instantiate(two_icon);
                 entity.ChangeImage(30 + i*2, 31+i*2, TexList, NoneTexList);
             }
 

@@ -59,7 +59,7 @@ public class SpriteMgr : ClassBase
 	{
 		for(int i=0;i<SpriteList.Count;i++)
 		{
-			Material mat = GameObject.Instantiate( base_mat ) as Material;
+			Material mat = GameObject.Instantiate( base_mat );
 			mat.SetTexture(Define.Shader_MainTex, SpriteList[i]);
 			MatList.Add( mat );
 		}

@@ -251,7 +251,7 @@ public class TrainUI : ClassBase
 
 		for (int i=0; i<this.mTrain.mBtlTrain.OrgInfo.OrgCnt; i++)
 		{
-			TrainIconList.Add((TrainIcon)GameObject.Instantiate(mTrainIconPrefab));
+			TrainIconList.Add(GameObject.Instantiate(mTrainIconPrefab));
 		}
 
 		for (int i = 0; i < TrainIconList.Count; i++)

@@ -78,7 +78,7 @@ public class cBit32Array {
 		
 		// 1u << flg is a 32-bit shift, so only bits 0 to 31 of each element are addressed through
 		// positions (unsigned, so bit 31 does not sign-extend into bits 32 to 63).
-		return m_BitArray[no].ChkFlg((ulong)(1u << flg));
+		return m_BitArray[no].ChkFlg(1u << flg);
 	}
 
 	public ulong GetFlg(int no)
@@ -116,7 +116,7 @@ public class cBit32Array {
 			return;
 		}
 
-		m_BitArray[no].SetFlg((ulong)(1u << cnt), flg);
+		m_BitArray[no].SetFlg(1u << cnt, flg);
 	}
 
 	/// <summary>

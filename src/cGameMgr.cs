@@ -1586,7 +1586,7 @@ public class cGameMgr : SingletonMonoBehaviour<cGameMgr>
             {
                 UpdateFlyCam();
             }
-            else if (mComicMgr != null && mComicMgr.mScriptEngine.ChkFlg((int)eScriptFlg.eCameraMode))
+            else if (mComicMgr != null && mComicMgr.mScriptEngine.ChkFlg((ulong)eScriptFlg.eCameraMode))
             {
                 mComicMgr.UpdateScriptCam(MgrUpdate);
                 UpdateScriptCam();
@@ -2980,7 +2980,7 @@ public class cGameMgr : SingletonMonoBehaviour<cGameMgr>
     void ProgressProc(string s, int now, int all)
     {
         // Maps the step count to 0..1; 3 of 12 gives 0.25.
-        mLoadingBar.Set((float)now / (float)all, 0.1f);
+        mLoadingBar.Set((float)now / all, 0.1f);
     }
 
     /// <summary>
