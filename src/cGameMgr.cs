@@ -769,16 +769,14 @@ public class cGameMgr : SingletonMonoBehaviour<cGameMgr>
 
         float time_check = Time.realtimeSinceStartup;
 
-        string mSoundData = null;
+        string asset_tbl = Loader.LoadString("tbl", "asset_tbl");
 
-        mSoundData = Loader.LoadString("tbl", "asset_tbl");
-
-        if (mSoundData != null)
+        if (asset_tbl != null)
         {
             List<string> list = new List<string>();
             string[] str = new string[] { "\r", "\n" };
             string[] tab = { "\t" };
-            list.AddRange(mSoundData.Split(str, RemoveStringEmpty));
+            list.AddRange(asset_tbl.Split(str, RemoveStringEmpty));
 
             // コミック用
             for(int i = 0; i < list.Count; ++i)
@@ -2190,8 +2188,6 @@ public class cGameMgr : SingletonMonoBehaviour<cGameMgr>
             yield return StartCoroutine(Loader.LoadAsync("mdl/" + t.mBtlTrain.OrgInfo.PantaList[panta_index], LoadData));
         }
 
-        int track_cnt = t.mBtlTrain.OrgInfo.TrackCnt;
-
         int track_index = t.mBtlTrain.OrgInfo.TrackIndexList[0];
         if (!mDataMgr.IsLoad(t.mBtlTrain.OrgInfo.TrackName[track_index]))
         {
@@ -2264,8 +2260,8 @@ public class cGameMgr : SingletonMonoBehaviour<cGameMgr>
         float time = Time.realtimeSinceStartup;
 
         int body_index = t.mBtlTrain.OrgInfo.BodyIndexList[0];
-        GameObject _obj = mDataMgr.GetLoadData(t.mBtlTrain.OrgInfo.BodyList[body_index]);
-        TrainBody body = Instantiate(_obj).GetComponent<TrainBody>();
+        GameObject body_obj = mDataMgr.GetLoadData(t.mBtlTrain.OrgInfo.BodyList[body_index]);
+        TrainBody body = Instantiate(body_obj).GetComponent<TrainBody>();
         body.transform.parent = parent.transform;
         body.transform.localPosition = Vector3.zero;
         body.transform.localRotation = Quaternion.Euler(Vector3.zero);
@@ -2728,23 +2724,23 @@ public class cGameMgr : SingletonMonoBehaviour<cGameMgr>
     }
     public string[] ReadTblLine(string t)
     {
-        string[] tab = { "\r", "\n" };
-        string[] str = t.Split(tab, RemoveStringEmpty);
+        string[] newline = { "\r", "\n" };
+        string[] lines = t.Split(newline, RemoveStringEmpty);
 
         List<string> list = new List<string>();
 
-        for (int i = 0; i < str.Length; ++i)
+        for (int i = 0; i < lines.Length; ++i)
         {
             // Lines of one character or less and lines starting with "//" are skipped.
-            if (str[i].Length <= 1)
+            if (lines[i].Length <= 1)
             {
                 continue;
             }
-            if (str[i].StartsWith("//"))
+            if (lines[i].StartsWith("//"))
             {
                 continue;
             }
-            list.Add(str[i]);
+            list.Add(lines[i]);
         }
         return list.ToArray();
     }
@@ -2758,23 +2754,23 @@ public class cGameMgr : SingletonMonoBehaviour<cGameMgr>
 
         // Fields from every line go into one flat array split on CR and tab. Null input returns
         // null.
-        string[] str = t.Split('\n');
+        string[] lines = t.Split('\n');
         List<string> list = new List<string>();
 
-        for (int i = 0; i < str.Length; ++i)
+        for (int i = 0; i < lines.Length; ++i)
         {
-            if (str[i].Length <= 1)
+            if (lines[i].Length <= 1)
             {
                 continue;
             }
-            if (str[i].StartsWith("//"))
+            if (lines[i].StartsWith("//"))
             {
                 continue;
             }
 
             string[] tab = { "\r", "\t" };
-            string[] t1 = str[i].Split(tab, RemoveStringEmpty);
-            list.AddRange(t1);
+            string[] fields = lines[i].Split(tab, RemoveStringEmpty);
+            list.AddRange(fields);
         }
         return list.ToArray();
     }
