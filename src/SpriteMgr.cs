@@ -71,13 +71,11 @@ public class SpriteMgr : ClassBase
 	/// </summary>
 	public Texture2D GetRandTex()
 	{
-		int num = Random.Range( 0, SpriteList.Count );
-		return SpriteList[ num ];
+		return SpriteList[ Random.Range( 0, SpriteList.Count ) ];
 	}
 
 	public Material GetRandMat()
 	{
-		int num = Random.Range( 0, MatList.Count );
-		return MatList[ num ];
+		return MatList[ Random.Range( 0, MatList.Count ) ];
 	}
 }

@@ -181,8 +181,7 @@ public class cAssetLoader : ClassBase
 			Debug.LogError (ab.name + "/" + file_name + " None!! toDirectLoad ");
 			return LoadAudioClip_Direct(ab.name, file_name);
 		} else {
-			var asset = ab.LoadAsset (file_name) as AudioClip;
-			return asset;
+			return ab.LoadAsset (file_name) as AudioClip;
 		}	
 	}
 
@@ -381,9 +380,9 @@ public class cAssetLoader : ClassBase
 			tex2d.filterMode = fil;
 		} else {
 			// For Texture From Png
-			var datapath =LoadByte_Direct(Mgr.DataPath + asset_name+"/" + file_name + ".png");
-			if(datapath == null) { return null;}
-			tex2d.LoadImage(datapath);
+			var png_bytes =LoadByte_Direct(Mgr.DataPath + asset_name+"/" + file_name + ".png");
+			if(png_bytes == null) { return null;}
+			tex2d.LoadImage(png_bytes);
 			tex2d.filterMode = fil;
 		}
 		
@@ -421,11 +420,10 @@ public class cAssetLoader : ClassBase
 	
 	public Sprite LoadSprite_Direct(string path, string file_name, FilterMode fil)
 	{
-		var datapath = LoadByte_Direct(Mgr.DataPath + path + "/" + file_name + ".png");
-		if(datapath == null) { return null;}
+		var png_bytes = LoadByte_Direct(Mgr.DataPath + path + "/" + file_name + ".png");
+		if(png_bytes == null) { return null;}
 
-		var spr = LoadSprite(datapath, fil);
-		return spr;
+		return LoadSprite(png_bytes, fil);
 	}
 	/// <summary>
 	/// Sprite読み込み
@@ -456,8 +454,7 @@ public class cAssetLoader : ClassBase
 			asset = obj as TextAsset;			
 		}		
 		
-		var spr = LoadSprite(asset, fil);
-		return spr;
+		return LoadSprite(asset, fil);
 	}
 
 	public Sprite LoadSprite(string asset_name, string file_name, FilterMode fil)
