@@ -35,14 +35,14 @@ public class BGMPlayer : MonoBehaviour {
 	/// <summary>
 	/// vol is a percentage, where 100 means full volume.
 	/// </summary>
-	public void Play(AudioClip main,SoundTable playtable,bool is_ioop=true,float vol=100){
+	public void Play(AudioClip main,SoundTable playtable,bool is_loop=true,float vol=100){
 		if(main==null){
 			Debug.LogError("Main Null!!");
 			return;
 		}
 		PlayTable=playtable;
 		Loop_Player.clip=main;
-		Loop_Player.loop=is_ioop;
+		Loop_Player.loop=is_loop;
 		if(PlayTable!=null){
 			Loop_Player.time=PlayTable.StartTime;
 			if(PlayTable.EndTime<=0){

@@ -19,7 +19,7 @@ public class TrainSelect : ClassBase {
 	public CharaSelChara[]	mCharaSelChara;
 	bool					IsCreate = false;
 	Ray						mRay;
-	RaycastHit				mHirInfo;
+	RaycastHit				mHitInfo;
 	public int				RayHitIndex;
 	public List<IconRot>	IconList = new List<IconRot>();
 	int						OldRayHitIndex = -1;
@@ -229,7 +229,7 @@ public class TrainSelect : ClassBase {
 		{
 			for( int i=0;i< IconList.Count;i++)
 			{
-				if( IconList[i].mBox.Raycast( mRay, out mHirInfo, 100.0f))
+				if( IconList[i].mBox.Raycast( mRay, out mHitInfo, 100.0f))
 				{
 					RayHitIndex = i;
 					IconList[i].Select(0);
@@ -322,7 +322,7 @@ public class TrainSelect : ClassBase {
 			yield break;
 		}
 
-		float r = Time.realtimeSinceStartup;
+		float time = Time.realtimeSinceStartup;
 
 		int max_line = 9;
 
@@ -356,10 +356,10 @@ public class TrainSelect : ClassBase {
 
 		// Yields a frame whenever a step has taken at least 16 ms of real time, so the build is
 		// spread over frames instead of stalling one.
-		if( Time.realtimeSinceStartup - r >= 0.016f)
+		if( Time.realtimeSinceStartup - time >= 0.016f)
 		{
 			yield return null;
-			r = Time.realtimeSinceStartup;
+			time = Time.realtimeSinceStartup;
 		}
 
 		int	index = 0;
@@ -446,10 +446,10 @@ public class TrainSelect : ClassBase {
 
 			TrainSelectList[0].TrainList.Add(p);
 
-			if( Time.realtimeSinceStartup - r > 0.016f)
+			if( Time.realtimeSinceStartup - time > 0.016f)
 			{
 				yield return null;
-				r = Time.realtimeSinceStartup;
+				time = Time.realtimeSinceStartup;
 			}
 		}
 

@@ -69,16 +69,16 @@ public class cBit32Array {
 	///	</remarks>
 	public bool ChkFlg(int p) {
 		int no   = p / 32;
-		int flg  = p % 32;
+		int bit  = p % 32;
 		
 		if (no < 0 || no >= m_Flg_Cnt) {
 			Debug.LogError("cBit32Array::ChkFlg");
 			return false;
 		}
 		
-		// 1u << flg is a 32-bit shift, so only bits 0 to 31 of each element are addressed through
+		// 1u << bit is a 32-bit shift, so only bits 0 to 31 of each element are addressed through
 		// positions (unsigned, so bit 31 does not sign-extend into bits 32 to 63).
-		return m_BitArray[no].ChkFlg(1u << flg);
+		return m_BitArray[no].ChkFlg(1u << bit);
 	}
 
 	public ulong GetFlg(int no)
@@ -109,14 +109,14 @@ public class cBit32Array {
 	public void SetFlg(int p, bool flg)
 	{
 		int no  = p / 32;
-		int cnt = p % 32;
+		int bit = p % 32;
 		
 		if (no < 0 || no >= m_Flg_Cnt) {
 			Debug.LogError("cBit32Array::SetFlg");
 			return;
 		}
 
-		m_BitArray[no].SetFlg(1u << cnt, flg);
+		m_BitArray[no].SetFlg(1u << bit, flg);
 	}
 
 	/// <summary>
