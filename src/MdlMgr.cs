@@ -193,7 +193,7 @@ public class MdlMgr : MonoBehaviour {
 		MdlList[no].MdlPrefab.SetActive (is_active);
 
 		GameObject create_mdl = (GameObject)GameObject.Instantiate (MdlList [no].MdlPrefab);
-        SingletonMonoBehaviour<cGameMgr>.Instance.ChangeParent(parent,create_mdl.transform);
+        cGameMgr.Instance.ChangeParent(parent,create_mdl.transform);
 
 		create_mdl.name = MdlList [no].MdlPrefab.name;
 

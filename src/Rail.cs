@@ -409,7 +409,7 @@ public class Rail : JointMdl//レール1本に対応する情報
 		string	rail_name ;
 		RailCnt = 0 ;
 		//RailCntが0でもエラーが出ていない。しかし、本番では実数値があるぽ。
-		List<Transform>	list	=	SingletonMonoBehaviour<cGameMgr>.Instance.SearchChild< Transform >( BaseJoint ) ;
+		List<Transform>	list	=	cGameMgr.Instance.SearchChild< Transform >( BaseJoint ) ;
 
 		// Up to four rails are looked for, named "R" plus 0, 100, 200 or 300 in three digits.
 		for( int r = 0 ; r < 4 ; r ++ )

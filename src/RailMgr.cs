@@ -486,7 +486,7 @@ public class RailMgr : ClassBase {
 		if(BlockList.Count < 99){
 			for(int i = BlockList.Count;i < 100;i ++ ){
 				GameObject block = new GameObject( "Block"+i.ToString("D02") );
-				SingletonMonoBehaviour<cGameMgr>.Instance.InitTransform(BlockTree,block.transform);
+				cGameMgr.Instance.InitTransform(BlockTree,block.transform);
 				block.SetActive( false );
 			}
 			RecreateBlockList();

@@ -66,7 +66,7 @@ public class StageTblMgr : ClassBase
 			Debug.LogError( "StageTbl Null!!" ) ;
 			return false ;
 		}
-		cGameMgr	mgr		=	Mgr != null ? Mgr : SingletonMonoBehaviour<cGameMgr>.Instance ;
+		cGameMgr	mgr		=	Mgr != null ? Mgr : cGameMgr.Instance ;
 		string		section	=	null ;
 		foreach( string line in mgr.ReadTblLine( text ) )
 		{
