@@ -46,8 +46,8 @@ public class AmbObj: JointMdl
 
     private void OnEnable()
     {
-        // When game flag 1 is set, rain runs again whenever the object is enabled.
-        if(cGameMgr.Instance.FlgChk(1ul))
+        // While it rains, rain runs again whenever the object is enabled.
+        if(cGameMgr.Instance.FlgChk(Define.MGR_FLG_RAIN))
         {
             this.StartParticle();
         }

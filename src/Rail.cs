@@ -212,7 +212,7 @@ public class Rail : JointMdl//レール1本に対応する情報
 				transform.position	=	PrevRail.LastTrans.position ;
 				// Flag 5 marks a reversed piece; it is turned 180 degrees about Y to face back
 				// along the joint.
-				if( mRailFlg.ChkFlg( 5 ) )
+				if( mRailFlg.ChkFlg( (int)Define.eRailFlg.RAIL_FLG_TURN ) )
 				{
 					transform.rotation	=	PrevRail.LastTrans.rotation * Quaternion.Euler( 0 , 180 , 0 ) ;
 				}
@@ -316,7 +316,7 @@ public class Rail : JointMdl//レール1本に対応する情報
 	//オブジェクト側の表示変更
 	public	void	UpdateObject( )
 	{
-		if( mRailFlg.ChkFlg( 5 ) )
+		if( mRailFlg.ChkFlg( (int)Define.eRailFlg.RAIL_FLG_TURN ) )
 		{
 			// A turned piece faces back along the end of the piece before it, as SetUpPos turns it.
 			Rail	prev	=	RailMgr != null ? RailMgr.GetRail( PrevRailIndex ) : PrevRail ;
