@@ -175,7 +175,7 @@ public class AmbMgr: ClassBase
                 amb_num++;
                 // i / Length runs from 0 to just under 1. With 4 groups it shows 0, 0.25, 0.5 and
                 // 0.75.
-                Mgr.mLoadingBar.Set(((float)i / (float)Mgr.mStageTblMgr.AmbList.Length), 0.1f);
+                Mgr.mLoadingBar.Set((float)i / Mgr.mStageTblMgr.AmbList.Length, 0.1f);
                 if (UnityEngine.Time.realtimeSinceStartup - v >= 0.016f)
                 {
                     yield return null;
@@ -348,7 +348,7 @@ public class AmbMgr: ClassBase
         for (int i = 0; i < this.AmbList.Count; i++)
         {
             this.UpdateIndex(i);
-            Mgr.mLoadingBar.Set(((float)i / (float)this.AmbList.Count), 0.1f);
+            Mgr.mLoadingBar.Set((float)i / this.AmbList.Count, 0.1f);
             if (UnityEngine.Time.realtimeSinceStartup - va >= 0.016f)
             {
                 yield return null;

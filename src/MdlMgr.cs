@@ -192,7 +192,7 @@ public class MdlMgr : MonoBehaviour {
 
 		MdlList[no].MdlPrefab.SetActive (is_active);
 
-		GameObject create_mdl = (GameObject)GameObject.Instantiate (MdlList [no].MdlPrefab);
+		GameObject create_mdl = GameObject.Instantiate (MdlList [no].MdlPrefab);
         cGameMgr.Instance.ChangeParent(parent,create_mdl.transform);
 
 		create_mdl.name = MdlList [no].MdlPrefab.name;

@@ -18,14 +18,14 @@ public class TrackMdlData : MonoBehaviour
 		}
 
 		//FIRE左
-		TrackFirePrefab l1 = GameObject.Instantiate( cGameMgr.Instance.TrackFire_L ) as TrackFirePrefab;
+		TrackFirePrefab l1 = GameObject.Instantiate( cGameMgr.Instance.TrackFire_L );
 		cGameMgr.Instance.ChangeParent( FireTree[0], l1.transform ); l1.gameObject.SetActive( true );
-		TrackFirePrefab l2 = GameObject.Instantiate( cGameMgr.Instance.TrackFire_L ) as TrackFirePrefab ;
+		TrackFirePrefab l2 = GameObject.Instantiate( cGameMgr.Instance.TrackFire_L );
 		cGameMgr.Instance.ChangeParent( FireTree[1], l2.transform ); l2.gameObject.SetActive( true );
 		//FIRE右
-		TrackFirePrefab r1 = GameObject.Instantiate( cGameMgr.Instance.TrackFire_R ) as TrackFirePrefab;
+		TrackFirePrefab r1 = GameObject.Instantiate( cGameMgr.Instance.TrackFire_R );
 		cGameMgr.Instance.ChangeParent( FireTree[2], r1.transform ); r1.gameObject.SetActive( true );
-		TrackFirePrefab r2 = GameObject.Instantiate( cGameMgr.Instance.TrackFire_R ) as TrackFirePrefab;
+		TrackFirePrefab r2 = GameObject.Instantiate( cGameMgr.Instance.TrackFire_R );
 		cGameMgr.Instance.ChangeParent( FireTree[3], r2.transform ); r2.gameObject.SetActive( true );
 
 		// FireMesh order matches the anchors: two left, then two right.
