@@ -385,7 +385,7 @@ public class AmbMgr: ClassBase
             }
             else
             {
-                p.ParentRail = this.mRailMgr.RailList[p.ParentRailNo]; ;
+                p.ParentRail = this.mRailMgr.RailList[p.ParentRailNo];
                 p.transform.parent = this.mRailMgr.RailList[p.ParentRailNo].transform;
                 p.gameObject.SetActive(true);
                 p.ParentAmbIndex = -1;
@@ -427,9 +427,7 @@ public class AmbMgr: ClassBase
 
     public void UpdateChild(AmbObj p)
     {
-        int no = p.ParentAmbNo;
-        int index = p.ParentAmbIndex;
-        this.UpdateIndex(no, index);
+        this.UpdateIndex(p.ParentAmbNo, p.ParentAmbIndex);
     }
     /// <summary>
     /// Walks the chain from index upward until the first gap. 999 caps the walk.

@@ -449,14 +449,12 @@ public class RailMgr : ClassBase {
 	
 	//ロード用
 	public void Load(OpenFileName ofn){
-		string SaveLog = "Load "+ofn.file;
-		Debug.Log(SaveLog);
+		Debug.Log("Load "+ofn.file);
 	}
 	
 	//セーブ用
 	public void Save(OpenFileName ofn ){
-		string SaveLog = "Save "+ofn.file;
-		Debug.Log(SaveLog);
+		Debug.Log("Save "+ofn.file);
 	}
 	
 	//リストクリア

@@ -36,8 +36,7 @@ public class TrackEditer : MonoBehaviour
 			return;
 		}
 
-		RailPos pos = new RailPos( rail, len );
-		mTrack.InitRailPos( pos );
+		mTrack.InitRailPos( new RailPos( rail, len ) );
 	}
 
 	/// <summary>
