@@ -727,12 +727,10 @@ public class RailMgr : ClassBase {
 		}
 		
 		// no packs two indices as line*100 + node, for example 305 is line 3, node 5.
-		int cnt = no/100;
-		int lin = no%100;
+		int line = no/100;
+		int node = no%100;
 		
-		RailLine rl = RailList[r].GetRailLine(cnt,lin);
-		
-		return rl;
+		return RailList[r].GetRailLine(line,node);
 	}
 	
 	public void AllRailLengthChk(){
