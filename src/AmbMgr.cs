@@ -93,7 +93,7 @@ public class AmbMgr: ClassBase
     /// </summary>
     private System.Collections.IEnumerator _CreateStage()
     {
-        float v = UnityEngine.Time.realtimeSinceStartup;
+        float start = UnityEngine.Time.realtimeSinceStartup;
         int amb_num = 0;
         //木配置を親から順番に作る
         if (Mgr.mStageTblMgr.AmbList != null)
@@ -165,10 +165,10 @@ public class AmbMgr: ClassBase
 
                     // Yields after 16 ms of real time have passed, so loading never stalls a frame
                     // for long.
-                    if (UnityEngine.Time.realtimeSinceStartup - v >= 0.016f)
+                    if (UnityEngine.Time.realtimeSinceStartup - start >= 0.016f)
                     {
                         yield return null;
-                        v = UnityEngine.Time.realtimeSinceStartup;
+                        start = UnityEngine.Time.realtimeSinceStartup;
 
                     }
                 }
@@ -176,15 +176,15 @@ public class AmbMgr: ClassBase
                 // i / Length runs from 0 to just under 1. With 4 groups it shows 0, 0.25, 0.5 and
                 // 0.75.
                 Mgr.mLoadingBar.Set((float)i / Mgr.mStageTblMgr.AmbList.Length, 0.1f);
-                if (UnityEngine.Time.realtimeSinceStartup - v >= 0.016f)
+                if (UnityEngine.Time.realtimeSinceStartup - start >= 0.016f)
                 {
                     yield return null;
-                    v = UnityEngine.Time.realtimeSinceStartup;
+                    start = UnityEngine.Time.realtimeSinceStartup;
                 }
             }
         }
         yield return StartCoroutine(this._UpdateAll());
-        v = UnityEngine.Time.realtimeSinceStartup;
+        start = UnityEngine.Time.realtimeSinceStartup;
 
         // The blocks are switched on so that objects under them can be updated while adverts load,
         // then switched off again below.
@@ -192,10 +192,10 @@ public class AmbMgr: ClassBase
         {
             this.mRailMgr.BlockList[i].SetActive(true);
 
-            if (UnityEngine.Time.realtimeSinceStartup - v >= 0.016f)
+            if (UnityEngine.Time.realtimeSinceStartup - start >= 0.016f)
             {
                 yield return null;
-                v = UnityEngine.Time.realtimeSinceStartup;
+                start = UnityEngine.Time.realtimeSinceStartup;
 
             }
         }
@@ -222,10 +222,10 @@ public class AmbMgr: ClassBase
         for (int i = 0; i < this.mRailMgr.BlockList.Count; i++)
         {
             this.mRailMgr.BlockList[i].SetActive(false);
-            if (UnityEngine.Time.realtimeSinceStartup - v >= 0.016f)
+            if (UnityEngine.Time.realtimeSinceStartup - start >= 0.016f)
             {
                 yield return null;
-                v = UnityEngine.Time.realtimeSinceStartup;
+                start = UnityEngine.Time.realtimeSinceStartup;
             }
         }
 
@@ -256,7 +256,7 @@ public class AmbMgr: ClassBase
                         {
                             // Renderer.materials returns copies, so the array is edited and then
                             // assigned back for the change to take effect.
-                            var o = this.AmbList[i].mKoukoku[j].Mesh.materials;
+                            var materials = this.AmbList[i].mKoukoku[j].Mesh.materials;
                             UnityEngine.Texture2D tex = null;
                             if (this.AmbList[i].mKoukoku[j].KoukokuType == Define.eKoukoku.e2x1)
                             {
@@ -266,9 +266,9 @@ public class AmbMgr: ClassBase
                             {
                                 tex = this.mRailMgr.mKoukoku1x1.GetRandTex();
                             }
-                            o[this.AmbList[i].mKoukoku[j].MatIndex].SetTexture(Define.Shader_MainTex, tex);
-                            o[this.AmbList[i].mKoukoku[j].MatIndex].SetTexture(Define.Shader_EmissionMap, tex);
-                            this.AmbList[i].mKoukoku[j].Mesh.materials = o;
+                            materials[this.AmbList[i].mKoukoku[j].MatIndex].SetTexture(Define.Shader_MainTex, tex);
+                            materials[this.AmbList[i].mKoukoku[j].MatIndex].SetTexture(Define.Shader_EmissionMap, tex);
+                            this.AmbList[i].mKoukoku[j].Mesh.materials = materials;
                         }
                     }
                 }
@@ -305,10 +305,10 @@ public class AmbMgr: ClassBase
                         {
                             if (this.AmbList[i].mKoukoku[j] != null && this.AmbList[i].mKoukoku[j].KoukokuType == Define.eKoukoku.e2x1 && this.AmbList[i].mKoukoku[j].Mesh != null && this.AmbList[i].mKoukoku[j].Mesh.materials != null && this.AmbList[i].mKoukoku[j].Mesh.materials.Length > this.AmbList[i].mKoukoku[j].MatIndex)
                             {
-                                var o = this.AmbList[i].mKoukoku[j].Mesh.materials;
-                                UnityEngine.Object.DestroyImmediate(o[this.AmbList[i].mKoukoku[j].MatIndex]);
-                                o[this.AmbList[i].mKoukoku[j].MatIndex] = null;
-                                this.AmbList[i].mKoukoku[j].Mesh.materials = o;
+                                var materials = this.AmbList[i].mKoukoku[j].Mesh.materials;
+                                UnityEngine.Object.DestroyImmediate(materials[this.AmbList[i].mKoukoku[j].MatIndex]);
+                                materials[this.AmbList[i].mKoukoku[j].MatIndex] = null;
+                                this.AmbList[i].mKoukoku[j].Mesh.materials = materials;
                             }
                         }
                     }
@@ -344,15 +344,15 @@ public class AmbMgr: ClassBase
             this.mRailMgr = base.GetComponent<RailMgr>();
         }
 
-        float va = UnityEngine.Time.realtimeSinceStartup;
+        float start = UnityEngine.Time.realtimeSinceStartup;
         for (int i = 0; i < this.AmbList.Count; i++)
         {
             this.UpdateIndex(i);
             Mgr.mLoadingBar.Set((float)i / this.AmbList.Count, 0.1f);
-            if (UnityEngine.Time.realtimeSinceStartup - va >= 0.016f)
+            if (UnityEngine.Time.realtimeSinceStartup - start >= 0.016f)
             {
                 yield return null;
-                va = UnityEngine.Time.realtimeSinceStartup;
+                start = UnityEngine.Time.realtimeSinceStartup;
 
             }
         }
