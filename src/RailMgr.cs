@@ -655,11 +655,11 @@ public class RailMgr : ClassBase {
 	}
 
 	public void CreateAmb( MdlMgr mdl_mgr, AmbMgr amb_mgr ){
-		amb_mgr.CreateComp = CreateAmbCop;
+		amb_mgr.CreateComp = CreateAmbComp;
  		amb_mgr.CreateStage(mdl_mgr, this);
  
  	}
-	void CreateAmbCop(bool flg){
+	void CreateAmbComp(bool flg){
 		if(CreateComp!=null){
 			CreateComp(true);
 		}
@@ -743,11 +743,11 @@ public class RailMgr : ClassBase {
 	}
 	
 	public void RailLengthChk(Rail raildata){
-		// r starts at 100 and shrinks to each closer match. is_near keeps every rail that was
+		// r starts at 100 and shrinks to each closer match. near keeps every rail that was
 		// closest so far, not only the final nearest, so farther rails found earlier are also
 		// checked.
 		float r = 100f;
-		List<int>is_near = new List<int>();
+		List<int>near = new List<int>();
 		for(int i = 0; i < RailList.Count; i ++){
 			if(i==raildata.RailIndex)continue;
 			
@@ -756,14 +756,14 @@ public class RailMgr : ClassBase {
 			if(rail.mRailFlg.ChkFlg( (int)Rail.RailFlg.BrokenFlg )){
 				float d = Vector3.Distance(rail.transform.position,raildata.transform.position);
 				if(d<r){
-					is_near.Add(i);
+					near.Add(i);
 					r = d;
 				}
 			}
 		}
 		
-		for(int i = 0;i < is_near.Count;i ++){
-			LengthChk( raildata, RailList[is_near[i]] );
+		for(int i = 0;i < near.Count;i ++){
+			LengthChk( raildata, RailList[near[i]] );
 		}
 	
 	}
