@@ -192,8 +192,8 @@ public class MdlMgr : MonoBehaviour {
 
 		MdlList[no].MdlPrefab.SetActive (is_active);
 
-		GameObject create_mdl = (GameObject)GameObject.Instantiate (MdlList [no].MdlPrefab);
-        SingletonMonoBehaviour<cGameMgr>.Instance.ChangeParent(parent,create_mdl.transform);
+		GameObject create_mdl = GameObject.Instantiate (MdlList [no].MdlPrefab);
+        cGameMgr.Instance.ChangeParent(parent,create_mdl.transform);
 
 		create_mdl.name = MdlList [no].MdlPrefab.name;
 

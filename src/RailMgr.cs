@@ -449,14 +449,12 @@ public class RailMgr : ClassBase {
 	
 	//ロード用
 	public void Load(OpenFileName ofn){
-		string SaveLog = "Load "+ofn.file;
-		Debug.Log(SaveLog);
+		Debug.Log("Load "+ofn.file);
 	}
 	
 	//セーブ用
 	public void Save(OpenFileName ofn ){
-		string SaveLog = "Save "+ofn.file;
-		Debug.Log(SaveLog);
+		Debug.Log("Save "+ofn.file);
 	}
 	
 	//リストクリア
@@ -486,7 +484,7 @@ public class RailMgr : ClassBase {
 		if(BlockList.Count < 99){
 			for(int i = BlockList.Count;i < 100;i ++ ){
 				GameObject block = new GameObject( "Block"+i.ToString("D02") );
-				SingletonMonoBehaviour<cGameMgr>.Instance.InitTransform(BlockTree,block.transform);
+				cGameMgr.Instance.InitTransform(BlockTree,block.transform);
 				block.SetActive( false );
 			}
 			RecreateBlockList();
@@ -657,11 +655,11 @@ public class RailMgr : ClassBase {
 	}
 
 	public void CreateAmb( MdlMgr mdl_mgr, AmbMgr amb_mgr ){
-		amb_mgr.CreateComp = CreateAmbCop;
+		amb_mgr.CreateComp = CreateAmbComp;
  		amb_mgr.CreateStage(mdl_mgr, this);
  
  	}
-	void CreateAmbCop(bool flg){
+	void CreateAmbComp(bool flg){
 		if(CreateComp!=null){
 			CreateComp(true);
 		}
@@ -729,12 +727,10 @@ public class RailMgr : ClassBase {
 		}
 		
 		// no packs two indices as line*100 + node, for example 305 is line 3, node 5.
-		int cnt = no/100;
-		int lin = no%100;
+		int line = no/100;
+		int node = no%100;
 		
-		RailLine rl = RailList[r].GetRailLine(cnt,lin);
-		
-		return rl;
+		return RailList[r].GetRailLine(line,node);
 	}
 	
 	public void AllRailLengthChk(){
@@ -747,11 +743,11 @@ public class RailMgr : ClassBase {
 	}
 	
 	public void RailLengthChk(Rail raildata){
-		// r starts at 100 and shrinks to each closer match. is_near keeps every rail that was
+		// r starts at 100 and shrinks to each closer match. near keeps every rail that was
 		// closest so far, not only the final nearest, so farther rails found earlier are also
 		// checked.
 		float r = 100f;
-		List<int>is_near = new List<int>();
+		List<int>near = new List<int>();
 		for(int i = 0; i < RailList.Count; i ++){
 			if(i==raildata.RailIndex)continue;
 			
@@ -760,14 +756,14 @@ public class RailMgr : ClassBase {
 			if(rail.mRailFlg.ChkFlg( (int)Rail.RailFlg.BrokenFlg )){
 				float d = Vector3.Distance(rail.transform.position,raildata.transform.position);
 				if(d<r){
-					is_near.Add(i);
+					near.Add(i);
 					r = d;
 				}
 			}
 		}
 		
-		for(int i = 0;i < is_near.Count;i ++){
-			LengthChk( raildata, RailList[is_near[i]] );
+		for(int i = 0;i < near.Count;i ++){
+			LengthChk( raildata, RailList[near[i]] );
 		}
 	
 	}
