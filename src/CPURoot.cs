@@ -107,7 +107,7 @@ public class CPURoot : MonoBehaviour {
 		min_spd = mCPUTrain.mBtlTrain.m_CPUProc.param[3];
 	}
 	void CPU_Proc(float speed) {
-		km = SingletonMonoBehaviour<cGameMgr>.Instance.ToKm(speed);
+		km = cGameMgr.Instance.ToKm(speed);
 		// cnt is rebuilt every frame with only bit 4 (accelerate) set, so each bit lasts only for
 		// the frame that sets it.
 		cnt = (1 << 4);
@@ -186,8 +186,8 @@ public class CPURoot : MonoBehaviour {
 			}
 			// The km/h floor overrides the offset and sets an absolute speed, so it wins over the
 			// distance rule.
-			if (SingletonMonoBehaviour<cGameMgr>.Instance.ToKm(mCPUTrain.GetSpeed()) < min_spd) {
-				mCPUTrain.mBtlTrain.SetAdd(SingletonMonoBehaviour<cGameMgr>.Instance.DSpeed(min_spd), 0);
+			if (cGameMgr.Instance.ToKm(mCPUTrain.GetSpeed()) < min_spd) {
+				mCPUTrain.mBtlTrain.SetAdd(cGameMgr.Instance.DSpeed(min_spd), 0);
 				mCPUTrain.mBtlTrain.SetAddPer(1, 0.1f);
 			}
 		} else if (mCPUTrain.mBtlTrain.m_CPUProc.m_CPU == Define.eCPU.eCPU_BTM_AND_SPEED) {
@@ -234,12 +234,12 @@ public class CPURoot : MonoBehaviour {
 				mCPUTrain.mBtlTrain.SetAddPer(PlayerTrain.mBtlTrain.GetAddPer(), 0.1f);
 				mCPUTrain.mBtlTrain.m_SpeedUpFrame.MathChangeEnd(cInter.eInter.eAddSub, PlayerTrain.mBtlTrain.m_SpeedUpFrame.Get(), 0.5f, false);
 			}
-			if (SingletonMonoBehaviour<cGameMgr>.Instance.ToKm(mCPUTrain.GetSpeed()) < min_spd) {
-				mCPUTrain.mBtlTrain.SetAdd(SingletonMonoBehaviour<cGameMgr>.Instance.DSpeed(min_spd), 0);
+			if (cGameMgr.Instance.ToKm(mCPUTrain.GetSpeed()) < min_spd) {
+				mCPUTrain.mBtlTrain.SetAdd(cGameMgr.Instance.DSpeed(min_spd), 0);
 				mCPUTrain.mBtlTrain.SetAddPer(1, 0.1f);
 			}
-			if (SingletonMonoBehaviour<cGameMgr>.Instance.ToKm(mCPUTrain.GetSpeed()) > max_spd) {
-				mCPUTrain.mBtlTrain.SetAdd(SingletonMonoBehaviour<cGameMgr>.Instance.DSpeed(max_spd), 0);
+			if (cGameMgr.Instance.ToKm(mCPUTrain.GetSpeed()) > max_spd) {
+				mCPUTrain.mBtlTrain.SetAdd(cGameMgr.Instance.DSpeed(max_spd), 0);
 				mCPUTrain.mBtlTrain.SetAddPer(1, 0.1f);
 			}
 		}

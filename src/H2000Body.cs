@@ -26,9 +26,9 @@ public class H2000Body : TrainBodyData {
         {
             // Cars 0, 3, 4 and 7 each need their own number texture and normal map. The texture
             // name is built from the car number, so car 3 loads "h2000_3" and "h2000n_3".
-            BodyNo.material.SetTexture(Define.Shader_MainTex, SingletonMonoBehaviour<cGameMgr>.Instance.mMaterialMgr.LoadTex("h2000_" + mBody.m_OrgNo.ToString(), FilterMode.Bilinear));
-            BodyNo.material.SetTexture(Define.Shader_EmissionMap, SingletonMonoBehaviour<cGameMgr>.Instance.mMaterialMgr.LoadTex("h2000_" + mBody.m_OrgNo.ToString(), FilterMode.Bilinear));
-            BodyNo.material.SetTexture(Define.Shader_BumpMap, SingletonMonoBehaviour<cGameMgr>.Instance.mMaterialMgr.LoadTex("h2000n_" + mBody.m_OrgNo.ToString(), FilterMode.Bilinear));
+            BodyNo.material.SetTexture(Define.Shader_MainTex, cGameMgr.Instance.mMaterialMgr.LoadTex("h2000_" + mBody.m_OrgNo.ToString(), FilterMode.Bilinear));
+            BodyNo.material.SetTexture(Define.Shader_EmissionMap, cGameMgr.Instance.mMaterialMgr.LoadTex("h2000_" + mBody.m_OrgNo.ToString(), FilterMode.Bilinear));
+            BodyNo.material.SetTexture(Define.Shader_BumpMap, cGameMgr.Instance.mMaterialMgr.LoadTex("h2000n_" + mBody.m_OrgNo.ToString(), FilterMode.Bilinear));
         }
 
         // Only car 0 gets headlights and the bright front lamps. Cars 3 and 4 are ends that face

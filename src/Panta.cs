@@ -107,13 +107,13 @@ public class Panta : MonoBehaviour
 		OldSparkNo = Mathf.FloorToInt( SparkNo ) ;
 
 		// A floor of 0.2 per update keeps the spark cycling even when the game speed is near zero.
-		if( SingletonMonoBehaviour<cGameMgr>.Instance.GameSpeed() < 0.2f )
+		if( cGameMgr.Instance.GameSpeed() < 0.2f )
 		{
 		    SparkNo += 0.2f ;
 		}
 		else
 		{
-			SparkNo += SingletonMonoBehaviour<cGameMgr>.Instance.GameSpeed() ;
+			SparkNo += cGameMgr.Instance.GameSpeed() ;
 		}
 
 
@@ -245,9 +245,9 @@ public class PantaData : MonoBehaviour {
 		mPanta = new Panta[ PantaPos.Length ] ;
 		for( int i = 0 ; i < PantaPos.Length ; i ++ )
 		{
-			Panta	obj	=	GameObject.Instantiate( SingletonMonoBehaviour<cGameMgr>.Instance.PantaSparkParticle ) as Panta ;
+			Panta	obj	=	GameObject.Instantiate( cGameMgr.Instance.PantaSparkParticle ) as Panta ;
 
-			SingletonMonoBehaviour<cGameMgr>.Instance.ChangeParent( PantaPos[ i ].transform , obj.transform ) ;
+			cGameMgr.Instance.ChangeParent( PantaPos[ i ].transform , obj.transform ) ;
 			obj.gameObject.SetActive(true);
 			
 			mPanta[ i ] = obj ;

@@ -524,8 +524,8 @@ public class TrainBody : MonoBehaviour
   {
 		CamTarget = mParentOrg.Mgr.CreateObject("Prefab/CamTarget").GetComponent<TrainWheel>();
     ToCamTarget = mParentOrg.Mgr.CreateObject("Prefab/CamTarget").GetComponent<TrainWheel>();
-    SingletonMonoBehaviour<cGameMgr>.Instance.InitTransform(mParentOrg.transform, CamTarget.transform);
-    SingletonMonoBehaviour<cGameMgr>.Instance.InitTransform(mParentOrg.transform, ToCamTarget.transform);
+    cGameMgr.Instance.InitTransform(mParentOrg.transform, CamTarget.transform);
+    cGameMgr.Instance.InitTransform(mParentOrg.transform, ToCamTarget.transform);
     ToCamTarget.transform.parent = mParentOrg.transform;//親の座標を継承させる
     CamTarget.name = mParentOrg.name + "CamTarget";
     ToCamTarget.name = mParentOrg.name + "ToCamTarget";
@@ -546,8 +546,8 @@ public class TrainBody : MonoBehaviour
       }
     }
     DriftTrack.CreateTrackLengthChecker();//ドリフトは必要
-		mTrackSpring = Instantiate(SingletonMonoBehaviour<cGameMgr>.Instance.TrackSpringPrefab);//スプリングパラメーター
-		SingletonMonoBehaviour<cGameMgr>.Instance.InitTransform(transform, mTrackSpring.transform);
+		mTrackSpring = Instantiate(cGameMgr.Instance.TrackSpringPrefab);//スプリングパラメーター
+		cGameMgr.Instance.InitTransform(transform, mTrackSpring.transform);
 		TrackCol.mOrgInfo = mOrgInfo;
 		TrackCol.Init();//スペシャルコリジョンにパラメーターを渡す
   }
@@ -588,8 +588,8 @@ public class TrainBody : MonoBehaviour
 
     m_Add *= GetPrivateSpeedPer();//{最後にスピードを]乗算する
 	  
-		m_BodySpeed = m_Add * speed_add_per * SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate_FPS;
-    m_BodySpeedNoTimeScale = m_BodySpeed/ SingletonMonoBehaviour<cGameMgr>.Instance.GameSpeed();
+		m_BodySpeed = m_Add * speed_add_per * cGameMgr.Instance.MgrUpdate_FPS;
+    m_BodySpeedNoTimeScale = m_BodySpeed/ cGameMgr.Instance.GameSpeed();
 	}
 
   private void Init_AddPer()
@@ -686,7 +686,7 @@ public class TrainBody : MonoBehaviour
 
     if (ChkBtlFlg(eTrailBtlFlg.eTBF_CLASH_FLY) && m_FrontJump.IsEnd() && m_RearJump.IsEnd()) ClashFryEnd();
 
-		if (SingletonMonoBehaviour<cGameMgr>.Instance.FlgChk(Define.MGR_FLG_RAIN))
+		if (cGameMgr.Instance.FlgChk(Define.MGR_FLG_RAIN))
 		{
 			if (!ChkBtlFlg(eTrailBtlFlg.eTBF_DRIFT) && m_Body_UpDown.IsEnd() && m_Body_LR.IsEnd() && m_FrontJump.IsEnd() && m_RearJump.IsEnd())
 			{
@@ -738,7 +738,7 @@ public class TrainBody : MonoBehaviour
 		// While flying over a dirt mound, driving, derail checks and body placement are skipped.
 		if (!ChkBtlFlg(eTrailBtlFlg.eTBF_DOSAN_SKY)) UpDateBodyParam(update_speed);//土山で飛んでいるなら走行処理は行わない
 
-    m_Panta.UpdatePanta(GetSpeed() / SingletonMonoBehaviour<cGameMgr>.Instance.GameSpeed());
+    m_Panta.UpdatePanta(GetSpeed() / cGameMgr.Instance.GameSpeed());
   }
 
 	//後処理
@@ -749,10 +749,10 @@ public class TrainBody : MonoBehaviour
 	//走行処理
 	private void UpDateBodyParam(float update_speed)
   {
-		mTrainBodyData.mBodyAudio.volume = SingletonMonoBehaviour<cGameMgr>.Instance.SoundVol();
+		mTrainBodyData.mBodyAudio.volume = cGameMgr.Instance.SoundVol();
 		ChkDrift();
 		ChkRailFlg();
-		if (SingletonMonoBehaviour<cGameMgr>.Instance.FlgChk(Define.MGR_FLG_CPU_DRIFT_CHK)) ChkRailFlgEx();
+		if (cGameMgr.Instance.FlgChk(Define.MGR_FLG_CPU_DRIFT_CHK)) ChkRailFlgEx();
 		if (ChkBtlFlg(eTrailBtlFlg.eTBF_CNG_F_TRACK, eTrailBtlFlg.eTBF_CNG_B_TRACK))
 		{
 			m_pLineChangePer.UpDate(update_speed);
@@ -1131,7 +1131,7 @@ public class TrainBody : MonoBehaviour
       if (TrackCol != null && m_OrgNo == 0) TrackCol.UpdatePos();
       return;
     }
-    if (TrackCol != null && GetSpeed() > 0) m_RailOutParam = TrackCol.ChkOut(GetSpeedNoTimeScale() * SingletonMonoBehaviour<cGameMgr>.Instance.FramePer);
+    if (TrackCol != null && GetSpeed() > 0) m_RailOutParam = TrackCol.ChkOut(GetSpeedNoTimeScale() * cGameMgr.Instance.FramePer);
     // Drifting, or following a drifting lead car, cuts the curve push to 5% each time, so both
     // together give 0.25%. A drifting train therefore almost never derails on a curve.
     if (IsDrift() || IsOneWheelDrift()) m_RailOutParam *= 0.05f;
@@ -1145,7 +1145,7 @@ public class TrainBody : MonoBehaviour
 
   private void MathOutParam(float update_speed)
   {
-    m_RailOutParam *= SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate_FPS;
+    m_RailOutParam *= cGameMgr.Instance.MgrUpdate_FPS;
     //常時火花の時間更新
     if (m_Out_R_FitFrame > 0)
     {
@@ -1417,7 +1417,7 @@ public class TrainBody : MonoBehaviour
   //火花フラグ 3:L 12:R 15:両側 240:ブレーキ
   private void SetTrackFireFlg(float update_frame, TrainTrack pt, float h)
   {
-    spaerk = 8f * update_frame * SingletonMonoBehaviour<cGameMgr>.Instance.FramePer / SingletonMonoBehaviour<cGameMgr>.Instance.GameSpeed();
+    spaerk = 8f * update_frame * cGameMgr.Instance.FramePer / cGameMgr.Instance.GameSpeed();
     pt.InitFireFlg();
     if (m_FireTime > 0) m_FireTime -= update_frame;
     if (mParentOrg.IsBlind) return;

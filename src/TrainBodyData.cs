@@ -195,13 +195,13 @@ public class TrainBodyData : MonoBehaviour {
 		// When no hit or fire particle is assigned in the inspector, a copy of the game manager's
 		// shared prefab is made and parented under this body.
 		if ( BodyHitParticle == null ) {
-			BodyHitParticle = Instantiate( SingletonMonoBehaviour<cGameMgr>.Instance.BodyHitParticle );
-			SingletonMonoBehaviour<cGameMgr>.Instance.ChangeParent( transform, BodyHitParticle.transform );
+			BodyHitParticle = Instantiate( cGameMgr.Instance.BodyHitParticle );
+			cGameMgr.Instance.ChangeParent( transform, BodyHitParticle.transform );
 			BodyHitParticle.gameObject.SetActive( true );
 		}
 		if ( BodyFireParticle == null ) {
-			BodyFireParticle = Instantiate( SingletonMonoBehaviour<cGameMgr>.Instance.BodyFireParticle );
-			SingletonMonoBehaviour<cGameMgr>.Instance.ChangeParent( transform, BodyFireParticle.transform );
+			BodyFireParticle = Instantiate( cGameMgr.Instance.BodyFireParticle );
+			cGameMgr.Instance.ChangeParent( transform, BodyFireParticle.transform );
 			// The emission modules are cached here, so PlayFireParticle and StopFireParticle only
 			// work on the instantiated fire particle, not on one assigned in the inspector.
 			body_fire_em = BodyFireParticle.MainParticle.emission;
@@ -257,7 +257,7 @@ public class TrainBodyData : MonoBehaviour {
 		}
 		SetCollider( true );
 		for ( int i = 0; i < TailLightLocal.Length; i++ ) {
-			SingletonMonoBehaviour<cGameMgr>.Instance.InitTransform( mTrainOrg.transform, TailLightLocal[ i ].transform );
+			cGameMgr.Instance.InitTransform( mTrainOrg.transform, TailLightLocal[ i ].transform );
 		}
 		mBody.m_Panta.CreateComp();
 		if ( mRainSplushChecker != null ) {

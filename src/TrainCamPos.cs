@@ -53,9 +53,9 @@ public class TrainCamPos : MonoBehaviour {
 			}
 			FreeCamLength.Set( cInter.eInter.eSub, toCamZ, 0.3f );
 		}
-		FreeCamX.UpDate(SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate);
-		FreeCamY.UpDate(SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate);
-		FreeCamLength.UpDate(SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate);
+		FreeCamX.UpDate(cGameMgr.Instance.MgrUpdate);
+		FreeCamY.UpDate(cGameMgr.Instance.MgrUpdate);
+		FreeCamLength.UpDate(cGameMgr.Instance.MgrUpdate);
 		SetCamParam();
 	}
 

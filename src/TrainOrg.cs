@@ -388,7 +388,7 @@ public class TrainOrg : ClassBase {
 			}
 		}
 
-		SingletonMonoBehaviour<cGameMgr>.Instance.mMaterialMgr.AddAssetBundle(AssetName);
+		cGameMgr.Instance.mMaterialMgr.AddAssetBundle(AssetName);
 	}
 
 	public void ChangeForTex(int no) {
@@ -758,7 +758,7 @@ public class TrainOrg : ClassBase {
 	/// while the game is paused. A null rail logs an error and leaves every car unplaced.
 	/// </summary>
 	public void InitPos() {
-		if(!SingletonMonoBehaviour<cGameMgr>.Instance.FlgChk(Define.MGR_FLG_PAUSE)) {
+		if(!cGameMgr.Instance.FlgChk(Define.MGR_FLG_PAUSE)) {
 			mBtlTrain.InitAdd();
 		}
 		InitDriftParam();
@@ -824,16 +824,16 @@ public class TrainOrg : ClassBase {
 		}
 
 		if(GetSpeed() > 0) {
-			mBtlTrain.SumAdd(-0.00001f * SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate_FPS);
+			mBtlTrain.SumAdd(-0.00001f * cGameMgr.Instance.MgrUpdate_FPS);
 		}
 
 		OldAdd = mBtlTrain.m_TrainOrg_Add;
 
 		if(mBtlTrain.ChkFlg(BtlTrain.eBtlTrainFlg.eTopOut)) {
-			mBtlTrain.SumAdd(-mBtlTrain.OrgInfo.OutRun_Top * NotchPer * SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate_FPS);
+			mBtlTrain.SumAdd(-mBtlTrain.OrgInfo.OutRun_Top * NotchPer * cGameMgr.Instance.MgrUpdate_FPS);
 		}
 		if(mBtlTrain.ChkFlg(BtlTrain.eBtlTrainFlg.eOtherOut)) {
-			mBtlTrain.SumAdd(-mBtlTrain.OrgInfo.OutRun_Other * mBtlTrain.m_OutRunCnt * NotchPer * SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate_FPS);
+			mBtlTrain.SumAdd(-mBtlTrain.OrgInfo.OutRun_Other * mBtlTrain.m_OutRunCnt * NotchPer * cGameMgr.Instance.MgrUpdate_FPS);
 		}
 		// If out-run losses pulled speed from at or above OutRun_Speed to below it this frame, it
 		// is held at OutRun_Speed.
@@ -889,21 +889,21 @@ public class TrainOrg : ClassBase {
 				mBtlTrain.SumAdd(mBtlTrain.OrgInfo.Add_Best * NotchPer * 
 					mBtlTrain.OrgInfo.pNotch_Info.add[ mBtlTrain.Notch ] 
 					* mBtlTrain.m_GasTarbinPower 
-					* SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate_FPS	);
+					* cGameMgr.Instance.MgrUpdate_FPS	);
 			}
 		}
 
 		OldAdd = mBtlTrain.m_TrainOrg_Add;
 
 		if(mBtlTrain.ChkFlg(BtlTrain.eBtlTrainFlg.eTopOut)) {
-			mBtlTrain.SumAdd(-mBtlTrain.OrgInfo.OutRun_Top * NotchPer * SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate_FPS);
+			mBtlTrain.SumAdd(-mBtlTrain.OrgInfo.OutRun_Top * NotchPer * cGameMgr.Instance.MgrUpdate_FPS);
 		}
 		if(mBtlTrain.ChkFlg(BtlTrain.eBtlTrainFlg.eOtherOut)) {
-			mBtlTrain.SumAdd(-mBtlTrain.OrgInfo.OutRun_Other * mBtlTrain.m_OutRunCnt * NotchPer * SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate_FPS);
+			mBtlTrain.SumAdd(-mBtlTrain.OrgInfo.OutRun_Other * mBtlTrain.m_OutRunCnt * NotchPer * cGameMgr.Instance.MgrUpdate_FPS);
 		}
 		// When all cars but one or more are off the rail, an extra double top-car loss is applied.
 		if(BodyList.Length > 0 && mBtlTrain.m_OutRunCnt >= (BodyList.Length - 1)) {
-			mBtlTrain.SumAdd(-mBtlTrain.OrgInfo.OutRun_Top * NotchPer * 2f * SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate_FPS);
+			mBtlTrain.SumAdd(-mBtlTrain.OrgInfo.OutRun_Top * NotchPer * 2f * cGameMgr.Instance.MgrUpdate_FPS);
 		}
 
 		if(OldAdd >= mBtlTrain.OrgInfo.OutRun_Speed && 
@@ -940,10 +940,10 @@ public class TrainOrg : ClassBase {
 		mBtlTrain.m_Breake_Frame += update_speed;
 
 		if(mBtlTrain.m_Breake_Frame < 0.5f) {
-			breake_add = -mBtlTrain.OrgInfo.First_Breake * mBtlTrain.Break * 0.25f * SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate_FPS;
+			breake_add = -mBtlTrain.OrgInfo.First_Breake * mBtlTrain.Break * 0.25f * cGameMgr.Instance.MgrUpdate_FPS;
 		}
 		else {
-			breake_add = -mBtlTrain.OrgInfo.Second_Breake * mBtlTrain.Break * 0.25f * SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate_FPS;
+			breake_add = -mBtlTrain.OrgInfo.Second_Breake * mBtlTrain.Break * 0.25f * cGameMgr.Instance.MgrUpdate_FPS;
 		}
 		mBtlTrain.SumAdd(breake_add);
 
@@ -1007,7 +1007,7 @@ public class TrainOrg : ClassBase {
 			mBtlTrain.SetFlg(BtlTrain.eBtlTrainFlg.eBreaking | BtlTrain.eBtlTrainFlg.eFireBreaking);
 		}
 
-		mBtlTrain.SumAdd(-mBtlTrain.OrgInfo.SpBreake * SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate_FPS);
+		mBtlTrain.SumAdd(-mBtlTrain.OrgInfo.SpBreake * cGameMgr.Instance.MgrUpdate_FPS);
 
 		if(GetSpeed() < 0) {
 			mBtlTrain.SetAdd(0f);
@@ -1028,15 +1028,15 @@ public class TrainOrg : ClassBase {
 		max = Mgr.DSpeed(max);
 		if(len < 300f) {
 			CPUAddPer.ChangeEnd(cInter.eInter.eAddSub, 6f, 1f);
-			mBtlTrain.SumAdd(mBtlTrain.OrgInfo.Add_Best / CPUAddPer.Get() * SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate_FPS);
+			mBtlTrain.SumAdd(mBtlTrain.OrgInfo.Add_Best / CPUAddPer.Get() * cGameMgr.Instance.MgrUpdate_FPS);
 		}
 		else if(len < 400f) {
 			CPUAddPer.ChangeEnd(cInter.eInter.eAddSub, 4f, 1f);
-			mBtlTrain.SumAdd(mBtlTrain.OrgInfo.Add_Best / CPUAddPer.Get() * SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate_FPS);
+			mBtlTrain.SumAdd(mBtlTrain.OrgInfo.Add_Best / CPUAddPer.Get() * cGameMgr.Instance.MgrUpdate_FPS);
 		}
 		else {
 			CPUAddPer.ChangeEnd(cInter.eInter.eAddSub, 2f, 1f);
-			mBtlTrain.SumAdd(mBtlTrain.OrgInfo.Add_Best / CPUAddPer.Get() * SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate_FPS);
+			mBtlTrain.SumAdd(mBtlTrain.OrgInfo.Add_Best / CPUAddPer.Get() * cGameMgr.Instance.MgrUpdate_FPS);
 		}
 		if(max < mBtlTrain.m_TrainOrg_Add) {
 			mBtlTrain.SetAdd(max);
@@ -1051,15 +1051,15 @@ public class TrainOrg : ClassBase {
 		min_spd = Mgr.DSpeed(min_spd);
 		if(len < 200f) {
 			CPUBreakePer.ChangeEnd(cInter.eInter.eAddSub, 4f, 1f);
-			mBtlTrain.SumAdd(-mBtlTrain.OrgInfo.First_Breake / CPUBreakePer.Get() * SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate_FPS);
+			mBtlTrain.SumAdd(-mBtlTrain.OrgInfo.First_Breake / CPUBreakePer.Get() * cGameMgr.Instance.MgrUpdate_FPS);
 		}
 		else if(len < 300f) {
 			CPUBreakePer.ChangeEnd(cInter.eInter.eAddSub, 3f, 1f);
-			mBtlTrain.SumAdd(-mBtlTrain.OrgInfo.First_Breake / CPUBreakePer.Get() * SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate_FPS);
+			mBtlTrain.SumAdd(-mBtlTrain.OrgInfo.First_Breake / CPUBreakePer.Get() * cGameMgr.Instance.MgrUpdate_FPS);
 		}
 		else {
 			CPUBreakePer.ChangeEnd(cInter.eInter.eAddSub, 2f, 1f);
-			mBtlTrain.SumAdd(-mBtlTrain.OrgInfo.First_Breake / CPUBreakePer.Get() * SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate_FPS);
+			mBtlTrain.SumAdd(-mBtlTrain.OrgInfo.First_Breake / CPUBreakePer.Get() * cGameMgr.Instance.MgrUpdate_FPS);
 		}
 
 		if(min_spd > mBtlTrain.m_TrainOrg_Add) {
@@ -1416,9 +1416,9 @@ public class TrainOrg : ClassBase {
 	/// </summary>
 	bool IsSpeedMin(int train_no) {
 		return ((BodyList[train_no].m_BodySpeed >= 0 && 
-				BodyList[train_no].m_BodySpeed < SingletonMonoBehaviour<cGameMgr>.Instance.GameSpeed()) ||
+				BodyList[train_no].m_BodySpeed < cGameMgr.Instance.GameSpeed()) ||
 				(BodyList[train_no].m_BodySpeed <= 0 && 
-				BodyList[train_no].m_BodySpeed > -SingletonMonoBehaviour<cGameMgr>.Instance.GameSpeed()) );
+				BodyList[train_no].m_BodySpeed > -cGameMgr.Instance.GameSpeed()) );
 	}
 
 	/// <summary>
@@ -1497,7 +1497,7 @@ public class TrainOrg : ClassBase {
 			mTrainSound.PlayBackDrift();
 		}
 		else if(GetTopTrainBody().pTrack(0).BodySound != null) {
-			GetTopTrainBody().pTrack(0).BodySound.PlayOneShot(SingletonMonoBehaviour<cGameMgr>.Instance.SoundMgr.BackDrift);
+			GetTopTrainBody().pTrack(0).BodySound.PlayOneShot(cGameMgr.Instance.SoundMgr.BackDrift);
 		}
 	}
 
@@ -1506,9 +1506,9 @@ public class TrainOrg : ClassBase {
 			mTrainSound.PlayBreakeOut();
 		}
 		else {
-			int rnd = Random.Range(0, SingletonMonoBehaviour<cGameMgr>.Instance.SoundMgr.BrakeOut.Length);
+			int rnd = Random.Range(0, cGameMgr.Instance.SoundMgr.BrakeOut.Length);
 			if(GetTopTrainBody().pTrack(0).BodySound != null) {
-				GetTopTrainBody().pTrack(0).BodySound.PlayOneShot(SingletonMonoBehaviour<cGameMgr>.Instance.SoundMgr.BrakeOut[rnd]);
+				GetTopTrainBody().pTrack(0).BodySound.PlayOneShot(cGameMgr.Instance.SoundMgr.BrakeOut[rnd]);
 			}
 		}
 	}
@@ -1518,7 +1518,7 @@ public class TrainOrg : ClassBase {
 			mTrainSound.PlayOneWheel();
 		}
 		else if(GetTopTrainBody().pTrack(0).BodySound != null) {
-			GetTopTrainBody().pTrack(0).BodySound.PlayOneShot(SingletonMonoBehaviour<cGameMgr>.Instance.SoundMgr.OneTrack);
+			GetTopTrainBody().pTrack(0).BodySound.PlayOneShot(cGameMgr.Instance.SoundMgr.OneTrack);
 		}
 	}
 
@@ -1527,8 +1527,8 @@ public class TrainOrg : ClassBase {
 			mTrainSound.PlayClash(org_no);
 		}
 		else if(BodyList[org_no].pTrack(0).BodySound != null) {
-			int rnd = Random.Range(0, SingletonMonoBehaviour<cGameMgr>.Instance.SoundMgr.Clash.Length);
-			BodyList[org_no].pTrack(0).BodySound.PlayOneShot(SingletonMonoBehaviour<cGameMgr>.Instance.SoundMgr.Clash[rnd]);
+			int rnd = Random.Range(0, cGameMgr.Instance.SoundMgr.Clash.Length);
+			BodyList[org_no].pTrack(0).BodySound.PlayOneShot(cGameMgr.Instance.SoundMgr.Clash[rnd]);
 		}
 	}
 
@@ -1537,8 +1537,8 @@ public class TrainOrg : ClassBase {
 			mTrainSound.PlayRainHit(org_no);
 		}
 		else if(BodyList[org_no].pTrack(0).BodySound != null) {
-			int rnd = Random.Range(0, SingletonMonoBehaviour<cGameMgr>.Instance.SoundMgr.RainHit.Length);
-			BodyList[org_no].pTrack(0).BodySound.PlayOneShot(SingletonMonoBehaviour<cGameMgr>.Instance.SoundMgr.RainHit[rnd]);
+			int rnd = Random.Range(0, cGameMgr.Instance.SoundMgr.RainHit.Length);
+			BodyList[org_no].pTrack(0).BodySound.PlayOneShot(cGameMgr.Instance.SoundMgr.RainHit[rnd]);
 		}
 	}
 
@@ -1547,7 +1547,7 @@ public class TrainOrg : ClassBase {
 			mTrainSound.PlayJump();
 		}
 		else if(BodyList[org_no].pTrack(track_no).BodySound != null) {
-			BodyList[org_no].pTrack(track_no).BodySound.PlayOneShot(SingletonMonoBehaviour<cGameMgr>.Instance.SoundMgr.Jump);
+			BodyList[org_no].pTrack(track_no).BodySound.PlayOneShot(cGameMgr.Instance.SoundMgr.Jump);
 		}
 	}
 
@@ -1556,7 +1556,7 @@ public class TrainOrg : ClassBase {
 			mTrainSound.PlayLideOn();
 		}
 		else if(BodyList[org_no].pTrack(0).BodySound != null) {
-			BodyList[org_no].pTrack(0).BodySound.PlayOneShot(SingletonMonoBehaviour<cGameMgr>.Instance.SoundMgr.LideOn);
+			BodyList[org_no].pTrack(0).BodySound.PlayOneShot(cGameMgr.Instance.SoundMgr.LideOn);
 		}
 	}
 
