@@ -40,7 +40,7 @@ public class CPURoot : MonoBehaviour {
 		if (PlayerTrain == null||mCPUTrain==null) {
 			return;
 		}
-		if (PlayerTrain.mBtlTrain.ChkFlg(16384UL)) {
+		if (PlayerTrain.mBtlTrain.ChkFlg(Define.TRAIN_PARAM_SLEEP)) {
 			return;
 		}
 		if (mCPUTrain.mBtlTrain.IsScriptSpeed()) {
@@ -52,12 +52,12 @@ public class CPURoot : MonoBehaviour {
 		SpdMax.UpDate(t);
 
 		speed = mCPUTrain.GetSpeed();
-		// While a brake target is set, the CPU only brakes; bit 5 in old_cnt makes the next normal
+		// While a brake target is set, the CPU only brakes; PAD_2 in old_cnt makes the next normal
 		// frame release the brake once.
 		if (mCPUTrain.mBtlTrain.m_CPUProc.IsCpuBreake()) {
 			if (mCPUTrain.mBtlTrain.m_CPUProc.m_BreakeSpeed >= 0) {
 				if (speed > mCPUTrain.mBtlTrain.m_CPUProc.m_BreakeSpeed) {
-					old_cnt = 1UL << 5;
+					old_cnt = Define.PAD_2;
 				} else {
 					mCPUTrain.mBtlTrain.m_CPUProc.SetCpuBreake(-1);
 				}
@@ -108,19 +108,19 @@ public class CPURoot : MonoBehaviour {
 	}
 	void CPU_Proc(float speed) {
 		km = cGameMgr.Instance.ToKm(speed);
-		// cnt is rebuilt every frame with only bit 4 (accelerate) set, so each bit lasts only for
+		// cnt is rebuilt every frame with only PAD_1 (accelerate) set, so each bit lasts only for
 		// the frame that sets it.
-		cnt = (1 << 4);
+		cnt = Define.PAD_1;
 		mCPUTrain.PlayerOrg = null;
 		if ( mCPUTrain.mBtlTrain.m_CPUProc.m_CPU == Define.eCPU.eCPU_TOP ||  mCPUTrain.mBtlTrain.m_CPUProc.m_CPU == Define.eCPU.eCPU_LENGTH_TOP ) {
 			if (mTrainPos == Define.eTrainBtlPos.eTP_TOP) {
 				if (train_len > org_length + min_len) {
 					if (km > max_spd) {
-						cnt &= ~(1UL << 4);
+						cnt &= ~Define.PAD_1;
 					}
 					if (train_len > org_length + max_len) {
-						cnt &= ~(1UL << 4);
-						cnt |= 1UL << 21;
+						cnt &= ~Define.PAD_1;
+						cnt |= Define.PAD_CPU_2;
 						// More than 150 units past the far edge, the floor speed comes from
 						// param[4] instead, and never below 60.
 						if (train_len - 150 > org_length + max_len) {
@@ -131,10 +131,10 @@ public class CPURoot : MonoBehaviour {
 						}
 					}
 				} else if (train_len < org_length + min_len) {
-					cnt |= 1UL << 20;
+					cnt |= Define.PAD_CPU_1;
 				}
 			} else if (mTrainPos == Define.eTrainBtlPos.eTP_Btm || mTrainPos == Define.eTrainBtlPos.eTP_Near) {
-				cnt |= 1UL << 20;
+				cnt |= Define.PAD_CPU_1;
 			}
 		} else if ( mCPUTrain.mBtlTrain.m_CPUProc.m_CPU == Define.eCPU.eCPU_TOP_AND_SPEED) {
 			if (mTrainPos == Define.eTrainBtlPos.eTP_TOP) {
@@ -249,21 +249,21 @@ public class CPURoot : MonoBehaviour {
 		// negative for long.
 		mCPUTrain.mBtlTrain.m_CPUProc.m_WaitFrame -= t;
 		if (mCPUTrain.mBtlTrain.m_CPUProc.m_WaitFrame <= 0) {
-			mCPUTrain.mBtlTrain.m_CPUProc.m_WaitFrame = 0.1f;
+			mCPUTrain.mBtlTrain.m_CPUProc.m_WaitFrame = Define.CPU_WAIT_FRAME;
 		}
 	}
 	void CPU_Input(float t) {
-		if ((cnt & (1UL << 4))>0) {
+		if ((cnt & Define.PAD_1)>0) {
 			mCPUTrain.SpeedAdd(t);
-		} else if ((cnt & (1UL << 5))>0) {
+		} else if ((cnt & Define.PAD_2)>0) {
 			mCPUTrain.Breake(t, min_spd);
-		} else if ((old_cnt & (1UL << 5))>0&&(cnt&(1UL<<5))<=0) {
+		} else if ((old_cnt & Define.PAD_2)>0&&(cnt&Define.PAD_2)<=0) {
 			mCPUTrain.BreakeRelease(t, false);
 		}
 
-		if ((cnt & (1UL << 20))>0) {
+		if ((cnt & Define.PAD_CPU_1)>0) {
 			mCPUTrain.CPUSpeedAdd(t,max_spd,train_len);
-		} else if ((cnt & (1UL << 21))>0) {
+		} else if ((cnt & Define.PAD_CPU_2)>0) {
 			mCPUTrain.CPUBreake(t, min_spd, train_len);
 		}
 		old_cnt = cnt;
