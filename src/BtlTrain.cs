@@ -46,8 +46,9 @@ public class BtlTrain: MonoBehaviour
 
 	/// <summary>
 	/// Bits of m_Flg as TrainOrg names them. They are Define.TRAIN_PARAM_* where one fits; other
-	/// code uses some of them by number: 16384 (eNoUpdate, script 126 with Sleep, CPURoot,
-	/// TrainSound), 1024 (eBridge, TrainSound's bridge sound) and 131072 (eSafety, script 171).
+	/// code uses some of them directly: TRAIN_PARAM_SLEEP, 16384 (eNoUpdate, script 126 with Sleep,
+	/// CPURoot, TrainSound), TRAIN_PARAM_BRIDGE_TOP, 1024 (eBridge, TrainSound's bridge sound) and
+	/// TRAIN_PARAM_SC_GO, 131072 (eSafety, script 171).
 	/// eBoost and eDosanJump have no counterpart and take bits above Define's, which end at bit 30.
 	/// </summary>
 	public static class eBtlTrainFlg
@@ -215,12 +216,11 @@ public class BtlTrain: MonoBehaviour
 
 	private void GasTarbin(){
 		this.m_GasTarbinPower = 1.2f;
-		// Bit 25 (33554432) marks the gas turbine, and bit 24 (16777216) marks the engine.
-		this.SetFlg(33554432ul,true);
+		this.SetFlg(Define.TRAIN_PARAM_TARBIN,true);
 	}
 
 	public bool IsGasTarbin(){
-		return this.ChkFlg(33554432ul);
+		return this.ChkFlg(Define.TRAIN_PARAM_TARBIN);
 	}
 
 	private float GetGasTarbinPower(){
@@ -228,16 +228,16 @@ public class BtlTrain: MonoBehaviour
 	}
 
 	private void Engine(){
-		this.SetFlg(16777216ul, true);
+		this.SetFlg(Define.TRAIN_PARAM_ENGINE, true);
 	}
 
 	private bool IsEngine(){
-		return this.ChkFlg(16777216ul);
+		return this.ChkFlg(Define.TRAIN_PARAM_ENGINE);
 	}
 
 	public bool IsScriptSpeed()
 	{
-		return this.m_CPUProc.ChkFlg(16ul);
+		return this.m_CPUProc.ChkFlg(Define.CPU_FLG_SCRIPT_SPEED);
 	}
 
 	/// <summary>

@@ -27,7 +27,7 @@ public class CPUProc
 
 	public void Init()
 	{
-		this.m_CPUFlg.Set(0ul);
+		this.m_CPUFlg.Set(Define.CPU_FLG_NONE);
 		this.m_CPU = Define.eCPU.eCPU_NORM;
 		for (int i = 0; i < 5; ++i) {
 			param [i] = 0;
@@ -76,13 +76,13 @@ public class CPUProc
 	public void SetCpuBreake(float speed)
 	{
         this.m_BreakeSpeed = cGameMgr.Instance.DSpeed(speed); //列車情報から出す
-		// Flag 8 means computer braking and is on only when the converted speed is above 0.
-		this.SetFlg(8ul,this.m_BreakeSpeed > 0f);
+		// CPU_FLG_BREAKE means computer braking and is on only when the converted speed is above 0.
+		this.SetFlg(Define.CPU_FLG_BREAKE,this.m_BreakeSpeed > 0f);
 	}
 
 	public bool IsCpuBreake()
 	{
-		return this.ChkFlg(8ul);
+		return this.ChkFlg(Define.CPU_FLG_BREAKE);
 	}
 	public void SetFlg(ulong flg,bool f)
 	{

@@ -83,10 +83,10 @@ public class TrainSound : ClassBase {
 			return;
 		}
 
-		// Vol is the train speed clamped to 0..1 further down. Flag 16384 or a flying or crash
+		// Vol is the train speed clamped to 0..1 further down. TRAIN_PARAM_SLEEP or a flying or crash
 		// state mutes it.
 		Vol = train.GetSpeed();
-		if( train.mBtlTrain.ChkFlg( 16384ul))
+		if( train.mBtlTrain.ChkFlg( Define.TRAIN_PARAM_SLEEP))
 		{
 			Vol = 0;
 		}
@@ -98,7 +98,7 @@ public class TrainSound : ClassBase {
 		{
 			Vol = 0;
 		}
-		if( train.mBtlTrain.ChkFlg( 1024ul))
+		if( train.mBtlTrain.ChkFlg( Define.TRAIN_PARAM_BRIDGE_TOP))
 		{
 			BridghVol.MathChangeEnd( cInter.eInter.eSub, 1.0f, 0, false);
 		
@@ -142,7 +142,7 @@ public class TrainSound : ClassBase {
 
 		mRainAudio.OverRideVol( Mgr.GetRainVol() * RainVol.Get() * mgr_vol * mgr_vol);
 
-		if( train.mBtlTrain.ChkFlg( 16384ul))
+		if( train.mBtlTrain.ChkFlg( Define.TRAIN_PARAM_SLEEP))
 		{
 			return;
 		}
@@ -211,7 +211,7 @@ public class TrainSound : ClassBase {
 			PlayClipNo = mClipList.Length-1;
 		}
 
-		if( train.mBtlTrain.ChkFlg( 1024ul))
+		if( train.mBtlTrain.ChkFlg( Define.TRAIN_PARAM_BRIDGE_TOP))
 		{
 			PlayBridgh();
 		}
