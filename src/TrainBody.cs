@@ -1428,44 +1428,44 @@ public class TrainBody : MonoBehaviour
         || ChkBtlFlg(eTrailBtlFlg.eTBF_BOOST, eTrailBtlFlg.eTBF_KUTEN, eTrailBtlFlg.eTBF_STOP)
         || ChkBtlFlg(eTrailBtlFlg.eTBF_ST_FIRE, eTrailBtlFlg.eTBF_ONE_DRIFT_FALSE))
       {
-        pt.SetFireFlg(15ul, true);
-        if (ChkBtlFlg(eTrailBtlFlg.eTBF_FIRE_BREAKE)) pt.SetFireFlg(240ul, true);
+        pt.SetFireFlg(TrainTrack.FIRE_FLG_L0 | TrainTrack.FIRE_FLG_L1 | TrainTrack.FIRE_FLG_R0 | TrainTrack.FIRE_FLG_R1, true);
+        if (ChkBtlFlg(eTrailBtlFlg.eTBF_FIRE_BREAKE)) pt.SetFireFlg(TrainTrack.B_FIRE_L0 | TrainTrack.B_FIRE_L1 | TrainTrack.B_FIRE_R0 | TrainTrack.B_FIRE_R1, true);
       }
       else
       {
-        if (ChkBtlFlg(eTrailBtlFlg.eTBF_FIT_R_FIRE)) pt.SetFireFlg(12ul, true);
-        if (ChkBtlFlg(eTrailBtlFlg.eTBF_FIT_L_FIRE)) pt.SetFireFlg(3ul, true);
+        if (ChkBtlFlg(eTrailBtlFlg.eTBF_FIT_R_FIRE)) pt.SetFireFlg(TrainTrack.FIRE_FLG_R0 | TrainTrack.FIRE_FLG_R1, true);
+        if (ChkBtlFlg(eTrailBtlFlg.eTBF_FIT_L_FIRE)) pt.SetFireFlg(TrainTrack.FIRE_FLG_L0 | TrainTrack.FIRE_FLG_L1, true);
         carb0 = pt.GetCurv(0) * GetSpeedNoTimeScale();
         carb1 = pt.GetCurv(1) * GetSpeedNoTimeScale();
         if (ChkBtlFlg(eTrailBtlFlg.eTBF_CNG_F_TRACK, eTrailBtlFlg.eTBF_CNG_B_TRACK) || m_FireTime > 0) spaerk = -1;
         if (ChkBtlFlg(eTrailBtlFlg.eTBF_DRIFT, eTrailBtlFlg.eTBF_1WHEEL_DRIFT_R, eTrailBtlFlg.eTBF_1WHEEL_DRIFT_L)) spaerk /= 5f;
         if (carb0 > spaerk || carb0 < -spaerk || carb1 > spaerk || carb1 < -spaerk)
         {
-          if (carb0 > 0 || carb1 > 0) pt.SetFireFlg(3ul, true);
-          else if (carb0 < 0 || carb1 < 0) pt.SetFireFlg(12ul, true);
-          else pt.SetFireFlg(15ul, true);
+          if (carb0 > 0 || carb1 > 0) pt.SetFireFlg(TrainTrack.FIRE_FLG_L0 | TrainTrack.FIRE_FLG_L1, true);
+          else if (carb0 < 0 || carb1 < 0) pt.SetFireFlg(TrainTrack.FIRE_FLG_R0 | TrainTrack.FIRE_FLG_R1, true);
+          else pt.SetFireFlg(TrainTrack.FIRE_FLG_L0 | TrainTrack.FIRE_FLG_L1 | TrainTrack.FIRE_FLG_R0 | TrainTrack.FIRE_FLG_R1, true);
         }
       }
     }
     //傾いている側の火花は出さない
     if (m_WheelBank.Get() < 0 || ChkBtlFlg(eTrailBtlFlg.eTBF_1WHEEL_DRIFT_R) && pt.TrackIndex == 0)
     {
-      pt.SetFireFlg(204ul, false);
+      pt.SetFireFlg(TrainTrack.FIRE_FLG_R0 | TrainTrack.FIRE_FLG_R1 | TrainTrack.B_FIRE_R0 | TrainTrack.B_FIRE_R1, false);
       if (h == 0)
       {
-        if (carb0 > spaerk || carb0 < -spaerk || carb1 > spaerk || carb1 < -spaerk) pt.SetFireFlg(3ul, true);
+        if (carb0 > spaerk || carb0 < -spaerk || carb1 > spaerk || carb1 < -spaerk) pt.SetFireFlg(TrainTrack.FIRE_FLG_L0 | TrainTrack.FIRE_FLG_L1, true);
       }
     }
     if (m_WheelBank.Get() > 0 || ChkBtlFlg(eTrailBtlFlg.eTBF_1WHEEL_DRIFT_L) && pt.TrackIndex == 0)
     {
-      pt.SetFireFlg(51ul, false);
+      pt.SetFireFlg(TrainTrack.FIRE_FLG_L0 | TrainTrack.FIRE_FLG_L1 | TrainTrack.B_FIRE_L0 | TrainTrack.B_FIRE_L1, false);
       if (h == 0)
       {
-        if (carb0 > spaerk || carb0 < -spaerk || carb1 > spaerk || carb1 < -spaerk) pt.SetFireFlg(12ul, true);
+        if (carb0 > spaerk || carb0 < -spaerk || carb1 > spaerk || carb1 < -spaerk) pt.SetFireFlg(TrainTrack.FIRE_FLG_R0 | TrainTrack.FIRE_FLG_R1, true);
       }
     }
-    if (pt.ChkFireFlg(12ul)) SetBtlFlg(eTrailBtlFlg.eTBF_R_FIRE, true);
-    if (pt.ChkFireFlg(3ul)) SetBtlFlg(eTrailBtlFlg.eTBF_L_FIRE, true);
+    if (pt.ChkFireFlg(TrainTrack.FIRE_FLG_R0 | TrainTrack.FIRE_FLG_R1)) SetBtlFlg(eTrailBtlFlg.eTBF_R_FIRE, true);
+    if (pt.ChkFireFlg(TrainTrack.FIRE_FLG_L0 | TrainTrack.FIRE_FLG_L1)) SetBtlFlg(eTrailBtlFlg.eTBF_L_FIRE, true);
   }
 
   //車輪と連結部の位置計算
