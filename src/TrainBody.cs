@@ -386,7 +386,7 @@ public class TrainBody : MonoBehaviour
     m_Body_LR.SetLoop(false);
     m_Body_LR.SetEnd();
     m_ZDir.Set();
-    m_HurikoRailChk.CreateInt(8);
+    m_HurikoRailChk.CreateInt(Define.HURIKO_RAILCHK_CNT);
     if (DriftTrack != null)
     {
       DriftTrack.gameObject.SetActive(false);
@@ -446,7 +446,7 @@ public class TrainBody : MonoBehaviour
 		ret = m_OutParam;
     if (ChkBtlFlg(eTrailBtlFlg.eTBF_SCRIPT_KATARIN)) return m_ScriptKatarin.Get();
     if (ChkBtlFlg(eTrailBtlFlg.eTBF_RET_WHEEL)) ret = m_OutBank.Get();
-    if (ret < -10) ret = -10; else if (ret > 10) ret = 10;
+    if (ret < Define.MIN_BANK) ret = Define.MIN_BANK; else if (ret > Define.MAX_BANK) ret = Define.MAX_BANK;
     //速度が遅い場合は傾きを小さくして渡す
     if (GetSpeedNoTimeScale() < 1) ret *= GetSpeedNoTimeScale();
     return ret;
@@ -866,7 +866,7 @@ public class TrainBody : MonoBehaviour
     m_OneWheelXPer.Set(0, cInter.eInter.eSub, per, 1, mOrgInfo.ChangeFrame / 2f);
     m_OneWheelXPer.Set(1, cInter.eInter.eAdd, 1, 0, mOrgInfo.ChangeFrame / 2f);
     m_OneWheelXPer.ReStart();
-    SetFrontJump(0.05f, mOrgInfo.ChangeFrame, false, true);
+    SetFrontJump(Define.ONETRACK_HIGHT, mOrgInfo.ChangeFrame, false, true);
   }
 
   //先頭車輪のレールのフラグチェック
@@ -1097,8 +1097,8 @@ public class TrainBody : MonoBehaviour
         SetBtlFlg(eTrailBtlFlg.eTBF_R_WHEEL, eTrailBtlFlg.eTBF_L_WHEEL, eTrailBtlFlg.eTBF_RET_WHEEL, false);
         SetBtlFlg(eTrailBtlFlg.eTBF_R_OUT, eTrailBtlFlg.eTBF_L_OUT, eTrailBtlFlg.eTBF_OUTRUN_JUMP, false);
         SetBtlFlg(eTrailBtlFlg.eTBF_JMP_F_TRACK, eTrailBtlFlg.eTBF_JMP_B_TRACK, false);
-        SetWheelFire_R(0.5f);
-        SetWheelFire_L(0.5f);
+        SetWheelFire_R(Define.FIT_FIRE_FRAME);
+        SetWheelFire_L(Define.FIT_FIRE_FRAME);
         AddFire_L();
         AddFire_R();
         for (int t = 0; t < m_Track.Length; t++) pTrack(t).OutBone.localPosition = Vector3.zero;
@@ -1215,12 +1215,12 @@ public class TrainBody : MonoBehaviour
       {
         if (ChkBtlFlg(eTrailBtlFlg.eTBF_R_WHEEL))
         {
-          SetWheelFire_L(0.5f);
+          SetWheelFire_L(Define.FIT_FIRE_FRAME);
           AddFire_L();
         }
         if (ChkBtlFlg(eTrailBtlFlg.eTBF_L_WHEEL))
         {
-          SetWheelFire_R(0.5f);
+          SetWheelFire_R(Define.FIT_FIRE_FRAME);
           AddFire_R();
         }
       }
@@ -1239,14 +1239,14 @@ public class TrainBody : MonoBehaviour
         if (m_ScriptKatarin.GetLast() == 0) SetBtlFlg(eTrailBtlFlg.eTBF_SCRIPT_KATARIN, false);
         if (ChkBtlFlg(eTrailBtlFlg.eTBF_L_WHEEL))
         {
-          SetWheelFire_R(0.5f);
+          SetWheelFire_R(Define.FIT_FIRE_FRAME);
           Set_UpDown(0.5f, true);
           Set_BodyLR(-1);
           AddFire_R();
         }
         else if (ChkBtlFlg(eTrailBtlFlg.eTBF_R_WHEEL))
         {
-          SetWheelFire_L(0.5f);
+          SetWheelFire_L(Define.FIT_FIRE_FRAME);
           Set_UpDown(0.5f, true);
           Set_BodyLR(1);
           AddFire_L();
@@ -1266,14 +1266,14 @@ public class TrainBody : MonoBehaviour
       {
         if (ChkBtlFlg(eTrailBtlFlg.eTBF_L_WHEEL))
         {
-          SetWheelFire_R(0.5f);
+          SetWheelFire_R(Define.FIT_FIRE_FRAME);
           Set_UpDown(0.5f, true);
           Set_BodyLR(-1);
           AddFire_R();
         }
         else if (ChkBtlFlg(eTrailBtlFlg.eTBF_R_WHEEL))
         {
-          SetWheelFire_L(0.5f);
+          SetWheelFire_L(Define.FIT_FIRE_FRAME);
           Set_UpDown(0.5f, true);
           Set_BodyLR(1);
           AddFire_L();
@@ -1289,7 +1289,7 @@ public class TrainBody : MonoBehaviour
       if (ChkBtlFlg(eTrailBtlFlg.eTBF_R_WHEEL, eTrailBtlFlg.eTBF_L_WHEEL))
       {
         float bank = m_OutParam;
-        if (bank < -10) bank = -10; else if (bank > 10) bank = 10;
+        if (bank < Define.MIN_BANK) bank = Define.MIN_BANK; else if (bank > Define.MAX_BANK) bank = Define.MAX_BANK;
         if (GetSpeedNoTimeScale() < 1) bank *= GetSpeedNoTimeScale();
         SetBtlFlg(eTrailBtlFlg.eTBF_RET_WHEEL, true);
         m_OutBank.Set(cInter.eInter.eAdd, bank, 0, 0.2f);
@@ -1298,7 +1298,7 @@ public class TrainBody : MonoBehaviour
     else if (m_OutFrame >= 0.5f)
     {
       float bank = m_OutParam;
-      if (bank < -10) bank = -10; else if (bank > 10) bank = 10;
+      if (bank < Define.MIN_BANK) bank = Define.MIN_BANK; else if (bank > Define.MAX_BANK) bank = Define.MAX_BANK;
       if (GetSpeedNoTimeScale() < 1) bank *= GetSpeedNoTimeScale();
       SetBtlFlg(eTrailBtlFlg.eTBF_RET_WHEEL, true);
       m_OutBank.Set(cInter.eInter.eAdd4, bank, 0, 1);
@@ -1417,7 +1417,7 @@ public class TrainBody : MonoBehaviour
   //火花フラグ 3:L 12:R 15:両側 240:ブレーキ
   private void SetTrackFireFlg(float update_frame, TrainTrack pt, float h)
   {
-    spaerk = 8f * update_frame * cGameMgr.Instance.FramePer / cGameMgr.Instance.GameSpeed();
+    spaerk = Define.SPAERK_PARAM * update_frame * cGameMgr.Instance.FramePer / cGameMgr.Instance.GameSpeed();
     pt.InitFireFlg();
     if (m_FireTime > 0) m_FireTime -= update_frame;
     if (mParentOrg.IsBlind) return;
@@ -1485,8 +1485,8 @@ public class TrainBody : MonoBehaviour
 
   private void ShowFire(int lr, int track)
   {
-    if (lr > 0) SetWheelFire_R(0.5f);
-    else if (lr < 0) SetWheelFire_L(0.5f);
+    if (lr > 0) SetWheelFire_R(Define.FIT_FIRE_FRAME);
+    else if (lr < 0) SetWheelFire_L(Define.FIT_FIRE_FRAME);
     Add_FireObj(lr, track);
   }
 
@@ -1510,15 +1510,15 @@ public class TrainBody : MonoBehaviour
     {
       mParentOrg.PlayOneWheel();
       SetBtlFlg(eTrailBtlFlg.eTBF_1WHEEL_DRIFT_R, eTrailBtlFlg.eTBF_JMP_F_TRACK, true);
-      if (mParentOrg.Mgr.IsNarrowTrack()) m_OneWheelDriftX.Set(cInter.eInter.eSub, 3.55f, mOrgInfo.ChangeFrame);
-      else m_OneWheelDriftX.Set(cInter.eInter.eSub, 4.16f, mOrgInfo.ChangeFrame);
+      if (mParentOrg.Mgr.IsNarrowTrack()) m_OneWheelDriftX.Set(cInter.eInter.eSub, Define.ONETRACK_X_NALLOW, mOrgInfo.ChangeFrame);
+      else m_OneWheelDriftX.Set(cInter.eInter.eSub, Define.ONETRACK_X, mOrgInfo.ChangeFrame);
     }
     else
     {
       mParentOrg.PlayOneWheel();
       SetBtlFlg(eTrailBtlFlg.eTBF_1WHEEL_DRIFT_L, eTrailBtlFlg.eTBF_JMP_F_TRACK, true);
-      if (mParentOrg.Mgr.IsNarrowTrack()) m_OneWheelDriftX.Set(cInter.eInter.eSub, -3.55f, mOrgInfo.ChangeFrame);
-      else m_OneWheelDriftX.Set(cInter.eInter.eSub, -4.16f, mOrgInfo.ChangeFrame);
+      if (mParentOrg.Mgr.IsNarrowTrack()) m_OneWheelDriftX.Set(cInter.eInter.eSub, -Define.ONETRACK_X_NALLOW, mOrgInfo.ChangeFrame);
+      else m_OneWheelDriftX.Set(cInter.eInter.eSub, -Define.ONETRACK_X, mOrgInfo.ChangeFrame);
     }
     m_OneWheelXPer.Set(0, cInter.eInter.eSub, 0, 1, mOrgInfo.ChangeFrame / 2f);
     m_OneWheelXPer.Set(1, cInter.eInter.eAdd, 1, 0, mOrgInfo.ChangeFrame / 2f);
@@ -1568,7 +1568,7 @@ public class TrainBody : MonoBehaviour
 		}
     else
 		{
-			SetFrontJump(0.05f, mOrgInfo.ChangeFrame, false, true);//通常ジャンプフレームを利用
+			SetFrontJump(Define.ONETRACK_HIGHT, mOrgInfo.ChangeFrame, false, true);//通常ジャンプフレームを利用
 			StartOneDrift(dir);
 		}
 		return true;
@@ -1590,13 +1590,13 @@ public class TrainBody : MonoBehaviour
   public void OneWheelDrift_R_Ex()
   {
 		if (IsOneWheelDrift()) return;//既に片輪ドリフト中なら処理しない
-    SetFrontJump(0.05f, mOrgInfo.ChangeFrame, false, true);//通常ジャンプフレームを利用
+    SetFrontJump(Define.ONETRACK_HIGHT, mOrgInfo.ChangeFrame, false, true);//通常ジャンプフレームを利用
     StartOneDrift(1);
   }
   public void OneWheelDrift_L_Ex()
   {
 		if (IsOneWheelDrift()) return;
-		SetFrontJump(0.05f, mOrgInfo.ChangeFrame, false, true);//通常ジャンプフレームを利用
+		SetFrontJump(Define.ONETRACK_HIGHT, mOrgInfo.ChangeFrame, false, true);//通常ジャンプフレームを利用
     StartOneDrift(-1);
   }
 
@@ -2124,8 +2124,8 @@ public class TrainBody : MonoBehaviour
   //全車輪に常時火花を渡されるのを避けるため片翼ドリフトの場合は一車輪しか火花を有効にしません
   public void SetDrift2(float per = 1)
 	{
-		SetWheelFire_L(0.5f * per);
-		SetWheelFire_R(0.5f * per);
+		SetWheelFire_L(Define.DRIFT2_FIRE_FRAME * per);
+		SetWheelFire_R(Define.DRIFT2_FIRE_FRAME * per);
 	}
 
 
