@@ -31,7 +31,6 @@ public class CPUProc
 		this.m_CPU = Define.eCPU.eCPU_NORM;
 		for (int i = 0; i < 5; ++i) {
 			param [i] = 0;
-			param [i] = 0;
 		}
 		this.m_WaitFrame = 0;
 		this.m_ModeChangeFrame = 0;

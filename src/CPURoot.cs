@@ -72,10 +72,8 @@ public class CPURoot : MonoBehaviour {
 		// both raycasts missed.
 		ChkLength();
 		if (mTrainPos == Define.eTrainBtlPos.eTP_Err) {
-			train_len = 0;
-			float len = 0;
 			train_len = Vector3.Distance(mCPUTrain.GetTopTrainBody().BodyTopPos.position, PlayerTrain.GetTopTrainBody().FJ.transform.position);
-			len = Vector3.Distance(mCPUTrain.GetTopTrainBody().BodyTopPos.position, PlayerTrain.GetTopTrainBody().BJ.transform.position);
+			float len = Vector3.Distance(mCPUTrain.GetTopTrainBody().BodyTopPos.position, PlayerTrain.GetTopTrainBody().BJ.transform.position);
 			if (train_len < len) {
 				mTrainPos = Define.eTrainBtlPos.eTP_TOP;
 			} else {

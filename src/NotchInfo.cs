@@ -27,7 +27,6 @@ public class NotchInfo : MonoBehaviour {
 
 		for(int i=0; i < MaxSpeed.Length; ++i)
 		{
-			max_speed[i] = 0;
 			max_speed[i] = cGameMgr.Instance.DSpeed(MaxSpeed[i]);
 		}
 	}

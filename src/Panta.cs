@@ -245,7 +245,7 @@ public class PantaData : MonoBehaviour {
 		mPanta = new Panta[ PantaPos.Length ] ;
 		for( int i = 0 ; i < PantaPos.Length ; i ++ )
 		{
-			Panta	obj	=	GameObject.Instantiate( cGameMgr.Instance.PantaSparkParticle ) as Panta ;
+			Panta	obj	=	GameObject.Instantiate( cGameMgr.Instance.PantaSparkParticle ) ;
 
 			cGameMgr.Instance.ChangeParent( PantaPos[ i ].transform , obj.transform ) ;
 			obj.gameObject.SetActive(true);

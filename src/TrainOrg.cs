@@ -776,9 +776,8 @@ public class TrainOrg : ClassBase {
 			// Each following car is set back from the rear track of the car in front by that car's
 			// back gap plus this car's front gap, against the travel direction Dir.
 			float off = (BodyList[(i-1)].BW_BJ + BodyList[ i ].FW_FJ);
-			TrainTrack target = null;
-				target = BodyList[(i-1)].m_Track[1];
-				rp = target.FrontWheel.PrevWheel.GetRailPos(-off * Dir);
+			TrainTrack target = BodyList[(i-1)].m_Track[1];
+			rp = target.FrontWheel.PrevWheel.GetRailPos(-off * Dir);
 
 			BodyList[ i ].InitRailPos(rp, BodyList[i].FW_FJ, BodyList[(i-1)].pTrack(1).JointPos);
 		}

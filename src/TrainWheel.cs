@@ -18,9 +18,9 @@ public class TrainWheel : MonoBehaviour
 	/// </summary>
 	public bool				IsBack;										// 下り線か
 	public bool				WheeleStop;									// 止まったか
-	public const ulong		RESV_DOSAN = (ulong)0x1;		// 予約道産フラグ
-	public const ulong		IS_DOSAN = (ulong)0x2;			// 到産フラグ
-	public const ulong		IS_RETURN = (ulong)0x8;			// 折り返し
+	public const ulong		RESV_DOSAN = 0x1;		// 予約道産フラグ
+	public const ulong		IS_DOSAN = 0x2;			// 到産フラグ
+	public const ulong		IS_RETURN = 0x8;			// 折り返し
 	private cBit32			WheelFlg = new cBit32();						// 汎用フラグ情報
 
 	public TrainWheel		PrevWheel;									// 前の車輪位置

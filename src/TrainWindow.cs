@@ -7,9 +7,6 @@ public class TrainWindow : ClassBase
 {
 	public MoveWindowRain[] mMoveWindowRain;
 
-	public TrainWindow()
-	{
-	}
 	public void Init(cGameMgr p)
 	{
 		SetGameMgr(p);
