@@ -78,8 +78,8 @@ public class TQ300Body : TrainBodyData {
             }
             SetShowTailLight(true);
 
-            // Hides the rear car's first bogie model. Line 321 makes that bogie follow car 0's
-            // second bogie, so the two cars appear to share one bogie. This needs BodyList to hold
+            // Hides the rear car's first bogie model. SetCopyTrack below makes that bogie follow car
+            // 0's second bogie, so the two cars appear to share one bogie. This needs BodyList to hold
             // at least two cars.
             mBody.pTrack(0).MdlTree.SetActive(false);
 
