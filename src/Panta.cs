@@ -271,13 +271,13 @@ public class PantaData : MonoBehaviour {
 		}
 	}
 //更新 第一引数は列車のスピード
-	public void UpdatePanta ( float t )
+	public void UpdatePanta ( float speed )
 	{
 		if( mPanta != null )
 		{
 			for( int i = 0 ; i < mPanta.Length ; i ++ )
 			{
-				mPanta[ i ].UpdatePanta( t ) ;
+				mPanta[ i ].UpdatePanta( speed ) ;
 			}
 		}
 	}

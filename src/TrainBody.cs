@@ -2013,17 +2013,17 @@ public class TrainBody : MonoBehaviour
     {
       // Distance from front to rear bogie plus the rear offset. It is 0 in prefabs and has to be
       // set here before building the train.
-      float t = FT.transform.localPosition.z - BT.transform.localPosition.z + m_Track[1].TrackOffset;
+      float back_track_length = FT.transform.localPosition.z - BT.transform.localPosition.z + m_Track[1].TrackOffset;
       for (int i = 0; i < m_Track.Length; i++)
       {
         m_Track[i].ParentBody = this;
-        m_Track[i].BackTrackLength = t;//[0]の後車輪から見た、現在の前車輪の距離（前の訳の環境同期の為）
+        m_Track[i].BackTrackLength = back_track_length;//[0]の後車輪から見た、現在の前車輪の距離（前の訳の環境同期の為）
         if (m_Track[i].mLengthChecker != null) m_Track[i].UpdateLengthCheckerLength();
       }
       if (DriftTrack != null)
       {
         DriftTrack.ParentBody = this;
-        DriftTrack.BackTrackLength = t;
+        DriftTrack.BackTrackLength = back_track_length;
         DriftTrack.UpdateLengthCheckerLength();
       }
     }
