@@ -386,7 +386,7 @@ public class TrainBody : MonoBehaviour
     m_Body_LR.SetLoop(false);
     m_Body_LR.SetEnd();
     m_ZDir.Set();
-    m_HurikoRailChk.CreateInt(8);
+    m_HurikoRailChk.CreateInt(Define.HURIKO_RAILCHK_CNT);
     if (DriftTrack != null)
     {
       DriftTrack.gameObject.SetActive(false);
@@ -446,7 +446,7 @@ public class TrainBody : MonoBehaviour
 		ret = m_OutParam;
     if (ChkBtlFlg(eTrailBtlFlg.eTBF_SCRIPT_KATARIN)) return m_ScriptKatarin.Get();
     if (ChkBtlFlg(eTrailBtlFlg.eTBF_RET_WHEEL)) ret = m_OutBank.Get();
-    if (ret < -10) ret = -10; else if (ret > 10) ret = 10;
+    if (ret < Define.MIN_BANK) ret = Define.MIN_BANK; else if (ret > Define.MAX_BANK) ret = Define.MAX_BANK;
     //速度が遅い場合は傾きを小さくして渡す
     if (GetSpeedNoTimeScale() < 1) ret *= GetSpeedNoTimeScale();
     return ret;
@@ -524,8 +524,8 @@ public class TrainBody : MonoBehaviour
   {
 		CamTarget = mParentOrg.Mgr.CreateObject("Prefab/CamTarget").GetComponent<TrainWheel>();
     ToCamTarget = mParentOrg.Mgr.CreateObject("Prefab/CamTarget").GetComponent<TrainWheel>();
-    SingletonMonoBehaviour<cGameMgr>.Instance.InitTransform(mParentOrg.transform, CamTarget.transform);
-    SingletonMonoBehaviour<cGameMgr>.Instance.InitTransform(mParentOrg.transform, ToCamTarget.transform);
+    cGameMgr.Instance.InitTransform(mParentOrg.transform, CamTarget.transform);
+    cGameMgr.Instance.InitTransform(mParentOrg.transform, ToCamTarget.transform);
     ToCamTarget.transform.parent = mParentOrg.transform;//親の座標を継承させる
     CamTarget.name = mParentOrg.name + "CamTarget";
     ToCamTarget.name = mParentOrg.name + "ToCamTarget";
@@ -546,8 +546,8 @@ public class TrainBody : MonoBehaviour
       }
     }
     DriftTrack.CreateTrackLengthChecker();//ドリフトは必要
-		mTrackSpring = Instantiate(SingletonMonoBehaviour<cGameMgr>.Instance.TrackSpringPrefab);//スプリングパラメーター
-		SingletonMonoBehaviour<cGameMgr>.Instance.InitTransform(transform, mTrackSpring.transform);
+		mTrackSpring = Instantiate(cGameMgr.Instance.TrackSpringPrefab);//スプリングパラメーター
+		cGameMgr.Instance.InitTransform(transform, mTrackSpring.transform);
 		TrackCol.mOrgInfo = mOrgInfo;
 		TrackCol.Init();//スペシャルコリジョンにパラメーターを渡す
   }
@@ -588,8 +588,8 @@ public class TrainBody : MonoBehaviour
 
     m_Add *= GetPrivateSpeedPer();//{最後にスピードを]乗算する
 	  
-		m_BodySpeed = m_Add * speed_add_per * SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate_FPS;
-    m_BodySpeedNoTimeScale = m_BodySpeed/ SingletonMonoBehaviour<cGameMgr>.Instance.GameSpeed();
+		m_BodySpeed = m_Add * speed_add_per * cGameMgr.Instance.MgrUpdate_FPS;
+    m_BodySpeedNoTimeScale = m_BodySpeed/ cGameMgr.Instance.GameSpeed();
 	}
 
   private void Init_AddPer()
@@ -686,7 +686,7 @@ public class TrainBody : MonoBehaviour
 
     if (ChkBtlFlg(eTrailBtlFlg.eTBF_CLASH_FLY) && m_FrontJump.IsEnd() && m_RearJump.IsEnd()) ClashFryEnd();
 
-		if (SingletonMonoBehaviour<cGameMgr>.Instance.FlgChk(Define.MGR_FLG_RAIN))
+		if (cGameMgr.Instance.FlgChk(Define.MGR_FLG_RAIN))
 		{
 			if (!ChkBtlFlg(eTrailBtlFlg.eTBF_DRIFT) && m_Body_UpDown.IsEnd() && m_Body_LR.IsEnd() && m_FrontJump.IsEnd() && m_RearJump.IsEnd())
 			{
@@ -738,7 +738,7 @@ public class TrainBody : MonoBehaviour
 		// While flying over a dirt mound, driving, derail checks and body placement are skipped.
 		if (!ChkBtlFlg(eTrailBtlFlg.eTBF_DOSAN_SKY)) UpDateBodyParam(update_speed);//土山で飛んでいるなら走行処理は行わない
 
-    m_Panta.UpdatePanta(GetSpeed() / SingletonMonoBehaviour<cGameMgr>.Instance.GameSpeed());
+    m_Panta.UpdatePanta(GetSpeed() / cGameMgr.Instance.GameSpeed());
   }
 
 	//後処理
@@ -749,10 +749,10 @@ public class TrainBody : MonoBehaviour
 	//走行処理
 	private void UpDateBodyParam(float update_speed)
   {
-		mTrainBodyData.mBodyAudio.volume = SingletonMonoBehaviour<cGameMgr>.Instance.SoundVol();
+		mTrainBodyData.mBodyAudio.volume = cGameMgr.Instance.SoundVol();
 		ChkDrift();
 		ChkRailFlg();
-		if (SingletonMonoBehaviour<cGameMgr>.Instance.FlgChk(Define.MGR_FLG_CPU_DRIFT_CHK)) ChkRailFlgEx();
+		if (cGameMgr.Instance.FlgChk(Define.MGR_FLG_CPU_DRIFT_CHK)) ChkRailFlgEx();
 		if (ChkBtlFlg(eTrailBtlFlg.eTBF_CNG_F_TRACK, eTrailBtlFlg.eTBF_CNG_B_TRACK))
 		{
 			m_pLineChangePer.UpDate(update_speed);
@@ -866,7 +866,7 @@ public class TrainBody : MonoBehaviour
     m_OneWheelXPer.Set(0, cInter.eInter.eSub, per, 1, mOrgInfo.ChangeFrame / 2f);
     m_OneWheelXPer.Set(1, cInter.eInter.eAdd, 1, 0, mOrgInfo.ChangeFrame / 2f);
     m_OneWheelXPer.ReStart();
-    SetFrontJump(0.05f, mOrgInfo.ChangeFrame, false, true);
+    SetFrontJump(Define.ONETRACK_HIGHT, mOrgInfo.ChangeFrame, false, true);
   }
 
   //先頭車輪のレールのフラグチェック
@@ -1097,8 +1097,8 @@ public class TrainBody : MonoBehaviour
         SetBtlFlg(eTrailBtlFlg.eTBF_R_WHEEL, eTrailBtlFlg.eTBF_L_WHEEL, eTrailBtlFlg.eTBF_RET_WHEEL, false);
         SetBtlFlg(eTrailBtlFlg.eTBF_R_OUT, eTrailBtlFlg.eTBF_L_OUT, eTrailBtlFlg.eTBF_OUTRUN_JUMP, false);
         SetBtlFlg(eTrailBtlFlg.eTBF_JMP_F_TRACK, eTrailBtlFlg.eTBF_JMP_B_TRACK, false);
-        SetWheelFire_R(0.5f);
-        SetWheelFire_L(0.5f);
+        SetWheelFire_R(Define.FIT_FIRE_FRAME);
+        SetWheelFire_L(Define.FIT_FIRE_FRAME);
         AddFire_L();
         AddFire_R();
         for (int t = 0; t < m_Track.Length; t++) pTrack(t).OutBone.localPosition = Vector3.zero;
@@ -1131,7 +1131,7 @@ public class TrainBody : MonoBehaviour
       if (TrackCol != null && m_OrgNo == 0) TrackCol.UpdatePos();
       return;
     }
-    if (TrackCol != null && GetSpeed() > 0) m_RailOutParam = TrackCol.ChkOut(GetSpeedNoTimeScale() * SingletonMonoBehaviour<cGameMgr>.Instance.FramePer);
+    if (TrackCol != null && GetSpeed() > 0) m_RailOutParam = TrackCol.ChkOut(GetSpeedNoTimeScale() * cGameMgr.Instance.FramePer);
     // Drifting, or following a drifting lead car, cuts the curve push to 5% each time, so both
     // together give 0.25%. A drifting train therefore almost never derails on a curve.
     if (IsDrift() || IsOneWheelDrift()) m_RailOutParam *= 0.05f;
@@ -1145,7 +1145,7 @@ public class TrainBody : MonoBehaviour
 
   private void MathOutParam(float update_speed)
   {
-    m_RailOutParam *= SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate_FPS;
+    m_RailOutParam *= cGameMgr.Instance.MgrUpdate_FPS;
     //常時火花の時間更新
     if (m_Out_R_FitFrame > 0)
     {
@@ -1215,12 +1215,12 @@ public class TrainBody : MonoBehaviour
       {
         if (ChkBtlFlg(eTrailBtlFlg.eTBF_R_WHEEL))
         {
-          SetWheelFire_L(0.5f);
+          SetWheelFire_L(Define.FIT_FIRE_FRAME);
           AddFire_L();
         }
         if (ChkBtlFlg(eTrailBtlFlg.eTBF_L_WHEEL))
         {
-          SetWheelFire_R(0.5f);
+          SetWheelFire_R(Define.FIT_FIRE_FRAME);
           AddFire_R();
         }
       }
@@ -1239,14 +1239,14 @@ public class TrainBody : MonoBehaviour
         if (m_ScriptKatarin.GetLast() == 0) SetBtlFlg(eTrailBtlFlg.eTBF_SCRIPT_KATARIN, false);
         if (ChkBtlFlg(eTrailBtlFlg.eTBF_L_WHEEL))
         {
-          SetWheelFire_R(0.5f);
+          SetWheelFire_R(Define.FIT_FIRE_FRAME);
           Set_UpDown(0.5f, true);
           Set_BodyLR(-1);
           AddFire_R();
         }
         else if (ChkBtlFlg(eTrailBtlFlg.eTBF_R_WHEEL))
         {
-          SetWheelFire_L(0.5f);
+          SetWheelFire_L(Define.FIT_FIRE_FRAME);
           Set_UpDown(0.5f, true);
           Set_BodyLR(1);
           AddFire_L();
@@ -1266,14 +1266,14 @@ public class TrainBody : MonoBehaviour
       {
         if (ChkBtlFlg(eTrailBtlFlg.eTBF_L_WHEEL))
         {
-          SetWheelFire_R(0.5f);
+          SetWheelFire_R(Define.FIT_FIRE_FRAME);
           Set_UpDown(0.5f, true);
           Set_BodyLR(-1);
           AddFire_R();
         }
         else if (ChkBtlFlg(eTrailBtlFlg.eTBF_R_WHEEL))
         {
-          SetWheelFire_L(0.5f);
+          SetWheelFire_L(Define.FIT_FIRE_FRAME);
           Set_UpDown(0.5f, true);
           Set_BodyLR(1);
           AddFire_L();
@@ -1289,7 +1289,7 @@ public class TrainBody : MonoBehaviour
       if (ChkBtlFlg(eTrailBtlFlg.eTBF_R_WHEEL, eTrailBtlFlg.eTBF_L_WHEEL))
       {
         float bank = m_OutParam;
-        if (bank < -10) bank = -10; else if (bank > 10) bank = 10;
+        if (bank < Define.MIN_BANK) bank = Define.MIN_BANK; else if (bank > Define.MAX_BANK) bank = Define.MAX_BANK;
         if (GetSpeedNoTimeScale() < 1) bank *= GetSpeedNoTimeScale();
         SetBtlFlg(eTrailBtlFlg.eTBF_RET_WHEEL, true);
         m_OutBank.Set(cInter.eInter.eAdd, bank, 0, 0.2f);
@@ -1298,7 +1298,7 @@ public class TrainBody : MonoBehaviour
     else if (m_OutFrame >= 0.5f)
     {
       float bank = m_OutParam;
-      if (bank < -10) bank = -10; else if (bank > 10) bank = 10;
+      if (bank < Define.MIN_BANK) bank = Define.MIN_BANK; else if (bank > Define.MAX_BANK) bank = Define.MAX_BANK;
       if (GetSpeedNoTimeScale() < 1) bank *= GetSpeedNoTimeScale();
       SetBtlFlg(eTrailBtlFlg.eTBF_RET_WHEEL, true);
       m_OutBank.Set(cInter.eInter.eAdd4, bank, 0, 1);
@@ -1417,7 +1417,7 @@ public class TrainBody : MonoBehaviour
   //火花フラグ 3:L 12:R 15:両側 240:ブレーキ
   private void SetTrackFireFlg(float update_frame, TrainTrack pt, float h)
   {
-    spaerk = 8f * update_frame * SingletonMonoBehaviour<cGameMgr>.Instance.FramePer / SingletonMonoBehaviour<cGameMgr>.Instance.GameSpeed();
+    spaerk = Define.SPAERK_PARAM * update_frame * cGameMgr.Instance.FramePer / cGameMgr.Instance.GameSpeed();
     pt.InitFireFlg();
     if (m_FireTime > 0) m_FireTime -= update_frame;
     if (mParentOrg.IsBlind) return;
@@ -1428,44 +1428,44 @@ public class TrainBody : MonoBehaviour
         || ChkBtlFlg(eTrailBtlFlg.eTBF_BOOST, eTrailBtlFlg.eTBF_KUTEN, eTrailBtlFlg.eTBF_STOP)
         || ChkBtlFlg(eTrailBtlFlg.eTBF_ST_FIRE, eTrailBtlFlg.eTBF_ONE_DRIFT_FALSE))
       {
-        pt.SetFireFlg(15ul, true);
-        if (ChkBtlFlg(eTrailBtlFlg.eTBF_FIRE_BREAKE)) pt.SetFireFlg(240ul, true);
+        pt.SetFireFlg(TrainTrack.FIRE_FLG_L0 | TrainTrack.FIRE_FLG_L1 | TrainTrack.FIRE_FLG_R0 | TrainTrack.FIRE_FLG_R1, true);
+        if (ChkBtlFlg(eTrailBtlFlg.eTBF_FIRE_BREAKE)) pt.SetFireFlg(TrainTrack.B_FIRE_L0 | TrainTrack.B_FIRE_L1 | TrainTrack.B_FIRE_R0 | TrainTrack.B_FIRE_R1, true);
       }
       else
       {
-        if (ChkBtlFlg(eTrailBtlFlg.eTBF_FIT_R_FIRE)) pt.SetFireFlg(12ul, true);
-        if (ChkBtlFlg(eTrailBtlFlg.eTBF_FIT_L_FIRE)) pt.SetFireFlg(3ul, true);
+        if (ChkBtlFlg(eTrailBtlFlg.eTBF_FIT_R_FIRE)) pt.SetFireFlg(TrainTrack.FIRE_FLG_R0 | TrainTrack.FIRE_FLG_R1, true);
+        if (ChkBtlFlg(eTrailBtlFlg.eTBF_FIT_L_FIRE)) pt.SetFireFlg(TrainTrack.FIRE_FLG_L0 | TrainTrack.FIRE_FLG_L1, true);
         carb0 = pt.GetCurv(0) * GetSpeedNoTimeScale();
         carb1 = pt.GetCurv(1) * GetSpeedNoTimeScale();
         if (ChkBtlFlg(eTrailBtlFlg.eTBF_CNG_F_TRACK, eTrailBtlFlg.eTBF_CNG_B_TRACK) || m_FireTime > 0) spaerk = -1;
         if (ChkBtlFlg(eTrailBtlFlg.eTBF_DRIFT, eTrailBtlFlg.eTBF_1WHEEL_DRIFT_R, eTrailBtlFlg.eTBF_1WHEEL_DRIFT_L)) spaerk /= 5f;
         if (carb0 > spaerk || carb0 < -spaerk || carb1 > spaerk || carb1 < -spaerk)
         {
-          if (carb0 > 0 || carb1 > 0) pt.SetFireFlg(3ul, true);
-          else if (carb0 < 0 || carb1 < 0) pt.SetFireFlg(12ul, true);
-          else pt.SetFireFlg(15ul, true);
+          if (carb0 > 0 || carb1 > 0) pt.SetFireFlg(TrainTrack.FIRE_FLG_L0 | TrainTrack.FIRE_FLG_L1, true);
+          else if (carb0 < 0 || carb1 < 0) pt.SetFireFlg(TrainTrack.FIRE_FLG_R0 | TrainTrack.FIRE_FLG_R1, true);
+          else pt.SetFireFlg(TrainTrack.FIRE_FLG_L0 | TrainTrack.FIRE_FLG_L1 | TrainTrack.FIRE_FLG_R0 | TrainTrack.FIRE_FLG_R1, true);
         }
       }
     }
     //傾いている側の火花は出さない
     if (m_WheelBank.Get() < 0 || ChkBtlFlg(eTrailBtlFlg.eTBF_1WHEEL_DRIFT_R) && pt.TrackIndex == 0)
     {
-      pt.SetFireFlg(204ul, false);
+      pt.SetFireFlg(TrainTrack.FIRE_FLG_R0 | TrainTrack.FIRE_FLG_R1 | TrainTrack.B_FIRE_R0 | TrainTrack.B_FIRE_R1, false);
       if (h == 0)
       {
-        if (carb0 > spaerk || carb0 < -spaerk || carb1 > spaerk || carb1 < -spaerk) pt.SetFireFlg(3ul, true);
+        if (carb0 > spaerk || carb0 < -spaerk || carb1 > spaerk || carb1 < -spaerk) pt.SetFireFlg(TrainTrack.FIRE_FLG_L0 | TrainTrack.FIRE_FLG_L1, true);
       }
     }
     if (m_WheelBank.Get() > 0 || ChkBtlFlg(eTrailBtlFlg.eTBF_1WHEEL_DRIFT_L) && pt.TrackIndex == 0)
     {
-      pt.SetFireFlg(51ul, false);
+      pt.SetFireFlg(TrainTrack.FIRE_FLG_L0 | TrainTrack.FIRE_FLG_L1 | TrainTrack.B_FIRE_L0 | TrainTrack.B_FIRE_L1, false);
       if (h == 0)
       {
-        if (carb0 > spaerk || carb0 < -spaerk || carb1 > spaerk || carb1 < -spaerk) pt.SetFireFlg(12ul, true);
+        if (carb0 > spaerk || carb0 < -spaerk || carb1 > spaerk || carb1 < -spaerk) pt.SetFireFlg(TrainTrack.FIRE_FLG_R0 | TrainTrack.FIRE_FLG_R1, true);
       }
     }
-    if (pt.ChkFireFlg(12ul)) SetBtlFlg(eTrailBtlFlg.eTBF_R_FIRE, true);
-    if (pt.ChkFireFlg(3ul)) SetBtlFlg(eTrailBtlFlg.eTBF_L_FIRE, true);
+    if (pt.ChkFireFlg(TrainTrack.FIRE_FLG_R0 | TrainTrack.FIRE_FLG_R1)) SetBtlFlg(eTrailBtlFlg.eTBF_R_FIRE, true);
+    if (pt.ChkFireFlg(TrainTrack.FIRE_FLG_L0 | TrainTrack.FIRE_FLG_L1)) SetBtlFlg(eTrailBtlFlg.eTBF_L_FIRE, true);
   }
 
   //車輪と連結部の位置計算
@@ -1485,8 +1485,8 @@ public class TrainBody : MonoBehaviour
 
   private void ShowFire(int lr, int track)
   {
-    if (lr > 0) SetWheelFire_R(0.5f);
-    else if (lr < 0) SetWheelFire_L(0.5f);
+    if (lr > 0) SetWheelFire_R(Define.FIT_FIRE_FRAME);
+    else if (lr < 0) SetWheelFire_L(Define.FIT_FIRE_FRAME);
     Add_FireObj(lr, track);
   }
 
@@ -1510,15 +1510,15 @@ public class TrainBody : MonoBehaviour
     {
       mParentOrg.PlayOneWheel();
       SetBtlFlg(eTrailBtlFlg.eTBF_1WHEEL_DRIFT_R, eTrailBtlFlg.eTBF_JMP_F_TRACK, true);
-      if (mParentOrg.Mgr.IsNarrowTrack()) m_OneWheelDriftX.Set(cInter.eInter.eSub, 3.55f, mOrgInfo.ChangeFrame);
-      else m_OneWheelDriftX.Set(cInter.eInter.eSub, 4.16f, mOrgInfo.ChangeFrame);
+      if (mParentOrg.Mgr.IsNarrowTrack()) m_OneWheelDriftX.Set(cInter.eInter.eSub, Define.ONETRACK_X_NALLOW, mOrgInfo.ChangeFrame);
+      else m_OneWheelDriftX.Set(cInter.eInter.eSub, Define.ONETRACK_X, mOrgInfo.ChangeFrame);
     }
     else
     {
       mParentOrg.PlayOneWheel();
       SetBtlFlg(eTrailBtlFlg.eTBF_1WHEEL_DRIFT_L, eTrailBtlFlg.eTBF_JMP_F_TRACK, true);
-      if (mParentOrg.Mgr.IsNarrowTrack()) m_OneWheelDriftX.Set(cInter.eInter.eSub, -3.55f, mOrgInfo.ChangeFrame);
-      else m_OneWheelDriftX.Set(cInter.eInter.eSub, -4.16f, mOrgInfo.ChangeFrame);
+      if (mParentOrg.Mgr.IsNarrowTrack()) m_OneWheelDriftX.Set(cInter.eInter.eSub, -Define.ONETRACK_X_NALLOW, mOrgInfo.ChangeFrame);
+      else m_OneWheelDriftX.Set(cInter.eInter.eSub, -Define.ONETRACK_X, mOrgInfo.ChangeFrame);
     }
     m_OneWheelXPer.Set(0, cInter.eInter.eSub, 0, 1, mOrgInfo.ChangeFrame / 2f);
     m_OneWheelXPer.Set(1, cInter.eInter.eAdd, 1, 0, mOrgInfo.ChangeFrame / 2f);
@@ -1568,7 +1568,7 @@ public class TrainBody : MonoBehaviour
 		}
     else
 		{
-			SetFrontJump(0.05f, mOrgInfo.ChangeFrame, false, true);//通常ジャンプフレームを利用
+			SetFrontJump(Define.ONETRACK_HIGHT, mOrgInfo.ChangeFrame, false, true);//通常ジャンプフレームを利用
 			StartOneDrift(dir);
 		}
 		return true;
@@ -1590,13 +1590,13 @@ public class TrainBody : MonoBehaviour
   public void OneWheelDrift_R_Ex()
   {
 		if (IsOneWheelDrift()) return;//既に片輪ドリフト中なら処理しない
-    SetFrontJump(0.05f, mOrgInfo.ChangeFrame, false, true);//通常ジャンプフレームを利用
+    SetFrontJump(Define.ONETRACK_HIGHT, mOrgInfo.ChangeFrame, false, true);//通常ジャンプフレームを利用
     StartOneDrift(1);
   }
   public void OneWheelDrift_L_Ex()
   {
 		if (IsOneWheelDrift()) return;
-		SetFrontJump(0.05f, mOrgInfo.ChangeFrame, false, true);//通常ジャンプフレームを利用
+		SetFrontJump(Define.ONETRACK_HIGHT, mOrgInfo.ChangeFrame, false, true);//通常ジャンプフレームを利用
     StartOneDrift(-1);
   }
 
@@ -2013,17 +2013,17 @@ public class TrainBody : MonoBehaviour
     {
       // Distance from front to rear bogie plus the rear offset. It is 0 in prefabs and has to be
       // set here before building the train.
-      float t = FT.transform.localPosition.z - BT.transform.localPosition.z + m_Track[1].TrackOffset;
+      float back_track_length = FT.transform.localPosition.z - BT.transform.localPosition.z + m_Track[1].TrackOffset;
       for (int i = 0; i < m_Track.Length; i++)
       {
         m_Track[i].ParentBody = this;
-        m_Track[i].BackTrackLength = t;//[0]の後車輪から見た、現在の前車輪の距離（前の訳の環境同期の為）
+        m_Track[i].BackTrackLength = back_track_length;//[0]の後車輪から見た、現在の前車輪の距離（前の訳の環境同期の為）
         if (m_Track[i].mLengthChecker != null) m_Track[i].UpdateLengthCheckerLength();
       }
       if (DriftTrack != null)
       {
         DriftTrack.ParentBody = this;
-        DriftTrack.BackTrackLength = t;
+        DriftTrack.BackTrackLength = back_track_length;
         DriftTrack.UpdateLengthCheckerLength();
       }
     }
@@ -2124,8 +2124,8 @@ public class TrainBody : MonoBehaviour
   //全車輪に常時火花を渡されるのを避けるため片翼ドリフトの場合は一車輪しか火花を有効にしません
   public void SetDrift2(float per = 1)
 	{
-		SetWheelFire_L(0.5f * per);
-		SetWheelFire_R(0.5f * per);
+		SetWheelFire_L(Define.DRIFT2_FIRE_FRAME * per);
+		SetWheelFire_R(Define.DRIFT2_FIRE_FRAME * per);
 	}
 
 
