@@ -549,7 +549,7 @@ public class ComicMgr : ClassBase {
 		// The image and SE bundles are unloaded with false, so sprites and clips already loaded
 		// stay valid.
 		yield return StartCoroutine(_UnloadAB(false));
-		yield return StartCoroutine(SingletonMonoBehaviour<cGameMgr>.Instance.FVTMgr.LoadFVT(FVTList));
+		yield return StartCoroutine(cGameMgr.Instance.FVTMgr.LoadFVT(FVTList));
 	}
 
 	private void OpenComicAB() {

@@ -132,7 +132,7 @@ public class ScriptEngine : ClassBase
 	{
 		if (mEventCheckerMgr == null)
 		{
-			mEventCheckerMgr = SingletonMonoBehaviour<cGameMgr>.Instance.CreateObject("Prefab/EventCheckerMgr",base.transform).GetComponent<EventCheckerMgr>();
+			mEventCheckerMgr = cGameMgr.Instance.CreateObject("Prefab/EventCheckerMgr",base.transform).GetComponent<EventCheckerMgr>();
 		}
 	}
 
@@ -140,7 +140,7 @@ public class ScriptEngine : ClassBase
 	{
 		if (mCpuCheckerMgr == null)
 		{
-			mCpuCheckerMgr = SingletonMonoBehaviour<cGameMgr>.Instance.CreateObject("Prefab/EventCheckerMgr",base.transform).GetComponent<EventCheckerMgr>();
+			mCpuCheckerMgr = cGameMgr.Instance.CreateObject("Prefab/EventCheckerMgr",base.transform).GetComponent<EventCheckerMgr>();
 		}
 	}
 
@@ -148,16 +148,16 @@ public class ScriptEngine : ClassBase
 	{
 		if (mRainCheckerMgr == null)
 		{
-			mRainCheckerMgr = SingletonMonoBehaviour<cGameMgr>.Instance.CreateObject("Prefab/EventCheckerMgr",base.transform).GetComponent<EventCheckerMgr>();
+			mRainCheckerMgr = cGameMgr.Instance.CreateObject("Prefab/EventCheckerMgr",base.transform).GetComponent<EventCheckerMgr>();
 		}
 	}
 
 	public void CreateStationCheckMgr()
 	{
-		SingletonMonoBehaviour<cGameMgr>.Instance.CreateStationNameMgr();
+		cGameMgr.Instance.CreateStationNameMgr();
 		if (mStationCheckerMgr == null)
 		{
-			mStationCheckerMgr = SingletonMonoBehaviour<cGameMgr>.Instance.CreateObject("Prefab/StationChkMgr",base.transform).GetComponent<StationCheckerMgr>();
+			mStationCheckerMgr = cGameMgr.Instance.CreateObject("Prefab/StationChkMgr",base.transform).GetComponent<StationCheckerMgr>();
 		}
 	}
 
@@ -170,16 +170,16 @@ public class ScriptEngine : ClassBase
 
 		if (Mgr.FlgChk(2uL))
 		{
-			if (SingletonMonoBehaviour<cGameMgr>.Instance.GetTrainOrg(0) != null)
+			if (cGameMgr.Instance.GetTrainOrg(0) != null)
 			{
 				mEventCheckerMgr.EventChkUpdate(t);
-				mStationCheckerMgr.StationChk(t, SingletonMonoBehaviour<cGameMgr>.Instance.GetTrainOrg(0).GetTop());
+				mStationCheckerMgr.StationChk(t, cGameMgr.Instance.GetTrainOrg(0).GetTop());
 				mRainCheckerMgr.RainChkUpdate(t);
 				mCpuCheckerMgr.CPUChkUpdate(t);
 				
-				if(AudioTrainNo >= 0 && AudioTrainNo < SingletonMonoBehaviour<cGameMgr>.Instance.mTrainOrg.Length)
+				if(AudioTrainNo >= 0 && AudioTrainNo < cGameMgr.Instance.mTrainOrg.Length)
 				{
-					mScriptAudio.transform.position = SingletonMonoBehaviour<cGameMgr>.Instance.GetTrainOrg(AudioTrainNo).GetTopTrainBody().BodyPos.transform.position;
+					mScriptAudio.transform.position = cGameMgr.Instance.GetTrainOrg(AudioTrainNo).GetTopTrainBody().BodyPos.transform.position;
 				}
 			}
 		}
@@ -374,22 +374,22 @@ public class ScriptEngine : ClassBase
 			Inq(sc_line);
 			return true;
 		case 30:
-			SingletonMonoBehaviour<cGameMgr>.Instance.BtlStart();
+			cGameMgr.Instance.BtlStart();
 			Inq(sc_line);
 			return false;
 		case 31:
-			SingletonMonoBehaviour<cGameMgr>.Instance.BtlEnd();
+			cGameMgr.Instance.BtlEnd();
 			Inq(sc_line);
 			return false;
 		case 492:
-			if (SingletonMonoBehaviour<cGameMgr>.Instance.GameMode == MenuModeSelect._MenuMode.eStory)
+			if (cGameMgr.Instance.GameMode == MenuModeSelect._MenuMode.eStory)
 			{
 				StartScript(SearchScriptType(4));
 			}
 			Inq(sc_line);
 			return false;
 		case 269:
-			SingletonMonoBehaviour<cGameMgr>.Instance.PlayStageBGM((int)scriptCmdData.cmd_param[0]);
+			cGameMgr.Instance.PlayStageBGM((int)scriptCmdData.cmd_param[0]);
 			Inq(sc_line);
 			return false;
 		case 80:
@@ -401,7 +401,7 @@ public class ScriptEngine : ClassBase
 			Inq(sc_line);
 			return false;
 		case 299:
-			SingletonMonoBehaviour<cGameMgr>.Instance.StopStageBGM((int)scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1] / 60f);
+			cGameMgr.Instance.StopStageBGM((int)scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1] / 60f);
 			Inq(sc_line);
 			return false;
 		// Waits cmd_param[0] frames at 60 per second, scaled by game speed. For example, 90 gives
@@ -421,7 +421,7 @@ public class ScriptEngine : ClassBase
 			if (0f <= sc_line.WaitTime)
 			{
 				// Dividing by GameSpeed makes the wait follow game time rather than real time.
-				sc_line.WaitTime -= SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate / (float)SingletonMonoBehaviour<cGameMgr>.Instance.GameSpeed();
+				sc_line.WaitTime -= cGameMgr.Instance.MgrUpdate / (float)cGameMgr.Instance.GameSpeed();
 				if (sc_line.WaitTime <= 0f)
 				{
 					Inq(sc_line);
@@ -431,7 +431,7 @@ public class ScriptEngine : ClassBase
 
 			return true;
 		case 89:
-			SingletonMonoBehaviour<cGameMgr>.Instance.ChangeSpeed(scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1] / 60f, scriptCmdData.cmd_param[2]);
+			cGameMgr.Instance.ChangeSpeed(scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1] / 60f, scriptCmdData.cmd_param[2]);
 			Inq(sc_line);
 			return false;
 		case 439:
@@ -558,7 +558,7 @@ public class ScriptEngine : ClassBase
 			TrainOrg trainOrg = Mgr.GetTrainOrg((int)scriptCmdData.cmd_param[1]);
 			if (trainOrg != null)
 			{
-				if (SingletonMonoBehaviour<cGameMgr>.Instance.ToKm(trainOrg.GetSpeed()) <= scriptCmdData.cmd_param[2])
+				if (cGameMgr.Instance.ToKm(trainOrg.GetSpeed()) <= scriptCmdData.cmd_param[2])
 				{
 					return true;
 				}
@@ -576,7 +576,7 @@ public class ScriptEngine : ClassBase
 					}
 
 					// This timeout is not divided by GameSpeed, unlike command 67.
-					sc_line.WaitTime -= SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate;
+					sc_line.WaitTime -= cGameMgr.Instance.MgrUpdate;
 					if (sc_line.WaitTime < 0f && sc_line.WaitTime <= 0f)
 					{
 						// Only markers after the current command are searched. A missing marker is
@@ -709,7 +709,7 @@ public class ScriptEngine : ClassBase
 					sc_line.WaitTime = scriptCmdData.cmd_param[2] / 60f;
 				}
 
-				sc_line.WaitTime -= SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate;
+				sc_line.WaitTime -= cGameMgr.Instance.MgrUpdate;
 				if (sc_line.WaitTime < 0f)
 				{
 					float[] p = new float[1] { scriptCmdData.cmd_param[0] };
@@ -749,7 +749,7 @@ public class ScriptEngine : ClassBase
 					sc_line.WaitTime = scriptCmdData.cmd_param[5] / 60f;
 				}
 
-				sc_line.WaitTime -= SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate;
+				sc_line.WaitTime -= cGameMgr.Instance.MgrUpdate;
 				if (sc_line.WaitTime < 0f)
 				{
 					float[] p = new float[1] { scriptCmdData.cmd_param[0] };
@@ -788,7 +788,7 @@ public class ScriptEngine : ClassBase
 					sc_line.WaitTime = scriptCmdData.cmd_param[3] / 60f;
 				}
 
-				sc_line.WaitTime -= SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate;
+				sc_line.WaitTime -= cGameMgr.Instance.MgrUpdate;
 				if (sc_line.WaitTime < 0f)
 				{
 					float[] p = new float[1] { scriptCmdData.cmd_param[0] };
@@ -875,7 +875,7 @@ public class ScriptEngine : ClassBase
 			Inq(sc_line);
 			return false;
 		case 477:
-			SingletonMonoBehaviour<cGameMgr>.Instance.TrainUpdate = scriptCmdData.cmd_param[0] == 0f;
+			cGameMgr.Instance.TrainUpdate = scriptCmdData.cmd_param[0] == 0f;
 			Inq(sc_line);
 			return false;
 		// A positive value switches to the outside camera, lowers the rain volume to 0.75 and
@@ -1027,7 +1027,7 @@ public class ScriptEngine : ClassBase
 					
 					if (trainOrg.BodyList[0].mTrainBodyData.FireTree != null)
 					{
-						SingletonMonoBehaviour<cGameMgr>.Instance.ChangeParent(trainOrg.BodyList[0].mTrainBodyData.FireTree, trainOrg.BodyList[0].mTrainBodyData.BodyFireParticle.transform);
+						cGameMgr.Instance.ChangeParent(trainOrg.BodyList[0].mTrainBodyData.FireTree, trainOrg.BodyList[0].mTrainBodyData.BodyFireParticle.transform);
 					}
 					
 					trainOrg.BodyList[0].mTrainBodyData.PlayFireParticle();
@@ -1110,7 +1110,7 @@ public class ScriptEngine : ClassBase
 					sc_line.WaitTime = scriptCmdData.cmd_param[1] / 60f;
 				}
 
-				sc_line.WaitTime -= SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate;
+				sc_line.WaitTime -= cGameMgr.Instance.MgrUpdate;
 				if (sc_line.WaitTime < 0f)
 				{
 					GotoLabel(sc_line, scriptCmdData.cmd_param[3].ToString());
@@ -1183,7 +1183,7 @@ public class ScriptEngine : ClassBase
 				RailLine railLine = Mgr.mRailMgr.GetRailLine((int)scriptCmdData.cmd_param[0], (int)scriptCmdData.cmd_param[1]);
 				if (railLine != null)
 				{
-					SingletonMonoBehaviour<cGameMgr>.Instance.InitTransform(railLine.transform, RailBuffPos[(int)scriptCmdData.cmd_param[2]]);
+					cGameMgr.Instance.InitTransform(railLine.transform, RailBuffPos[(int)scriptCmdData.cmd_param[2]]);
 					BuffPosRail[(int)scriptCmdData.cmd_param[2]] = railLine.Parent;
 				}
 				else
@@ -1227,50 +1227,50 @@ public class ScriptEngine : ClassBase
 		case 479:
 			if (scriptCmdData.cmd_param[0] < 0f)
 			{
-				SingletonMonoBehaviour<cGameMgr>.Instance.mSceneMgr.IsScriptRain = false;
-				if (SingletonMonoBehaviour<cGameMgr>.Instance.mSceneMgr.IsStartRain)
+				cGameMgr.Instance.mSceneMgr.IsScriptRain = false;
+				if (cGameMgr.Instance.mSceneMgr.IsStartRain)
 				{
-					SingletonMonoBehaviour<cGameMgr>.Instance.mSceneMgr.StartRain();
+					cGameMgr.Instance.mSceneMgr.StartRain();
 				}
 				else
 				{
-					SingletonMonoBehaviour<cGameMgr>.Instance.mSceneMgr.StopRain();
+					cGameMgr.Instance.mSceneMgr.StopRain();
 				}
 			}
 			else if (scriptCmdData.cmd_param[0] == 0f)
 			{
-				Bk_Scene_Rain = SingletonMonoBehaviour<cGameMgr>.Instance.mSceneMgr.IsStartRain;
-				SingletonMonoBehaviour<cGameMgr>.Instance.mSceneMgr.StopRain();
-				SingletonMonoBehaviour<cGameMgr>.Instance.mSceneMgr.IsScriptRain = true;
+				Bk_Scene_Rain = cGameMgr.Instance.mSceneMgr.IsStartRain;
+				cGameMgr.Instance.mSceneMgr.StopRain();
+				cGameMgr.Instance.mSceneMgr.IsScriptRain = true;
 			}
 			else
 			{
-				Bk_Scene_Rain = SingletonMonoBehaviour<cGameMgr>.Instance.mSceneMgr.IsStartRain;
-				SingletonMonoBehaviour<cGameMgr>.Instance.mSceneMgr.StartRain();
-				SingletonMonoBehaviour<cGameMgr>.Instance.mSceneMgr.IsScriptRain = true;
+				Bk_Scene_Rain = cGameMgr.Instance.mSceneMgr.IsStartRain;
+				cGameMgr.Instance.mSceneMgr.StartRain();
+				cGameMgr.Instance.mSceneMgr.IsScriptRain = true;
 			}
 
 			Inq(sc_line);
 			return false;
 		case 493:
-			SingletonMonoBehaviour<cGameMgr>.Instance.SetMgrFlg(1uL, scriptCmdData.cmd_param[0] > 0f);
+			cGameMgr.Instance.SetMgrFlg(1uL, scriptCmdData.cmd_param[0] > 0f);
 			if (scriptCmdData.cmd_param[0] > 0f)
 			{
-				for (int num13 = 0; num13 < SingletonMonoBehaviour<cGameMgr>.Instance.mAmbMgr.AmbList.Count; num13++)
+				for (int num13 = 0; num13 < cGameMgr.Instance.mAmbMgr.AmbList.Count; num13++)
 				{
-					if (SingletonMonoBehaviour<cGameMgr>.Instance.mAmbMgr.AmbList[num13].gameObject.activeInHierarchy)
+					if (cGameMgr.Instance.mAmbMgr.AmbList[num13].gameObject.activeInHierarchy)
 					{
-						SingletonMonoBehaviour<cGameMgr>.Instance.mAmbMgr.AmbList[num13].StartParticle();
+						cGameMgr.Instance.mAmbMgr.AmbList[num13].StartParticle();
 					}
 				}
 			}
 			else
 			{
-				for (int num14 = 0; num14 < SingletonMonoBehaviour<cGameMgr>.Instance.mAmbMgr.AmbList.Count; num14++)
+				for (int num14 = 0; num14 < cGameMgr.Instance.mAmbMgr.AmbList.Count; num14++)
 				{
-					if (SingletonMonoBehaviour<cGameMgr>.Instance.mAmbMgr.AmbList[num14].gameObject.activeInHierarchy)
+					if (cGameMgr.Instance.mAmbMgr.AmbList[num14].gameObject.activeInHierarchy)
 					{
-						SingletonMonoBehaviour<cGameMgr>.Instance.mAmbMgr.AmbList[num14].StopParticle();
+						cGameMgr.Instance.mAmbMgr.AmbList[num14].StopParticle();
 					}
 				}
 			}
@@ -1429,7 +1429,7 @@ public class ScriptEngine : ClassBase
 			Inq(sc_line);
 			return false;
 		case 498:
-			SingletonMonoBehaviour<cGameMgr>.Instance.ChangeFadeSprite("fade_d" + ((int)scriptCmdData.cmd_param[0]).ToString());
+			cGameMgr.Instance.ChangeFadeSprite("fade_d" + ((int)scriptCmdData.cmd_param[0]).ToString());
 			Inq(sc_line);
 			return false;
 		case 113:
@@ -1636,7 +1636,7 @@ public class ScriptEngine : ClassBase
 				return true;
 			}
 
-			sc_line.WaitTime -= SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate / (float)SingletonMonoBehaviour<cGameMgr>.Instance.GameSpeed();
+			sc_line.WaitTime -= cGameMgr.Instance.MgrUpdate / (float)cGameMgr.Instance.GameSpeed();
 			if (sc_line.WaitTime < 0f)
 			{
 				StopFVT(sc_line.Play_FVT, true);
@@ -1666,7 +1666,7 @@ public class ScriptEngine : ClassBase
 			Inq(sc_line);
 			return false;
 		case 70:
-			SingletonMonoBehaviour<cGameMgr>.Instance.mMsgWnd.Hide();
+			cGameMgr.Instance.mMsgWnd.Hide();
 			Inq(sc_line);
 			return false;
 		case 81:
@@ -1697,9 +1697,9 @@ public class ScriptEngine : ClassBase
 			return false;
 		}
 		case 495:
-			if (SingletonMonoBehaviour<cGameMgr>.Instance.mControll != null && SingletonMonoBehaviour<cGameMgr>.Instance.mControll.mCPURoot != null)
+			if (cGameMgr.Instance.mControll != null && cGameMgr.Instance.mControll.mCPURoot != null)
 			{
-				SingletonMonoBehaviour<cGameMgr>.Instance.mControll.mCPURoot.SetSpdMax(scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1]);
+				cGameMgr.Instance.mControll.mCPURoot.SetSpdMax(scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1]);
 			}
 
 			Inq(sc_line);
@@ -1724,7 +1724,7 @@ public class ScriptEngine : ClassBase
 				sc_line.WaitTime = scriptCmdData.cmd_param[2] / 60f;
 			}
 
-			if (SingletonMonoBehaviour<cGameMgr>.Instance.mControll.mCPURoot != null && SingletonMonoBehaviour<cGameMgr>.Instance.mControll.mCPURoot.train_len < scriptCmdData.cmd_param[0])
+			if (cGameMgr.Instance.mControll.mCPURoot != null && cGameMgr.Instance.mControll.mCPURoot.train_len < scriptCmdData.cmd_param[0])
 			{
 				Inq(sc_line);
 				return false;
@@ -1732,7 +1732,7 @@ public class ScriptEngine : ClassBase
 
 			if (0f <= sc_line.WaitTime)
 			{
-				sc_line.WaitTime -= SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate;
+				sc_line.WaitTime -= cGameMgr.Instance.MgrUpdate;
 				if (sc_line.WaitTime <= 0f)
 				{
 					float[] p = new float[1] { scriptCmdData.cmd_param[1] };
@@ -1886,17 +1886,17 @@ public class ScriptEngine : ClassBase
 
 	private void PlayFVT(int fvt_no, int prev = -1)
 	{
-		SingletonMonoBehaviour<cGameMgr>.Instance.FVTMgr.StartFVT(fvt_no, prev);
+		cGameMgr.Instance.FVTMgr.StartFVT(fvt_no, prev);
 	}
 
 	private void StopFVT(int fvt_no, bool flg)
 	{
-		SingletonMonoBehaviour<cGameMgr>.Instance.FVTMgr.StopFVT(fvt_no, flg);
+		cGameMgr.Instance.FVTMgr.StopFVT(fvt_no, flg);
 	}
 
 	private bool IsStopFVT(int fvt_no)
 	{
-		return SingletonMonoBehaviour<cGameMgr>.Instance.FVTMgr.IsStop(fvt_no);
+		return cGameMgr.Instance.FVTMgr.IsStop(fvt_no);
 	}
 
 	private void InCam()
@@ -1931,15 +1931,15 @@ public class ScriptEngine : ClassBase
 
 		RenderSettings.ambientIntensity = blind_per;
 		RenderSettings.reflectionIntensity = blind_per;
-		SingletonMonoBehaviour<cGameMgr>.Instance.mSceneMgr.mLightCamera.bloom.threshold = 0.02f + blind_per * 0.38f;
-		SingletonMonoBehaviour<cGameMgr>.Instance.mSceneMgr.mLightCamera.bloom.intensity = 1.2f - blind_per * 0.45f;
-		SingletonMonoBehaviour<cGameMgr>.Instance.mSceneMgr.mLightCamera.bloom.blurSize = 1f - blind_per * 0.75f;
+		cGameMgr.Instance.mSceneMgr.mLightCamera.bloom.threshold = 0.02f + blind_per * 0.38f;
+		cGameMgr.Instance.mSceneMgr.mLightCamera.bloom.intensity = 1.2f - blind_per * 0.45f;
+		cGameMgr.Instance.mSceneMgr.mLightCamera.bloom.blurSize = 1f - blind_per * 0.75f;
 	}
 
 	private void UpdateAMBBox()
 	{
 		AMB_BOX_Color.a = AMBBlackBoxAlpha.Get();
-		SingletonMonoBehaviour<cGameMgr>.Instance.mSceneMgr.mSkyObjectCam.SkyBlackBox.material.SetColor(Define.Shader_Color, AMB_BOX_Color);
+		cGameMgr.Instance.mSceneMgr.mSkyObjectCam.SkyBlackBox.material.SetColor(Define.Shader_Color, AMB_BOX_Color);
 	}
 
 	private IEnumerator ChangeScene()
