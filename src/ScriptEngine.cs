@@ -168,7 +168,7 @@ public class ScriptEngine : ClassBase
 			return;
 		}
 
-		if (Mgr.FlgChk(2uL))
+		if (Mgr.FlgChk(Define.MGR_FLG_RACE_START))
 		{
 			if (cGameMgr.Instance.GetTrainOrg(0) != null)
 			{
@@ -436,7 +436,7 @@ public class ScriptEngine : ClassBase
 			return false;
 		case 439:
 		{
-			Mgr.SetMgrFlg(32768uL, true);
+			Mgr.SetMgrFlg(Define.MGR_FLG_TRAIN_IN, true);
 			float num2 = scriptCmdData.cmd_param[1] / 60f;
 			if (scriptCmdData.cmd_param[0] > 0f)
 			{
@@ -451,7 +451,7 @@ public class ScriptEngine : ClassBase
 			return false;
 		}
 		case 499:
-			Mgr.SetMgrFlg(4uL, scriptCmdData.cmd_param[0] > 0f);
+			Mgr.SetMgrFlg(Define.MGR_FLG_CPU_DRIFT_CHK, scriptCmdData.cmd_param[0] > 0f);
 			Inq(sc_line);
 			return false;
 		case 298:
@@ -479,12 +479,12 @@ public class ScriptEngine : ClassBase
 			Inq(sc_line);
 			return false;
 		case 171:
-			Mgr.SetTrainFlg((int)scriptCmdData.cmd_param[0], 131072uL, scriptCmdData.cmd_param[1] > 0f);
+			Mgr.SetTrainFlg((int)scriptCmdData.cmd_param[0], Define.TRAIN_PARAM_SC_GO, scriptCmdData.cmd_param[1] > 0f);
 			Inq(sc_line);
 			return false;
 		case 126:
 		{
-			Mgr.SetTrainFlg((int)scriptCmdData.cmd_param[0], 16384uL, scriptCmdData.cmd_param[1] > 0f);
+			Mgr.SetTrainFlg((int)scriptCmdData.cmd_param[0], Define.TRAIN_PARAM_SLEEP, scriptCmdData.cmd_param[1] > 0f);
 			TrainOrg trainOrg = Mgr.GetTrainOrg((int)scriptCmdData.cmd_param[0]);
 			if (trainOrg != null)
 			{
@@ -544,7 +544,7 @@ public class ScriptEngine : ClassBase
 					}
 				}
 
-				trainOrg.mBtlTrain.SetCPUFlg(16uL, false);
+				trainOrg.mBtlTrain.SetCPUFlg(Define.CPU_FLG_SCRIPT_SPEED, false);
 			}
 
 			Inq(sc_line);
@@ -637,18 +637,18 @@ public class ScriptEngine : ClassBase
 			{
 				if (scriptCmdData.cmd_param[1] > 0f)
 				{
-					trainOrg.mBtlTrain.SetCPUFlg(2uL, false);
-					trainOrg.mBtlTrain.SetCPUFlg(4uL);
+					trainOrg.mBtlTrain.SetCPUFlg(Define.CPU_FLG_LEFT_LINE, false);
+					trainOrg.mBtlTrain.SetCPUFlg(Define.CPU_FLG_RIGHT_LINE);
 				}
 				else if (scriptCmdData.cmd_param[1] < 0f)
 				{
-					trainOrg.mBtlTrain.SetCPUFlg(2uL);
-					trainOrg.mBtlTrain.SetCPUFlg(4uL, false);
+					trainOrg.mBtlTrain.SetCPUFlg(Define.CPU_FLG_LEFT_LINE);
+					trainOrg.mBtlTrain.SetCPUFlg(Define.CPU_FLG_RIGHT_LINE, false);
 				}
 				else
 				{
-					trainOrg.mBtlTrain.SetCPUFlg(2uL, false);
-					trainOrg.mBtlTrain.SetCPUFlg(4uL, false);
+					trainOrg.mBtlTrain.SetCPUFlg(Define.CPU_FLG_LEFT_LINE, false);
+					trainOrg.mBtlTrain.SetCPUFlg(Define.CPU_FLG_RIGHT_LINE, false);
 				}
 			}
 
@@ -679,7 +679,7 @@ public class ScriptEngine : ClassBase
 			TrainOrg trainOrg = Mgr.GetTrainOrg((int)scriptCmdData.cmd_param[0]);
 			if (trainOrg != null)
 			{
-				trainOrg.mBtlTrain.SetCPUFlg(1uL, scriptCmdData.cmd_param[1] > 0f);
+				trainOrg.mBtlTrain.SetCPUFlg(Define.CPU_FLG_NO_OUTRUN, scriptCmdData.cmd_param[1] > 0f);
 			}
 
             Inq(sc_line);
@@ -879,18 +879,17 @@ public class ScriptEngine : ClassBase
 			Inq(sc_line);
 			return false;
 		// A positive value switches to the outside camera, lowers the rain volume to 0.75 and
-		// lights fully. Otherwise it clears both camera flags (8200 is 8 | 8192) and returns to
-		// the in-cab view.
+		// lights fully. Otherwise it clears both camera flags and returns to the in-cab view.
 		case 58:
 			if (scriptCmdData.cmd_param[0] > 0f)
 			{
-				SetFlg(8uL);
+				SetFlg(Define.COMIC_SCRIPT_FLG_CAM_CTRL);
 				Mgr.RainVol.Set(cInter.eInter.eFlat, 0.75f, 0.5f);
 				OutCam();
 			}
 			else
 			{
-				SetFlg(8200uL, false);
+				SetFlg(Define.COMIC_SCRIPT_FLG_CAM_CTRL | Define.COMIC_SCRIPT_FLG_D2_SC_CAM, false);
 				Mgr.RainVol.Set(cInter.eInter.eFlat, 1f, 0.5f);
 				InCam();
 			}
@@ -903,8 +902,8 @@ public class ScriptEngine : ClassBase
 			Mgr.RainVol.Set(cInter.eInter.eFlat, 0.75f, 0.5f);
 			OutCam();
 			ScCamTrain = -1;
-			SetFlg(8uL, false);
-			SetFlg(8192uL);
+			SetFlg(Define.COMIC_SCRIPT_FLG_CAM_CTRL, false);
+			SetFlg(Define.COMIC_SCRIPT_FLG_D2_SC_CAM);
 			mScriptCam.SetCam((int)scriptCmdData.cmd_param[0], (int)scriptCmdData.cmd_param[1]);
 			Inq(sc_line);
 			return false;
@@ -912,8 +911,8 @@ public class ScriptEngine : ClassBase
 			Mgr.RainVol.Set(cInter.eInter.eFlat, 0.75f, 0.5f);
 			OutCam();
 			ScCamTrain = -1;
-			SetFlg(8uL, false);
-			SetFlg(8192uL);
+			SetFlg(Define.COMIC_SCRIPT_FLG_CAM_CTRL, false);
+			SetFlg(Define.COMIC_SCRIPT_FLG_D2_SC_CAM);
 			mScriptCam.SetCam((int)scriptCmdData.cmd_param[0], (int)scriptCmdData.cmd_param[5], scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[6], new Vector3(scriptCmdData.cmd_param[2], scriptCmdData.cmd_param[3], scriptCmdData.cmd_param[4]), new Vector3(scriptCmdData.cmd_param[7], scriptCmdData.cmd_param[8], scriptCmdData.cmd_param[9]), 0.5f);
 			Inq(sc_line);
 			return false;
@@ -921,8 +920,8 @@ public class ScriptEngine : ClassBase
 			Mgr.RainVol.Set(cInter.eInter.eFlat, 0.75f, 0.5f);
 			OutCam();
 			ScCamTrain = -1;
-			SetFlg(8uL, false);
-			SetFlg(8192uL);
+			SetFlg(Define.COMIC_SCRIPT_FLG_CAM_CTRL, false);
+			SetFlg(Define.COMIC_SCRIPT_FLG_D2_SC_CAM);
 			mScriptCam.SetKoteiCam();
 			Inq(sc_line);
 			return false;
@@ -1141,8 +1140,8 @@ public class ScriptEngine : ClassBase
 		case 472:
 			Mgr.RainVol.Set(cInter.eInter.eFlat, 1f, 0.5f);
 			InCam();
-			SetFlg(8uL, false);
-			SetFlg(8192uL);
+			SetFlg(Define.COMIC_SCRIPT_FLG_CAM_CTRL, false);
+			SetFlg(Define.COMIC_SCRIPT_FLG_D2_SC_CAM);
 			if (Mgr.mTrainOrg == null || Mgr.mTrainOrg.Length <= (int)scriptCmdData.cmd_param[0])
 			{
 				Debug.Log("TrainErr!!");
@@ -1253,7 +1252,7 @@ public class ScriptEngine : ClassBase
 			Inq(sc_line);
 			return false;
 		case 493:
-			cGameMgr.Instance.SetMgrFlg(1uL, scriptCmdData.cmd_param[0] > 0f);
+			cGameMgr.Instance.SetMgrFlg(Define.MGR_FLG_RAIN, scriptCmdData.cmd_param[0] > 0f);
 			if (scriptCmdData.cmd_param[0] > 0f)
 			{
 				for (int num13 = 0; num13 < cGameMgr.Instance.mAmbMgr.AmbList.Count; num13++)

@@ -9,9 +9,9 @@ public class ScriptTrain
 	public ScriptTrain( TrainOrg _org )
 	{
 		org = _org;
-		// Sets CPU flag bit 16 on the battle train so this oncoming train is driven by the CPU
+		// Sets CPU_FLG_SCRIPT_SPEED on the battle train so this oncoming train is driven by the CPU
 		// side.
-		org.mBtlTrain.SetCPUFlg( 16ul, true );
+		org.mBtlTrain.SetCPUFlg( Define.CPU_FLG_SCRIPT_SPEED, true );
 		speed = new cInter();
 	}
 
