@@ -790,7 +790,7 @@ public class Define
     public const ulong MGR_FLG_STATION_NAME_PRI  = (1<<14);       // 駅名表示(UnityRoomOnly)
 
     public const ulong MGR_FLG_TRAIN_IN          = (1<<15);       // 車輌表示中
-    public const ulong MGR_FLG_PAUSE             = (1<<16);       // ポーズ中 (read by TrainOrg.InitPos; nothing sets it yet)
+    public const ulong MGR_FLG_PAUSE             = (1<<16);       // ポーズ中 (read by TrainOrg.InitPos)
 
     public const ulong TRAIN_PARAM_NONE         = 0;                    // パラメータなし
     public const ulong TRAIN_PARAM_BREAKE       = (1<<1);               // ブレーキ
