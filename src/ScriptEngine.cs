@@ -393,15 +393,15 @@ public class ScriptEngine : ClassBase
 			Inq(sc_line);
 			return false;
 		case 80:
-			Mgr.ChangeStageBGMVol((int)scriptCmdData.cmd_param[2], scriptCmdData.cmd_param[0] / 100f, scriptCmdData.cmd_param[1] / 60f);
+			Mgr.ChangeStageBGMVol((int)scriptCmdData.cmd_param[2], scriptCmdData.cmd_param[0] / 100f, scriptCmdData.cmd_param[1] / Define.FRAME_RATE);
 			Inq(sc_line);
 			return false;
 		case 482:
-			Mgr.ChangeSEVol(scriptCmdData.cmd_param[0] / 100f, scriptCmdData.cmd_param[1] / 60f ,(cInter.eInter)scriptCmdData.cmd_param[2]);
+			Mgr.ChangeSEVol(scriptCmdData.cmd_param[0] / 100f, scriptCmdData.cmd_param[1] / Define.FRAME_RATE ,(cInter.eInter)scriptCmdData.cmd_param[2]);
 			Inq(sc_line);
 			return false;
 		case 299:
-			cGameMgr.Instance.StopStageBGM((int)scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1] / 60f);
+			cGameMgr.Instance.StopStageBGM((int)scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1] / Define.FRAME_RATE);
 			Inq(sc_line);
 			return false;
 		// Waits cmd_param[0] frames at 60 per second, scaled by game speed. For example, 90 gives
@@ -410,7 +410,7 @@ public class ScriptEngine : ClassBase
 		case 67:
 			if (sc_line.WaitTime <= 0f)
 			{
-				sc_line.WaitTime = scriptCmdData.cmd_param[0] / 60f;
+				sc_line.WaitTime = scriptCmdData.cmd_param[0] / Define.FRAME_RATE;
 				if (sc_line.WaitTime <= 0f)
 				{
 					Inq(sc_line);
@@ -431,13 +431,13 @@ public class ScriptEngine : ClassBase
 
 			return true;
 		case 89:
-			cGameMgr.Instance.ChangeSpeed(scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1] / 60f, scriptCmdData.cmd_param[2]);
+			cGameMgr.Instance.ChangeSpeed(scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1] / Define.FRAME_RATE, scriptCmdData.cmd_param[2]);
 			Inq(sc_line);
 			return false;
 		case 439:
 		{
 			Mgr.SetMgrFlg(Define.MGR_FLG_TRAIN_IN, true);
-			float num2 = scriptCmdData.cmd_param[1] / 60f;
+			float num2 = scriptCmdData.cmd_param[1] / Define.FRAME_RATE;
 			if (scriptCmdData.cmd_param[0] > 0f)
 			{
 				Mgr.TrainUI.ShowUI(num2);
@@ -466,7 +466,7 @@ public class ScriptEngine : ClassBase
 		case 154:
 			// Blur power is given in tenths, and UpdateBluer scales it by 10 again for the line
 			// work. For example, 5 becomes 0.5 motion blur and a line Per of 5.
-			BluerPow.Set((cInter.eInter)scriptCmdData.cmd_param[3], scriptCmdData.cmd_param[1] / 10f, scriptCmdData.cmd_param[2] / 60f);
+			BluerPow.Set((cInter.eInter)scriptCmdData.cmd_param[3], scriptCmdData.cmd_param[1] / 10f, scriptCmdData.cmd_param[2] / Define.FRAME_RATE);
 			UpdateBluer();
 			Inq(sc_line);
 			return false;
@@ -510,7 +510,7 @@ public class ScriptEngine : ClassBase
 						// The speed ramp starts from the train's current speed, so a second
 						// command on the same train blends on from wherever the first ramp has
 						// reached.
-						mScriptTrainList[i].speed.Set((cInter.eInter)scriptCmdData.cmd_param[3], trainOrg.GetSpeed(), Mgr.DSpeed(scriptCmdData.cmd_param[1]), scriptCmdData.cmd_param[2] / 60f);
+						mScriptTrainList[i].speed.Set((cInter.eInter)scriptCmdData.cmd_param[3], trainOrg.GetSpeed(), Mgr.DSpeed(scriptCmdData.cmd_param[1]), scriptCmdData.cmd_param[2] / Define.FRAME_RATE);
 						mScriptTrainList[i].org.mBtlTrain.SetAdd(mScriptTrainList[i].speed.Get());
 						Inq(sc_line);
 						return false;
@@ -520,7 +520,7 @@ public class ScriptEngine : ClassBase
 				// A train without an entry gets a new ScriptTrain. UpdateScript keeps easing its
 				// speed until the train stops reporting script speed, then drops the entry.
 				ScriptTrain item = new ScriptTrain(trainOrg);
-				item.speed.Set((cInter.eInter)scriptCmdData.cmd_param[3], trainOrg.GetSpeed(), Mgr.DSpeed(scriptCmdData.cmd_param[1]), scriptCmdData.cmd_param[2] / 60f);
+				item.speed.Set((cInter.eInter)scriptCmdData.cmd_param[3], trainOrg.GetSpeed(), Mgr.DSpeed(scriptCmdData.cmd_param[1]), scriptCmdData.cmd_param[2] / Define.FRAME_RATE);
 				mScriptTrainList.Add(item);
 				item.org.mBtlTrain.SetAdd(item.speed.Get());
 			}
@@ -572,7 +572,7 @@ public class ScriptEngine : ClassBase
 				{
 					if (sc_line.WaitTime <= 0f)
 					{
-						sc_line.WaitTime = scriptCmdData.cmd_param[3] / 60f;
+						sc_line.WaitTime = scriptCmdData.cmd_param[3] / Define.FRAME_RATE;
 					}
 
 					// This timeout is not divided by GameSpeed, unlike command 67.
@@ -706,7 +706,7 @@ public class ScriptEngine : ClassBase
 			{
 				if (sc_line.WaitTime <= 0f)
 				{
-					sc_line.WaitTime = scriptCmdData.cmd_param[2] / 60f;
+					sc_line.WaitTime = scriptCmdData.cmd_param[2] / Define.FRAME_RATE;
 				}
 
 				sc_line.WaitTime -= cGameMgr.Instance.MgrUpdate;
@@ -746,7 +746,7 @@ public class ScriptEngine : ClassBase
 			{
 				if (sc_line.WaitTime <= 0f)
 				{
-					sc_line.WaitTime = scriptCmdData.cmd_param[5] / 60f;
+					sc_line.WaitTime = scriptCmdData.cmd_param[5] / Define.FRAME_RATE;
 				}
 
 				sc_line.WaitTime -= cGameMgr.Instance.MgrUpdate;
@@ -785,7 +785,7 @@ public class ScriptEngine : ClassBase
 			{
 				if (sc_line.WaitTime <= 0f)
 				{
-					sc_line.WaitTime = scriptCmdData.cmd_param[3] / 60f;
+					sc_line.WaitTime = scriptCmdData.cmd_param[3] / Define.FRAME_RATE;
 				}
 
 				sc_line.WaitTime -= cGameMgr.Instance.MgrUpdate;
@@ -842,7 +842,7 @@ public class ScriptEngine : ClassBase
 			TrainOrg trainOrg = Mgr.GetTrainOrg((int)scriptCmdData.cmd_param[0]);
 			if (trainOrg != null)
 			{
-				trainOrg.SetKatarin(scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[2] / 60f, (cInter.eInter)scriptCmdData.cmd_param[3]);
+				trainOrg.SetKatarin(scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[2] / Define.FRAME_RATE, (cInter.eInter)scriptCmdData.cmd_param[3]);
 			}
 
 			Inq(sc_line);
@@ -926,15 +926,15 @@ public class ScriptEngine : ClassBase
 			Inq(sc_line);
 			return false;
 		case 478:
-			mScriptCam.SetKoteiBlend(scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1] / 60f, (cInter.eInter)scriptCmdData.cmd_param[2]);
+			mScriptCam.SetKoteiBlend(scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1] / Define.FRAME_RATE, (cInter.eInter)scriptCmdData.cmd_param[2]);
 			Inq(sc_line);
 			return false;
 		case 274:
-			mScriptCam.SetCamPer((cInter.eInter)scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[2] / 60f);
+			mScriptCam.SetCamPer((cInter.eInter)scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[2] / Define.FRAME_RATE);
 			Inq(sc_line);
 			return false;
 		case 275:
-			mScriptCam.SetCamTargetPer((cInter.eInter)scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[2] / 60f);
+			mScriptCam.SetCamTargetPer((cInter.eInter)scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[2] / Define.FRAME_RATE);
 			Inq(sc_line);
 			return false;
 		case 483:
@@ -1106,7 +1106,7 @@ public class ScriptEngine : ClassBase
 			{
 				if (sc_line.WaitTime <= 0f)
 				{
-					sc_line.WaitTime = scriptCmdData.cmd_param[1] / 60f;
+					sc_line.WaitTime = scriptCmdData.cmd_param[1] / Define.FRAME_RATE;
 				}
 
 				sc_line.WaitTime -= cGameMgr.Instance.MgrUpdate;
@@ -1162,15 +1162,15 @@ public class ScriptEngine : ClassBase
 			Inq(sc_line);
 			return false;
 		case 276:
-			mScriptCam.ChangeLength((int)scriptCmdData.cmd_param[0], (cInter.eInter)scriptCmdData.cmd_param[2], (int)scriptCmdData.cmd_param[1], (int)scriptCmdData.cmd_param[3] / 60f);
+			mScriptCam.ChangeLength((int)scriptCmdData.cmd_param[0], (cInter.eInter)scriptCmdData.cmd_param[2], (int)scriptCmdData.cmd_param[1], (int)scriptCmdData.cmd_param[3] / Define.FRAME_RATE);
 			Inq(sc_line);
 			return false;
 		case 277:
-			mScriptCam.SetOffset((int)scriptCmdData.cmd_param[0], (cInter.eInter)scriptCmdData.cmd_param[4], new Vector3(scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[2], scriptCmdData.cmd_param[3]), scriptCmdData.cmd_param[5] / 60f);
+			mScriptCam.SetOffset((int)scriptCmdData.cmd_param[0], (cInter.eInter)scriptCmdData.cmd_param[4], new Vector3(scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[2], scriptCmdData.cmd_param[3]), scriptCmdData.cmd_param[5] / Define.FRAME_RATE);
 			Inq(sc_line);
 			return false;
 		case 301:
-			mScriptCam.SetTargetOffset((int)scriptCmdData.cmd_param[0], (cInter.eInter)scriptCmdData.cmd_param[4], new Vector3(scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[2], scriptCmdData.cmd_param[3]), scriptCmdData.cmd_param[5] / 60f);
+			mScriptCam.SetTargetOffset((int)scriptCmdData.cmd_param[0], (cInter.eInter)scriptCmdData.cmd_param[4], new Vector3(scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[2], scriptCmdData.cmd_param[3]), scriptCmdData.cmd_param[5] / Define.FRAME_RATE);
 			Inq(sc_line);
 			return false;
 		// Copies a rail line's transform into anchor slot cmd_param[2] and remembers its rail.
@@ -1198,12 +1198,12 @@ public class ScriptEngine : ClassBase
 			Inq(sc_line);
 			return false;
 		case 316:
-			mScriptCam.SetKoteiCamPos((cInter.eInter)scriptCmdData.cmd_param[5], new Vector3(scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[2], scriptCmdData.cmd_param[3]), scriptCmdData.cmd_param[4] / 60f, RailBuffPos[(int)scriptCmdData.cmd_param[0]]);
+			mScriptCam.SetKoteiCamPos((cInter.eInter)scriptCmdData.cmd_param[5], new Vector3(scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[2], scriptCmdData.cmd_param[3]), scriptCmdData.cmd_param[4] / Define.FRAME_RATE, RailBuffPos[(int)scriptCmdData.cmd_param[0]]);
 			Mgr.mRailMgr.mRailBlockMgr.ChangeBlock(BuffPosRail[(int)scriptCmdData.cmd_param[0]].BlockNo, 1, 3);
 			Inq(sc_line);
 			return false;
 		case 250:
-			mScriptCam.SetKoteiCamTargetPos((cInter.eInter)scriptCmdData.cmd_param[5], new Vector3(scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[2], scriptCmdData.cmd_param[3]), scriptCmdData.cmd_param[4] / 60f, RailBuffPos[(int)scriptCmdData.cmd_param[0]]);
+			mScriptCam.SetKoteiCamTargetPos((cInter.eInter)scriptCmdData.cmd_param[5], new Vector3(scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[2], scriptCmdData.cmd_param[3]), scriptCmdData.cmd_param[4] / Define.FRAME_RATE, RailBuffPos[(int)scriptCmdData.cmd_param[0]]);
 			Inq(sc_line);
 			return false;
 		case 476:
@@ -1213,7 +1213,7 @@ public class ScriptEngine : ClassBase
 			{
 				if (trainOrg.mTrainSound != null)
 				{
-					trainOrg.mTrainSound.RainSE(scriptCmdData.cmd_param[1] / 100f ,scriptCmdData.cmd_param[2] / 60f );
+					trainOrg.mTrainSound.RainSE(scriptCmdData.cmd_param[1] / 100f ,scriptCmdData.cmd_param[2] / Define.FRAME_RATE );
 				}
 			}
 
@@ -1303,14 +1303,14 @@ public class ScriptEngine : ClassBase
 		case 78:
 		{
 			int bgm_no = (int)scriptCmdData.cmd_param[0];
-			Mgr.ChangeBGMVol(sc_line.sc.ScriptNo * 100 + bgm_no, scriptCmdData.cmd_param[1] / 100f, scriptCmdData.cmd_param[2] / 60f);
+			Mgr.ChangeBGMVol(sc_line.sc.ScriptNo * 100 + bgm_no, scriptCmdData.cmd_param[1] / 100f, scriptCmdData.cmd_param[2] / Define.FRAME_RATE);
 			Inq(sc_line);
 			return false;
 		}
 		case 77:
 		{
 			int bgm_no = (int)scriptCmdData.cmd_param[0];
-			Mgr.StopBGM(sc_line.sc.ScriptNo * 100 + bgm_no, scriptCmdData.cmd_param[1] / 60f);
+			Mgr.StopBGM(sc_line.sc.ScriptNo * 100 + bgm_no, scriptCmdData.cmd_param[1] / Define.FRAME_RATE);
 			Inq(sc_line);
 			return false;
 		}
@@ -1332,7 +1332,7 @@ public class ScriptEngine : ClassBase
 			if (bgmLine != null)
 			{
 				int bgm_no = (int)scriptCmdData.cmd_param[1];
-				Mgr.ChangeBGMVol(bgmLine.sc.ScriptNo * 100 + bgm_no, scriptCmdData.cmd_param[2] / 100f, scriptCmdData.cmd_param[3] / 60f);
+				Mgr.ChangeBGMVol(bgmLine.sc.ScriptNo * 100 + bgm_no, scriptCmdData.cmd_param[2] / 100f, scriptCmdData.cmd_param[3] / Define.FRAME_RATE);
 			}
 
 			Inq(sc_line);
@@ -1344,7 +1344,7 @@ public class ScriptEngine : ClassBase
 			if (bgmLine != null)
 			{
 				int bgm_no = (int)scriptCmdData.cmd_param[1];
-				Mgr.StopBGM(bgmLine.sc.ScriptNo * 100 + bgm_no, scriptCmdData.cmd_param[2] / 60f);
+				Mgr.StopBGM(bgmLine.sc.ScriptNo * 100 + bgm_no, scriptCmdData.cmd_param[2] / Define.FRAME_RATE);
 			}
 
 			Inq(sc_line);
@@ -1436,11 +1436,11 @@ public class ScriptEngine : ClassBase
 			Color tocol = new Color(scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[2], scriptCmdData.cmd_param[3]);
 			if ((int)scriptCmdData.cmd_param[0] == 0)
 			{
-				Mgr.FadeIn(tocol, cInter.eInter.eFlat, scriptCmdData.cmd_param[4] / 60f);
+				Mgr.FadeIn(tocol, cInter.eInter.eFlat, scriptCmdData.cmd_param[4] / Define.FRAME_RATE);
 			}
 			else
 			{
-				Mgr.FadeOut(tocol, cInter.eInter.eFlat, scriptCmdData.cmd_param[4] / 60f);
+				Mgr.FadeOut(tocol, cInter.eInter.eFlat, scriptCmdData.cmd_param[4] / Define.FRAME_RATE);
 			}
 
 			Inq(sc_line);
@@ -1460,11 +1460,11 @@ public class ScriptEngine : ClassBase
 			Inq(sc_line);
 			return false;
 		case 61:
-			sc_line.SetEyePos(new Vector3(scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1], 0f), scriptCmdData.cmd_param[2] / 60f, (cInter.eInter)scriptCmdData.cmd_param[3]);
+			sc_line.SetEyePos(new Vector3(scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1], 0f), scriptCmdData.cmd_param[2] / Define.FRAME_RATE, (cInter.eInter)scriptCmdData.cmd_param[3]);
 			Inq(sc_line);
 			return false;
 		case 62:
-			sc_line.SetZoom(scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1] / 60f, (cInter.eInter)scriptCmdData.cmd_param[2]);
+			sc_line.SetZoom(scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1] / Define.FRAME_RATE, (cInter.eInter)scriptCmdData.cmd_param[2]);
 			Inq(sc_line);
 			return false;
 		case 50:
@@ -1472,15 +1472,15 @@ public class ScriptEngine : ClassBase
 			Inq(sc_line);
 			return false;
 		case 51:
-			sc_line.SetComicPos((int)scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[2] * (float)comic_dir, scriptCmdData.cmd_param[3] / 60f, (cInter.eInter)scriptCmdData.cmd_param[4]);
+			sc_line.SetComicPos((int)scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[2] * (float)comic_dir, scriptCmdData.cmd_param[3] / Define.FRAME_RATE, (cInter.eInter)scriptCmdData.cmd_param[4]);
 			Inq(sc_line);
 			return false;
 		case 52:
-			sc_line.SetComicAlpha((int)scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1] / 255f, scriptCmdData.cmd_param[2] / 255f, scriptCmdData.cmd_param[3] / 60f, (cInter.eInter)scriptCmdData.cmd_param[4]);
+			sc_line.SetComicAlpha((int)scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1] / 255f, scriptCmdData.cmd_param[2] / 255f, scriptCmdData.cmd_param[3] / Define.FRAME_RATE, (cInter.eInter)scriptCmdData.cmd_param[4]);
 			Inq(sc_line);
 			return false;
 		case 190:
-			sc_line.SetComicScale((int)scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[2], scriptCmdData.cmd_param[3] / 60f, (cInter.eInter)scriptCmdData.cmd_param[4]);
+			sc_line.SetComicScale((int)scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[2], scriptCmdData.cmd_param[3] / Define.FRAME_RATE, (cInter.eInter)scriptCmdData.cmd_param[4]);
 			Inq(sc_line);
 			return false;
 		case 163:
@@ -1557,7 +1557,7 @@ public class ScriptEngine : ClassBase
 			return false;
 		case 63:
 			BG.gameObject.SetActive(true);
-			BGAlpha.Set((cInter.eInter)scriptCmdData.cmd_param[2], scriptCmdData.cmd_param[0] / 255f, scriptCmdData.cmd_param[1] / 60f);
+			BGAlpha.Set((cInter.eInter)scriptCmdData.cmd_param[2], scriptCmdData.cmd_param[0] / 255f, scriptCmdData.cmd_param[1] / Define.FRAME_RATE);
 			BG.alpha = BGAlpha.Get();
 			Inq(sc_line);
 			return false;
@@ -1720,7 +1720,7 @@ public class ScriptEngine : ClassBase
 		case 83:
 			if (sc_line.WaitTime <= 0f)
 			{
-				sc_line.WaitTime = scriptCmdData.cmd_param[2] / 60f;
+				sc_line.WaitTime = scriptCmdData.cmd_param[2] / Define.FRAME_RATE;
 			}
 
 			if (cGameMgr.Instance.mControll.mCPURoot != null && cGameMgr.Instance.mControll.mCPURoot.train_len < scriptCmdData.cmd_param[0])
@@ -1880,7 +1880,7 @@ public class ScriptEngine : ClassBase
 
 	private float GetTimeLine(ScriptLine sc_line)
 	{
-		return (Time.realtimeSinceStartup - sc_line.mTimeLine) * 60f;
+		return (Time.realtimeSinceStartup - sc_line.mTimeLine) * Define.FRAME_RATE;
 	}
 
 	private void PlayFVT(int fvt_no, int prev = -1)
