@@ -216,21 +216,21 @@ public class ScriptEngine : ClassBase
 			}
 		}
 
-		for (int num = 0; num < mScriptTrainList.Count; num++)
+		for (int i = 0; i < mScriptTrainList.Count; i++)
 		{
-			if (mScriptTrainList[num].org.mBtlTrain.IsScriptSpeed())
+			if (mScriptTrainList[i].org.mBtlTrain.IsScriptSpeed())
 			{
-				if (!mScriptTrainList[num].speed.IsStop())
+				if (!mScriptTrainList[i].speed.IsStop())
 				{
-					mScriptTrainList[num].speed.UpDate(t);
+					mScriptTrainList[i].speed.UpDate(t);
 				}
 
-				mScriptTrainList[num].org.mBtlTrain.SetAdd(mScriptTrainList[num].speed.Get());
+				mScriptTrainList[i].org.mBtlTrain.SetAdd(mScriptTrainList[i].speed.Get());
 				continue;
 			}
 
-			mScriptTrainList.RemoveAt(num);
-			num--;
+			mScriptTrainList.RemoveAt(i);
+			i--;
 		}
 
 		if (!BluerPow.IsStop())
@@ -275,11 +275,11 @@ public class ScriptEngine : ClassBase
 
 			if (ParentMgr.ComicList[i].sc.IsLoad && ParentMgr.ComicList[i].IsStart && !ParentMgr.ComicList[i].IsEnd && ParentMgr.ComicList[i].IsSkip)
 			{
-				int num = SearchCmdNext(ParentMgr.ComicList[i], 72);
-				if (num >= 0)
+				int skip_no = SearchCmdNext(ParentMgr.ComicList[i], 72);
+				if (skip_no >= 0)
 				{
-					Debug.Log(ParentMgr.ComicList[i].name + " Skip " + num);
-					ParentMgr.ComicList[i].PutScliptNo = num;
+					Debug.Log(ParentMgr.ComicList[i].name + " Skip " + skip_no);
+					ParentMgr.ComicList[i].PutScliptNo = skip_no;
 					Put(ParentMgr.ComicList[i], t);
 				}
 				else
@@ -437,14 +437,14 @@ public class ScriptEngine : ClassBase
 		case 439:
 		{
 			Mgr.SetMgrFlg(Define.MGR_FLG_TRAIN_IN, true);
-			float num2 = scriptCmdData.cmd_param[1] / Define.FRAME_RATE;
+			float fade_time = scriptCmdData.cmd_param[1] / Define.FRAME_RATE;
 			if (scriptCmdData.cmd_param[0] > 0f)
 			{
-				Mgr.TrainUI.ShowUI(num2);
+				Mgr.TrainUI.ShowUI(fade_time);
 			}
 			else
 			{
-				Mgr.TrainUI.HideUI(num2);
+				Mgr.TrainUI.HideUI(fade_time);
 			}
 
 			Inq(sc_line);
@@ -519,10 +519,10 @@ public class ScriptEngine : ClassBase
 				
 				// A train without an entry gets a new ScriptTrain. UpdateScript keeps easing its
 				// speed until the train stops reporting script speed, then drops the entry.
-				ScriptTrain item = new ScriptTrain(trainOrg);
-				item.speed.Set((cInter.eInter)scriptCmdData.cmd_param[3], trainOrg.GetSpeed(), Mgr.DSpeed(scriptCmdData.cmd_param[1]), scriptCmdData.cmd_param[2] / Define.FRAME_RATE);
-				mScriptTrainList.Add(item);
-				item.org.mBtlTrain.SetAdd(item.speed.Get());
+				ScriptTrain script_train = new ScriptTrain(trainOrg);
+				script_train.speed.Set((cInter.eInter)scriptCmdData.cmd_param[3], trainOrg.GetSpeed(), Mgr.DSpeed(scriptCmdData.cmd_param[1]), scriptCmdData.cmd_param[2] / Define.FRAME_RATE);
+				mScriptTrainList.Add(script_train);
+				script_train.org.mBtlTrain.SetAdd(script_train.speed.Get());
 			}
 
 			Inq(sc_line);
@@ -582,10 +582,10 @@ public class ScriptEngine : ClassBase
 						// Only markers after the current command are searched. A missing marker is
 						// logged and the line keeps waiting.
 						float[] p = new float[1] { scriptCmdData.cmd_param[0] };
-						int num3 = SearchCmdNext(sc_line, 142, p);
-						if (num3 >= 0)
+						int marker = SearchCmdNext(sc_line, 142, p);
+						if (marker >= 0)
 						{
-							sc_line.PutScliptNo = num3;
+							sc_line.PutScliptNo = marker;
 							Inq(sc_line);
 							return false;
 						}
@@ -713,10 +713,10 @@ public class ScriptEngine : ClassBase
 				if (sc_line.WaitTime < 0f)
 				{
 					float[] p = new float[1] { scriptCmdData.cmd_param[0] };
-					int num6 = SearchCmdNext(sc_line, 189, p);
-					if (num6 >= 0)
+					int marker = SearchCmdNext(sc_line, 189, p);
+					if (marker >= 0)
 					{
-						sc_line.PutScliptNo = num6;
+						sc_line.PutScliptNo = marker;
 					}
 
 					Inq(sc_line);
@@ -753,10 +753,10 @@ public class ScriptEngine : ClassBase
 				if (sc_line.WaitTime < 0f)
 				{
 					float[] p = new float[1] { scriptCmdData.cmd_param[0] };
-					int num7 = SearchCmdNext(sc_line, 189, p);
-					if (num7 >= 0)
+					int marker = SearchCmdNext(sc_line, 189, p);
+					if (marker >= 0)
 					{
-						sc_line.PutScliptNo = num7;
+						sc_line.PutScliptNo = marker;
 					}
 
 					Inq(sc_line);
@@ -792,10 +792,10 @@ public class ScriptEngine : ClassBase
 				if (sc_line.WaitTime < 0f)
 				{
 					float[] p = new float[1] { scriptCmdData.cmd_param[0] };
-					int num9 = SearchCmdNext(sc_line, 189, p);
-					if (num9 >= 0)
+					int marker = SearchCmdNext(sc_line, 189, p);
+					if (marker >= 0)
 					{
-						sc_line.PutScliptNo = num9;
+						sc_line.PutScliptNo = marker;
 					}
 
 					Inq(sc_line);
@@ -813,9 +813,9 @@ public class ScriptEngine : ClassBase
 			TrainOrg trainOrg = Mgr.GetTrainOrg((int)scriptCmdData.cmd_param[0]);
 			if (trainOrg != null)
 			{
-				for (int num8 = 0; num8 < trainOrg.BodyList.Length; num8++)
+				for (int i = 0; i < trainOrg.BodyList.Length; i++)
 				{
-					trainOrg.BodyList[num8].Set_UpDown(scriptCmdData.cmd_param[1]);
+					trainOrg.BodyList[i].Set_UpDown(scriptCmdData.cmd_param[1]);
 				}
 			}
 
@@ -827,10 +827,10 @@ public class ScriptEngine : ClassBase
 			TrainOrg trainOrg = Mgr.GetTrainOrg((int)scriptCmdData.cmd_param[0]);
 			if (trainOrg != null)
 			{
-				for (int num12 = 0; num12 < trainOrg.BodyList.Length; num12++)
+				for (int i = 0; i < trainOrg.BodyList.Length; i++)
 				{
-					trainOrg.BodyList[num12].SetWheelFire_L(scriptCmdData.cmd_param[1]);
-					trainOrg.BodyList[num12].SetWheelFire_R(scriptCmdData.cmd_param[1]);
+					trainOrg.BodyList[i].SetWheelFire_L(scriptCmdData.cmd_param[1]);
+					trainOrg.BodyList[i].SetWheelFire_R(scriptCmdData.cmd_param[1]);
 				}
 			}
 
@@ -1255,21 +1255,21 @@ public class ScriptEngine : ClassBase
 			cGameMgr.Instance.SetMgrFlg(Define.MGR_FLG_RAIN, scriptCmdData.cmd_param[0] > 0f);
 			if (scriptCmdData.cmd_param[0] > 0f)
 			{
-				for (int num13 = 0; num13 < cGameMgr.Instance.mAmbMgr.AmbList.Count; num13++)
+				for (int i = 0; i < cGameMgr.Instance.mAmbMgr.AmbList.Count; i++)
 				{
-					if (cGameMgr.Instance.mAmbMgr.AmbList[num13].gameObject.activeInHierarchy)
+					if (cGameMgr.Instance.mAmbMgr.AmbList[i].gameObject.activeInHierarchy)
 					{
-						cGameMgr.Instance.mAmbMgr.AmbList[num13].StartParticle();
+						cGameMgr.Instance.mAmbMgr.AmbList[i].StartParticle();
 					}
 				}
 			}
 			else
 			{
-				for (int num14 = 0; num14 < cGameMgr.Instance.mAmbMgr.AmbList.Count; num14++)
+				for (int i = 0; i < cGameMgr.Instance.mAmbMgr.AmbList.Count; i++)
 				{
-					if (cGameMgr.Instance.mAmbMgr.AmbList[num14].gameObject.activeInHierarchy)
+					if (cGameMgr.Instance.mAmbMgr.AmbList[i].gameObject.activeInHierarchy)
 					{
-						cGameMgr.Instance.mAmbMgr.AmbList[num14].StopParticle();
+						cGameMgr.Instance.mAmbMgr.AmbList[i].StopParticle();
 					}
 				}
 			}
@@ -1533,10 +1533,10 @@ public class ScriptEngine : ClassBase
 		case 105:
 			if (Mgr.WinTrain != (int)scriptCmdData.cmd_param[0])
 			{
-				int num10 = SearchCmdNext(sc_line, 106);
-				if (num10 >= 0)
+				int marker = SearchCmdNext(sc_line, 106);
+				if (marker >= 0)
 				{
-					sc_line.PutScliptNo = num10;
+					sc_line.PutScliptNo = marker;
 					Inq(sc_line);
 					return false;
 				}
@@ -1677,18 +1677,18 @@ public class ScriptEngine : ClassBase
 		case 82:
 		{
 			Define.eCPU cpu_info = (Define.eCPU)(int)scriptCmdData.cmd_param[1];
-			float[] array = new float[5];
-			for (int num16 = 0; num16 < 5; num16++)
+			float[] cpu_param = new float[5];
+			for (int i = 0; i < 5; i++)
 			{
-				array[num16] = scriptCmdData.cmd_param[2 + num16];
+				cpu_param[i] = scriptCmdData.cmd_param[2 + i];
 			}
 
-			for (int num17 = Mgr.HumanCnt; num17 < Mgr.mTrainOrg.Length; num17++)
+			for (int train_no = Mgr.HumanCnt; train_no < Mgr.mTrainOrg.Length; train_no++)
 			{
-				TrainOrg trainOrg = Mgr.GetTrainOrg(num17);
+				TrainOrg trainOrg = Mgr.GetTrainOrg(train_no);
 				if (trainOrg != null)
 				{
-					trainOrg.mBtlTrain.SetCPUMode(cpu_info, array);
+					trainOrg.mBtlTrain.SetCPUMode(cpu_info, cpu_param);
 				}
 			}
 
@@ -1735,10 +1735,10 @@ public class ScriptEngine : ClassBase
 				if (sc_line.WaitTime <= 0f)
 				{
 					float[] p = new float[1] { scriptCmdData.cmd_param[1] };
-					int num15 = SearchCmdNext(sc_line, 84, p);
-					if (num15 >= 0)
+					int marker = SearchCmdNext(sc_line, 84, p);
+					if (marker >= 0)
 					{
-						sc_line.PutScliptNo = num15;
+						sc_line.PutScliptNo = marker;
 						Inq(sc_line);
 						return false;
 					}
@@ -1842,17 +1842,17 @@ public class ScriptEngine : ClassBase
 				return i;
 			}
 
-			bool flag = true;
+			bool match = true;
 			for (int j = 0; j < p.Length; j++)
 			{
 				if (sc_line.sc.ScriptCmdList[i].cmd_param[j] != p[j])
 				{
-					flag = false;
+					match = false;
 					break;
 				}
 			}
 
-			if (flag)
+			if (match)
 			{
 				return i;
 			}
