@@ -421,7 +421,7 @@ public class ScriptEngine : ClassBase
 			if (0f <= sc_line.WaitTime)
 			{
 				// Dividing by GameSpeed makes the wait follow game time rather than real time.
-				sc_line.WaitTime -= cGameMgr.Instance.MgrUpdate / (float)cGameMgr.Instance.GameSpeed();
+				sc_line.WaitTime -= cGameMgr.Instance.MgrUpdate / cGameMgr.Instance.GameSpeed();
 				if (sc_line.WaitTime <= 0f)
 				{
 					Inq(sc_line);
@@ -1088,14 +1088,14 @@ public class ScriptEngine : ClassBase
 		case 488:
 			if (scriptCmdData.cmd_param[0] < 0f)
 			{
-				if ((double)Mgr.mControll.mPadAxis[0].Digital.x < 0.0 || (double)Mgr.mControll.mPadAxis[0].Left.x < 0.0 || (double)Mgr.mControll.mPadAxis[0].Right.x < 0.0 || Mgr.mControll.KeyBordX < 0)
+				if (Mgr.mControll.mPadAxis[0].Digital.x < 0f || Mgr.mControll.mPadAxis[0].Left.x < 0f || Mgr.mControll.mPadAxis[0].Right.x < 0f || Mgr.mControll.KeyBordX < 0)
 				{
 					GotoLabel(sc_line, scriptCmdData.cmd_param[2].ToString());
 					Inq(sc_line);
 					return false;
 				}
 			}
-			else if (scriptCmdData.cmd_param[1] > 0f && ((double)Mgr.mControll.mPadAxis[0].Digital.x > 0.0 || (double)Mgr.mControll.mPadAxis[0].Left.x > 0.0 || (double)Mgr.mControll.mPadAxis[0].Right.x > 0.0 || Mgr.mControll.KeyBordX > 0))
+			else if (scriptCmdData.cmd_param[1] > 0f && (Mgr.mControll.mPadAxis[0].Digital.x > 0f || Mgr.mControll.mPadAxis[0].Left.x > 0f || Mgr.mControll.mPadAxis[0].Right.x > 0f || Mgr.mControll.KeyBordX > 0))
 			{
 				GotoLabel(sc_line, scriptCmdData.cmd_param[2].ToString());
 				Inq(sc_line);
@@ -1635,7 +1635,7 @@ public class ScriptEngine : ClassBase
 				return true;
 			}
 
-			sc_line.WaitTime -= cGameMgr.Instance.MgrUpdate / (float)cGameMgr.Instance.GameSpeed();
+			sc_line.WaitTime -= cGameMgr.Instance.MgrUpdate / cGameMgr.Instance.GameSpeed();
 			if (sc_line.WaitTime < 0f)
 			{
 				StopFVT(sc_line.Play_FVT, true);
@@ -1676,7 +1676,7 @@ public class ScriptEngine : ClassBase
 		// so player trains are left alone.
 		case 82:
 		{
-			Define.eCPU cpu_info = (Define.eCPU)(int)scriptCmdData.cmd_param[1];
+			Define.eCPU cpu_info = (Define.eCPU)scriptCmdData.cmd_param[1];
 			float[] cpu_param = new float[5];
 			for (int i = 0; i < 5; i++)
 			{
