@@ -577,7 +577,7 @@ public class ScriptEngine : ClassBase
 
 					// This timeout is not divided by GameSpeed, unlike command 67.
 					sc_line.WaitTime -= cGameMgr.Instance.MgrUpdate;
-					if (sc_line.WaitTime < 0f && sc_line.WaitTime <= 0f)
+					if (sc_line.WaitTime < 0f)
 					{
 						// Only markers after the current command are searched. A missing marker is
 						// logged and the line keeps waiting.
@@ -1608,8 +1608,7 @@ public class ScriptEngine : ClassBase
 			return true;
 		case 291:
 		{
-			Color color = new Color(scriptCmdData.cmd_param[0] / 255f, scriptCmdData.cmd_param[1] / 255f, scriptCmdData.cmd_param[2] / 255f);
-			BG.color = color;
+			BG.color = new Color(scriptCmdData.cmd_param[0] / 255f, scriptCmdData.cmd_param[1] / 255f, scriptCmdData.cmd_param[2] / 255f);
 			Inq(sc_line);
 			return false;
 		}
