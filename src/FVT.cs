@@ -85,8 +85,8 @@ public class FVT : MonoBehaviour
 				CenterPos.y = FaceSize.y * 0.5f;
 			}
 
-			BasePos.x = -960 + FaceSize.x * 0.5f + 10;
-			BasePos.y = -540 + FaceSize.y * 0.5f + 200;
+			BasePos.x = -Define.ScreenX_Half + FaceSize.x * 0.5f + 10;
+			BasePos.y = -Define.ScreenY_Half + FaceSize.y * 0.5f + 200;
 		}
 
 		InitSprite();

@@ -75,7 +75,7 @@ public class MsgWnd : ClassBase
 		MsgOffset.transform.localPosition = Vector3.zero;
 		
 		//スケールもそろえて
-		this.transform.localPosition = new Vector3(0,-440,0);
+		this.transform.localPosition = new Vector3(Define.MsgWnd_MenuPos_X,Define.MsgWnd_MenuPos_Y,0);
 		this.transform.localScale = Vector3.one;
 
 		//Hideで表示を消しておく
@@ -83,11 +83,11 @@ public class MsgWnd : ClassBase
 	}
 	public void SetBtlMode()
 	{
-		MsgOffset.transform.localPosition = new Vector3(-590,75,0);
+		MsgOffset.transform.localPosition = new Vector3(Define.MSGWnd_BtlOffset_X,Define.MSGWnd_BtlOffset_Y,0);
 		MsgText.pivot = UIWidget.Pivot.TopLeft;		
 		MsgText.transform.localPosition = Vector3.zero;
 
-		this.transform.localPosition = new Vector3(-350,-440,0);
+		this.transform.localPosition = new Vector3(Define.MsgWnd_BtlPos_X,Define.MsgWnd_BtlPos_Y,0);
 		
 		this.gameObject.SetActive(false);
 	}
