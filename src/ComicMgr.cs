@@ -150,7 +150,7 @@ public class ComicMgr : ClassBase {
 			if (LoadComicList[i].rail_no >= 0) {
 				Rail	r = Mgr.mRailMgr.GetRail(LoadComicList[i].rail_no);
 				if (r != null) {
-					EventChecker	b = (EventChecker)GameObject.Instantiate(EventCheckerPrefab);
+					EventChecker	b = GameObject.Instantiate(EventCheckerPrefab);
 					b.mEventCheckerMgr = mScriptEngine.mEventCheckerMgr;
 					Mgr.InitTransform(r.transform, b.transform);
 					p.z = LoadComicList[i].offset;
@@ -180,7 +180,7 @@ public class ComicMgr : ClassBase {
 		for (i = 0; i < RainList.Count; i++) {
 			Rail	r = Mgr.mRailMgr.GetRail(RainList[i].rail_no);
 			if (r != null) {
-				EventChecker	g = (EventChecker)GameObject.Instantiate(EventCheckerPrefab);
+				EventChecker	g = GameObject.Instantiate(EventCheckerPrefab);
 				g.mEventCheckerMgr = mScriptEngine.mRainCheckerMgr;
 				Mgr.InitTransform(r.transform, g.transform);
 				p.z = RainList[i].offset;
@@ -208,7 +208,7 @@ public class ComicMgr : ClassBase {
 		for (i = 0; i < CpuDataList.Count; i++) {
 			Rail	r = Mgr.mRailMgr.GetRail(CpuDataList[i].rail);
 			if (r != null) {
-				EventChecker	g = (EventChecker)GameObject.Instantiate(EventCheckerPrefab);
+				EventChecker	g = GameObject.Instantiate(EventCheckerPrefab);
 				g.mEventCheckerMgr = mScriptEngine.mCpuCheckerMgr;
 				// CPU triggers take only the rail's transform; no offset is applied.
 				Mgr.InitTransform(r.transform, g.transform);
@@ -242,7 +242,7 @@ public class ComicMgr : ClassBase {
 		for (i = 0; i < StationDataList.Count; i++) {
 			Rail	r = Mgr.mRailMgr.GetRail(StationDataList[i].Rail);
 			if (r != null) {
-				StationChecker	s = (StationChecker)GameObject.Instantiate(StationCheckerPrefab);
+				StationChecker	s = GameObject.Instantiate(StationCheckerPrefab);
 				Mgr.InitTransform(r.transform, s.transform);
 				p.z = StationDataList[i].Offset;
 				s.transform.localPosition = p;
