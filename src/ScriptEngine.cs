@@ -132,7 +132,7 @@ public class ScriptEngine : ClassBase
 	{
 		if (mEventCheckerMgr == null)
 		{
-			mEventCheckerMgr = cGameMgr.Instance.CreateObject("Prefab/EventCheckerMgr",base.transform).GetComponent<EventCheckerMgr>();
+			mEventCheckerMgr = cGameMgr.Instance.CreateObject("Prefab/EventCheckerMgr",transform).GetComponent<EventCheckerMgr>();
 		}
 	}
 
@@ -140,7 +140,7 @@ public class ScriptEngine : ClassBase
 	{
 		if (mCpuCheckerMgr == null)
 		{
-			mCpuCheckerMgr = cGameMgr.Instance.CreateObject("Prefab/EventCheckerMgr",base.transform).GetComponent<EventCheckerMgr>();
+			mCpuCheckerMgr = cGameMgr.Instance.CreateObject("Prefab/EventCheckerMgr",transform).GetComponent<EventCheckerMgr>();
 		}
 	}
 
@@ -148,7 +148,7 @@ public class ScriptEngine : ClassBase
 	{
 		if (mRainCheckerMgr == null)
 		{
-			mRainCheckerMgr = cGameMgr.Instance.CreateObject("Prefab/EventCheckerMgr",base.transform).GetComponent<EventCheckerMgr>();
+			mRainCheckerMgr = cGameMgr.Instance.CreateObject("Prefab/EventCheckerMgr",transform).GetComponent<EventCheckerMgr>();
 		}
 	}
 
@@ -157,7 +157,7 @@ public class ScriptEngine : ClassBase
 		cGameMgr.Instance.CreateStationNameMgr();
 		if (mStationCheckerMgr == null)
 		{
-			mStationCheckerMgr = cGameMgr.Instance.CreateObject("Prefab/StationChkMgr",base.transform).GetComponent<StationCheckerMgr>();
+			mStationCheckerMgr = cGameMgr.Instance.CreateObject("Prefab/StationChkMgr",transform).GetComponent<StationCheckerMgr>();
 		}
 	}
 
