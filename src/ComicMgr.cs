@@ -798,8 +798,7 @@ public class ComicMgr : ClassBase {
 	private byte[] SearchComicData_Direct(string file_name) {
 		for (int i = 0; i < ComicData_AssetList.Count; i++) {
 			if (System.IO.File.Exists(Mgr.DataPath + ComicData_AssetList[i] + "/" + file_name)) {
-				byte[]	bin = Mgr.Loader.LoadByte_Direct(Mgr.DataPath + ComicData_AssetList[i] + "/" + file_name);
-				return bin;
+				return Mgr.Loader.LoadByte_Direct(Mgr.DataPath + ComicData_AssetList[i] + "/" + file_name);
 			} else {
 				Debug.LogError(Mgr.DataPath + ComicData_AssetList[i] + "/" + file_name + " None");
 			}
