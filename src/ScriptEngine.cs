@@ -132,7 +132,7 @@ public class ScriptEngine : ClassBase
 	{
 		if (mEventCheckerMgr == null)
 		{
-			mEventCheckerMgr = SingletonMonoBehaviour<cGameMgr>.Instance.CreateObject("Prefab/EventCheckerMgr",base.transform).GetComponent<EventCheckerMgr>();
+			mEventCheckerMgr = cGameMgr.Instance.CreateObject("Prefab/EventCheckerMgr",transform).GetComponent<EventCheckerMgr>();
 		}
 	}
 
@@ -140,7 +140,7 @@ public class ScriptEngine : ClassBase
 	{
 		if (mCpuCheckerMgr == null)
 		{
-			mCpuCheckerMgr = SingletonMonoBehaviour<cGameMgr>.Instance.CreateObject("Prefab/EventCheckerMgr",base.transform).GetComponent<EventCheckerMgr>();
+			mCpuCheckerMgr = cGameMgr.Instance.CreateObject("Prefab/EventCheckerMgr",transform).GetComponent<EventCheckerMgr>();
 		}
 	}
 
@@ -148,16 +148,16 @@ public class ScriptEngine : ClassBase
 	{
 		if (mRainCheckerMgr == null)
 		{
-			mRainCheckerMgr = SingletonMonoBehaviour<cGameMgr>.Instance.CreateObject("Prefab/EventCheckerMgr",base.transform).GetComponent<EventCheckerMgr>();
+			mRainCheckerMgr = cGameMgr.Instance.CreateObject("Prefab/EventCheckerMgr",transform).GetComponent<EventCheckerMgr>();
 		}
 	}
 
 	public void CreateStationCheckMgr()
 	{
-		SingletonMonoBehaviour<cGameMgr>.Instance.CreateStationNameMgr();
+		cGameMgr.Instance.CreateStationNameMgr();
 		if (mStationCheckerMgr == null)
 		{
-			mStationCheckerMgr = SingletonMonoBehaviour<cGameMgr>.Instance.CreateObject("Prefab/StationChkMgr",base.transform).GetComponent<StationCheckerMgr>();
+			mStationCheckerMgr = cGameMgr.Instance.CreateObject("Prefab/StationChkMgr",transform).GetComponent<StationCheckerMgr>();
 		}
 	}
 
@@ -168,18 +168,18 @@ public class ScriptEngine : ClassBase
 			return;
 		}
 
-		if (Mgr.FlgChk(2uL))
+		if (Mgr.FlgChk(Define.MGR_FLG_RACE_START))
 		{
-			if (SingletonMonoBehaviour<cGameMgr>.Instance.GetTrainOrg(0) != null)
+			if (cGameMgr.Instance.GetTrainOrg(0) != null)
 			{
 				mEventCheckerMgr.EventChkUpdate(t);
-				mStationCheckerMgr.StationChk(t, SingletonMonoBehaviour<cGameMgr>.Instance.GetTrainOrg(0).GetTop());
+				mStationCheckerMgr.StationChk(t, cGameMgr.Instance.GetTrainOrg(0).GetTop());
 				mRainCheckerMgr.RainChkUpdate(t);
 				mCpuCheckerMgr.CPUChkUpdate(t);
 				
-				if(AudioTrainNo >= 0 && AudioTrainNo < SingletonMonoBehaviour<cGameMgr>.Instance.mTrainOrg.Length)
+				if(AudioTrainNo >= 0 && AudioTrainNo < cGameMgr.Instance.mTrainOrg.Length)
 				{
-					mScriptAudio.transform.position = SingletonMonoBehaviour<cGameMgr>.Instance.GetTrainOrg(AudioTrainNo).GetTopTrainBody().BodyPos.transform.position;
+					mScriptAudio.transform.position = cGameMgr.Instance.GetTrainOrg(AudioTrainNo).GetTopTrainBody().BodyPos.transform.position;
 				}
 			}
 		}
@@ -216,21 +216,21 @@ public class ScriptEngine : ClassBase
 			}
 		}
 
-		for (int num = 0; num < mScriptTrainList.Count; num++)
+		for (int i = 0; i < mScriptTrainList.Count; i++)
 		{
-			if (mScriptTrainList[num].org.mBtlTrain.IsScriptSpeed())
+			if (mScriptTrainList[i].org.mBtlTrain.IsScriptSpeed())
 			{
-				if (!mScriptTrainList[num].speed.IsStop())
+				if (!mScriptTrainList[i].speed.IsStop())
 				{
-					mScriptTrainList[num].speed.UpDate(t);
+					mScriptTrainList[i].speed.UpDate(t);
 				}
 
-				mScriptTrainList[num].org.mBtlTrain.SetAdd(mScriptTrainList[num].speed.Get());
+				mScriptTrainList[i].org.mBtlTrain.SetAdd(mScriptTrainList[i].speed.Get());
 				continue;
 			}
 
-			mScriptTrainList.RemoveAt(num);
-			num--;
+			mScriptTrainList.RemoveAt(i);
+			i--;
 		}
 
 		if (!BluerPow.IsStop())
@@ -275,11 +275,11 @@ public class ScriptEngine : ClassBase
 
 			if (ParentMgr.ComicList[i].sc.IsLoad && ParentMgr.ComicList[i].IsStart && !ParentMgr.ComicList[i].IsEnd && ParentMgr.ComicList[i].IsSkip)
 			{
-				int num = SearchCmdNext(ParentMgr.ComicList[i], 72);
-				if (num >= 0)
+				int skip_no = SearchCmdNext(ParentMgr.ComicList[i], 72);
+				if (skip_no >= 0)
 				{
-					Debug.Log(ParentMgr.ComicList[i].name + " Skip " + num);
-					ParentMgr.ComicList[i].PutScliptNo = num;
+					Debug.Log(ParentMgr.ComicList[i].name + " Skip " + skip_no);
+					ParentMgr.ComicList[i].PutScliptNo = skip_no;
 					Put(ParentMgr.ComicList[i], t);
 				}
 				else
@@ -374,34 +374,34 @@ public class ScriptEngine : ClassBase
 			Inq(sc_line);
 			return true;
 		case 30:
-			SingletonMonoBehaviour<cGameMgr>.Instance.BtlStart();
+			cGameMgr.Instance.BtlStart();
 			Inq(sc_line);
 			return false;
 		case 31:
-			SingletonMonoBehaviour<cGameMgr>.Instance.BtlEnd();
+			cGameMgr.Instance.BtlEnd();
 			Inq(sc_line);
 			return false;
 		case 492:
-			if (SingletonMonoBehaviour<cGameMgr>.Instance.GameMode == MenuModeSelect._MenuMode.eStory)
+			if (cGameMgr.Instance.GameMode == MenuModeSelect._MenuMode.eStory)
 			{
 				StartScript(SearchScriptType(4));
 			}
 			Inq(sc_line);
 			return false;
 		case 269:
-			SingletonMonoBehaviour<cGameMgr>.Instance.PlayStageBGM((int)scriptCmdData.cmd_param[0]);
+			cGameMgr.Instance.PlayStageBGM((int)scriptCmdData.cmd_param[0]);
 			Inq(sc_line);
 			return false;
 		case 80:
-			Mgr.ChangeStageBGMVol((int)scriptCmdData.cmd_param[2], scriptCmdData.cmd_param[0] / 100f, scriptCmdData.cmd_param[1] / 60f);
+			Mgr.ChangeStageBGMVol((int)scriptCmdData.cmd_param[2], scriptCmdData.cmd_param[0] / 100f, scriptCmdData.cmd_param[1] / Define.FRAME_RATE);
 			Inq(sc_line);
 			return false;
 		case 482:
-			Mgr.ChangeSEVol(scriptCmdData.cmd_param[0] / 100f, scriptCmdData.cmd_param[1] / 60f ,(cInter.eInter)scriptCmdData.cmd_param[2]);
+			Mgr.ChangeSEVol(scriptCmdData.cmd_param[0] / 100f, scriptCmdData.cmd_param[1] / Define.FRAME_RATE ,(cInter.eInter)scriptCmdData.cmd_param[2]);
 			Inq(sc_line);
 			return false;
 		case 299:
-			SingletonMonoBehaviour<cGameMgr>.Instance.StopStageBGM((int)scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1] / 60f);
+			cGameMgr.Instance.StopStageBGM((int)scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1] / Define.FRAME_RATE);
 			Inq(sc_line);
 			return false;
 		// Waits cmd_param[0] frames at 60 per second, scaled by game speed. For example, 90 gives
@@ -410,7 +410,7 @@ public class ScriptEngine : ClassBase
 		case 67:
 			if (sc_line.WaitTime <= 0f)
 			{
-				sc_line.WaitTime = scriptCmdData.cmd_param[0] / 60f;
+				sc_line.WaitTime = scriptCmdData.cmd_param[0] / Define.FRAME_RATE;
 				if (sc_line.WaitTime <= 0f)
 				{
 					Inq(sc_line);
@@ -421,7 +421,7 @@ public class ScriptEngine : ClassBase
 			if (0f <= sc_line.WaitTime)
 			{
 				// Dividing by GameSpeed makes the wait follow game time rather than real time.
-				sc_line.WaitTime -= SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate / (float)SingletonMonoBehaviour<cGameMgr>.Instance.GameSpeed();
+				sc_line.WaitTime -= cGameMgr.Instance.MgrUpdate / cGameMgr.Instance.GameSpeed();
 				if (sc_line.WaitTime <= 0f)
 				{
 					Inq(sc_line);
@@ -431,27 +431,27 @@ public class ScriptEngine : ClassBase
 
 			return true;
 		case 89:
-			SingletonMonoBehaviour<cGameMgr>.Instance.ChangeSpeed(scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1] / 60f, scriptCmdData.cmd_param[2]);
+			cGameMgr.Instance.ChangeSpeed(scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1] / Define.FRAME_RATE, scriptCmdData.cmd_param[2]);
 			Inq(sc_line);
 			return false;
 		case 439:
 		{
-			Mgr.SetMgrFlg(32768uL, true);
-			float num2 = scriptCmdData.cmd_param[1] / 60f;
+			Mgr.SetMgrFlg(Define.MGR_FLG_TRAIN_IN, true);
+			float fade_time = scriptCmdData.cmd_param[1] / Define.FRAME_RATE;
 			if (scriptCmdData.cmd_param[0] > 0f)
 			{
-				Mgr.TrainUI.ShowUI(num2);
+				Mgr.TrainUI.ShowUI(fade_time);
 			}
 			else
 			{
-				Mgr.TrainUI.HideUI(num2);
+				Mgr.TrainUI.HideUI(fade_time);
 			}
 
 			Inq(sc_line);
 			return false;
 		}
 		case 499:
-			Mgr.SetMgrFlg(4uL, scriptCmdData.cmd_param[0] > 0f);
+			Mgr.SetMgrFlg(Define.MGR_FLG_CPU_DRIFT_CHK, scriptCmdData.cmd_param[0] > 0f);
 			Inq(sc_line);
 			return false;
 		case 298:
@@ -466,7 +466,7 @@ public class ScriptEngine : ClassBase
 		case 154:
 			// Blur power is given in tenths, and UpdateBluer scales it by 10 again for the line
 			// work. For example, 5 becomes 0.5 motion blur and a line Per of 5.
-			BluerPow.Set((cInter.eInter)scriptCmdData.cmd_param[3], scriptCmdData.cmd_param[1] / 10f, scriptCmdData.cmd_param[2] / 60f);
+			BluerPow.Set((cInter.eInter)scriptCmdData.cmd_param[3], scriptCmdData.cmd_param[1] / 10f, scriptCmdData.cmd_param[2] / Define.FRAME_RATE);
 			UpdateBluer();
 			Inq(sc_line);
 			return false;
@@ -479,12 +479,12 @@ public class ScriptEngine : ClassBase
 			Inq(sc_line);
 			return false;
 		case 171:
-			Mgr.SetTrainFlg((int)scriptCmdData.cmd_param[0], 131072uL, scriptCmdData.cmd_param[1] > 0f);
+			Mgr.SetTrainFlg((int)scriptCmdData.cmd_param[0], Define.TRAIN_PARAM_SC_GO, scriptCmdData.cmd_param[1] > 0f);
 			Inq(sc_line);
 			return false;
 		case 126:
 		{
-			Mgr.SetTrainFlg((int)scriptCmdData.cmd_param[0], 16384uL, scriptCmdData.cmd_param[1] > 0f);
+			Mgr.SetTrainFlg((int)scriptCmdData.cmd_param[0], Define.TRAIN_PARAM_SLEEP, scriptCmdData.cmd_param[1] > 0f);
 			TrainOrg trainOrg = Mgr.GetTrainOrg((int)scriptCmdData.cmd_param[0]);
 			if (trainOrg != null)
 			{
@@ -510,7 +510,7 @@ public class ScriptEngine : ClassBase
 						// The speed ramp starts from the train's current speed, so a second
 						// command on the same train blends on from wherever the first ramp has
 						// reached.
-						mScriptTrainList[i].speed.Set((cInter.eInter)scriptCmdData.cmd_param[3], trainOrg.GetSpeed(), Mgr.DSpeed(scriptCmdData.cmd_param[1]), scriptCmdData.cmd_param[2] / 60f);
+						mScriptTrainList[i].speed.Set((cInter.eInter)scriptCmdData.cmd_param[3], trainOrg.GetSpeed(), Mgr.DSpeed(scriptCmdData.cmd_param[1]), scriptCmdData.cmd_param[2] / Define.FRAME_RATE);
 						mScriptTrainList[i].org.mBtlTrain.SetAdd(mScriptTrainList[i].speed.Get());
 						Inq(sc_line);
 						return false;
@@ -519,10 +519,10 @@ public class ScriptEngine : ClassBase
 				
 				// A train without an entry gets a new ScriptTrain. UpdateScript keeps easing its
 				// speed until the train stops reporting script speed, then drops the entry.
-				ScriptTrain item = new ScriptTrain(trainOrg);
-				item.speed.Set((cInter.eInter)scriptCmdData.cmd_param[3], trainOrg.GetSpeed(), Mgr.DSpeed(scriptCmdData.cmd_param[1]), scriptCmdData.cmd_param[2] / 60f);
-				mScriptTrainList.Add(item);
-				item.org.mBtlTrain.SetAdd(item.speed.Get());
+				ScriptTrain script_train = new ScriptTrain(trainOrg);
+				script_train.speed.Set((cInter.eInter)scriptCmdData.cmd_param[3], trainOrg.GetSpeed(), Mgr.DSpeed(scriptCmdData.cmd_param[1]), scriptCmdData.cmd_param[2] / Define.FRAME_RATE);
+				mScriptTrainList.Add(script_train);
+				script_train.org.mBtlTrain.SetAdd(script_train.speed.Get());
 			}
 
 			Inq(sc_line);
@@ -544,7 +544,7 @@ public class ScriptEngine : ClassBase
 					}
 				}
 
-				trainOrg.mBtlTrain.SetCPUFlg(16uL, false);
+				trainOrg.mBtlTrain.SetCPUFlg(Define.CPU_FLG_SCRIPT_SPEED, false);
 			}
 
 			Inq(sc_line);
@@ -558,7 +558,7 @@ public class ScriptEngine : ClassBase
 			TrainOrg trainOrg = Mgr.GetTrainOrg((int)scriptCmdData.cmd_param[1]);
 			if (trainOrg != null)
 			{
-				if (SingletonMonoBehaviour<cGameMgr>.Instance.ToKm(trainOrg.GetSpeed()) <= scriptCmdData.cmd_param[2])
+				if (cGameMgr.Instance.ToKm(trainOrg.GetSpeed()) <= scriptCmdData.cmd_param[2])
 				{
 					return true;
 				}
@@ -572,20 +572,20 @@ public class ScriptEngine : ClassBase
 				{
 					if (sc_line.WaitTime <= 0f)
 					{
-						sc_line.WaitTime = scriptCmdData.cmd_param[3] / 60f;
+						sc_line.WaitTime = scriptCmdData.cmd_param[3] / Define.FRAME_RATE;
 					}
 
 					// This timeout is not divided by GameSpeed, unlike command 67.
-					sc_line.WaitTime -= SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate;
-					if (sc_line.WaitTime < 0f && sc_line.WaitTime <= 0f)
+					sc_line.WaitTime -= cGameMgr.Instance.MgrUpdate;
+					if (sc_line.WaitTime < 0f)
 					{
 						// Only markers after the current command are searched. A missing marker is
 						// logged and the line keeps waiting.
 						float[] p = new float[1] { scriptCmdData.cmd_param[0] };
-						int num3 = SearchCmdNext(sc_line, 142, p);
-						if (num3 >= 0)
+						int marker = SearchCmdNext(sc_line, 142, p);
+						if (marker >= 0)
 						{
-							sc_line.PutScliptNo = num3;
+							sc_line.PutScliptNo = marker;
 							Inq(sc_line);
 							return false;
 						}
@@ -637,18 +637,18 @@ public class ScriptEngine : ClassBase
 			{
 				if (scriptCmdData.cmd_param[1] > 0f)
 				{
-					trainOrg.mBtlTrain.SetCPUFlg(2uL, false);
-					trainOrg.mBtlTrain.SetCPUFlg(4uL);
+					trainOrg.mBtlTrain.SetCPUFlg(Define.CPU_FLG_LEFT_LINE, false);
+					trainOrg.mBtlTrain.SetCPUFlg(Define.CPU_FLG_RIGHT_LINE);
 				}
 				else if (scriptCmdData.cmd_param[1] < 0f)
 				{
-					trainOrg.mBtlTrain.SetCPUFlg(2uL);
-					trainOrg.mBtlTrain.SetCPUFlg(4uL, false);
+					trainOrg.mBtlTrain.SetCPUFlg(Define.CPU_FLG_LEFT_LINE);
+					trainOrg.mBtlTrain.SetCPUFlg(Define.CPU_FLG_RIGHT_LINE, false);
 				}
 				else
 				{
-					trainOrg.mBtlTrain.SetCPUFlg(2uL, false);
-					trainOrg.mBtlTrain.SetCPUFlg(4uL, false);
+					trainOrg.mBtlTrain.SetCPUFlg(Define.CPU_FLG_LEFT_LINE, false);
+					trainOrg.mBtlTrain.SetCPUFlg(Define.CPU_FLG_RIGHT_LINE, false);
 				}
 			}
 
@@ -679,7 +679,7 @@ public class ScriptEngine : ClassBase
 			TrainOrg trainOrg = Mgr.GetTrainOrg((int)scriptCmdData.cmd_param[0]);
 			if (trainOrg != null)
 			{
-				trainOrg.mBtlTrain.SetCPUFlg(1uL, scriptCmdData.cmd_param[1] > 0f);
+				trainOrg.mBtlTrain.SetCPUFlg(Define.CPU_FLG_NO_OUTRUN, scriptCmdData.cmd_param[1] > 0f);
 			}
 
             Inq(sc_line);
@@ -706,17 +706,17 @@ public class ScriptEngine : ClassBase
 			{
 				if (sc_line.WaitTime <= 0f)
 				{
-					sc_line.WaitTime = scriptCmdData.cmd_param[2] / 60f;
+					sc_line.WaitTime = scriptCmdData.cmd_param[2] / Define.FRAME_RATE;
 				}
 
-				sc_line.WaitTime -= SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate;
+				sc_line.WaitTime -= cGameMgr.Instance.MgrUpdate;
 				if (sc_line.WaitTime < 0f)
 				{
 					float[] p = new float[1] { scriptCmdData.cmd_param[0] };
-					int num6 = SearchCmdNext(sc_line, 189, p);
-					if (num6 >= 0)
+					int marker = SearchCmdNext(sc_line, 189, p);
+					if (marker >= 0)
 					{
-						sc_line.PutScliptNo = num6;
+						sc_line.PutScliptNo = marker;
 					}
 
 					Inq(sc_line);
@@ -746,17 +746,17 @@ public class ScriptEngine : ClassBase
 			{
 				if (sc_line.WaitTime <= 0f)
 				{
-					sc_line.WaitTime = scriptCmdData.cmd_param[5] / 60f;
+					sc_line.WaitTime = scriptCmdData.cmd_param[5] / Define.FRAME_RATE;
 				}
 
-				sc_line.WaitTime -= SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate;
+				sc_line.WaitTime -= cGameMgr.Instance.MgrUpdate;
 				if (sc_line.WaitTime < 0f)
 				{
 					float[] p = new float[1] { scriptCmdData.cmd_param[0] };
-					int num7 = SearchCmdNext(sc_line, 189, p);
-					if (num7 >= 0)
+					int marker = SearchCmdNext(sc_line, 189, p);
+					if (marker >= 0)
 					{
-						sc_line.PutScliptNo = num7;
+						sc_line.PutScliptNo = marker;
 					}
 
 					Inq(sc_line);
@@ -785,17 +785,17 @@ public class ScriptEngine : ClassBase
 			{
 				if (sc_line.WaitTime <= 0f)
 				{
-					sc_line.WaitTime = scriptCmdData.cmd_param[3] / 60f;
+					sc_line.WaitTime = scriptCmdData.cmd_param[3] / Define.FRAME_RATE;
 				}
 
-				sc_line.WaitTime -= SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate;
+				sc_line.WaitTime -= cGameMgr.Instance.MgrUpdate;
 				if (sc_line.WaitTime < 0f)
 				{
 					float[] p = new float[1] { scriptCmdData.cmd_param[0] };
-					int num9 = SearchCmdNext(sc_line, 189, p);
-					if (num9 >= 0)
+					int marker = SearchCmdNext(sc_line, 189, p);
+					if (marker >= 0)
 					{
-						sc_line.PutScliptNo = num9;
+						sc_line.PutScliptNo = marker;
 					}
 
 					Inq(sc_line);
@@ -813,9 +813,9 @@ public class ScriptEngine : ClassBase
 			TrainOrg trainOrg = Mgr.GetTrainOrg((int)scriptCmdData.cmd_param[0]);
 			if (trainOrg != null)
 			{
-				for (int num8 = 0; num8 < trainOrg.BodyList.Length; num8++)
+				for (int i = 0; i < trainOrg.BodyList.Length; i++)
 				{
-					trainOrg.BodyList[num8].Set_UpDown(scriptCmdData.cmd_param[1]);
+					trainOrg.BodyList[i].Set_UpDown(scriptCmdData.cmd_param[1]);
 				}
 			}
 
@@ -827,10 +827,10 @@ public class ScriptEngine : ClassBase
 			TrainOrg trainOrg = Mgr.GetTrainOrg((int)scriptCmdData.cmd_param[0]);
 			if (trainOrg != null)
 			{
-				for (int num12 = 0; num12 < trainOrg.BodyList.Length; num12++)
+				for (int i = 0; i < trainOrg.BodyList.Length; i++)
 				{
-					trainOrg.BodyList[num12].SetWheelFire_L(scriptCmdData.cmd_param[1]);
-					trainOrg.BodyList[num12].SetWheelFire_R(scriptCmdData.cmd_param[1]);
+					trainOrg.BodyList[i].SetWheelFire_L(scriptCmdData.cmd_param[1]);
+					trainOrg.BodyList[i].SetWheelFire_R(scriptCmdData.cmd_param[1]);
 				}
 			}
 
@@ -842,7 +842,7 @@ public class ScriptEngine : ClassBase
 			TrainOrg trainOrg = Mgr.GetTrainOrg((int)scriptCmdData.cmd_param[0]);
 			if (trainOrg != null)
 			{
-				trainOrg.SetKatarin(scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[2] / 60f, (cInter.eInter)scriptCmdData.cmd_param[3]);
+				trainOrg.SetKatarin(scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[2] / Define.FRAME_RATE, (cInter.eInter)scriptCmdData.cmd_param[3]);
 			}
 
 			Inq(sc_line);
@@ -875,22 +875,21 @@ public class ScriptEngine : ClassBase
 			Inq(sc_line);
 			return false;
 		case 477:
-			SingletonMonoBehaviour<cGameMgr>.Instance.TrainUpdate = scriptCmdData.cmd_param[0] == 0f;
+			cGameMgr.Instance.TrainUpdate = scriptCmdData.cmd_param[0] == 0f;
 			Inq(sc_line);
 			return false;
 		// A positive value switches to the outside camera, lowers the rain volume to 0.75 and
-		// lights fully. Otherwise it clears both camera flags (8200 is 8 | 8192) and returns to
-		// the in-cab view.
+		// lights fully. Otherwise it clears both camera flags and returns to the in-cab view.
 		case 58:
 			if (scriptCmdData.cmd_param[0] > 0f)
 			{
-				SetFlg(8uL);
+				SetFlg(Define.COMIC_SCRIPT_FLG_CAM_CTRL);
 				Mgr.RainVol.Set(cInter.eInter.eFlat, 0.75f, 0.5f);
 				OutCam();
 			}
 			else
 			{
-				SetFlg(8200uL, false);
+				SetFlg(Define.COMIC_SCRIPT_FLG_CAM_CTRL | Define.COMIC_SCRIPT_FLG_D2_SC_CAM, false);
 				Mgr.RainVol.Set(cInter.eInter.eFlat, 1f, 0.5f);
 				InCam();
 			}
@@ -903,8 +902,8 @@ public class ScriptEngine : ClassBase
 			Mgr.RainVol.Set(cInter.eInter.eFlat, 0.75f, 0.5f);
 			OutCam();
 			ScCamTrain = -1;
-			SetFlg(8uL, false);
-			SetFlg(8192uL);
+			SetFlg(Define.COMIC_SCRIPT_FLG_CAM_CTRL, false);
+			SetFlg(Define.COMIC_SCRIPT_FLG_D2_SC_CAM);
 			mScriptCam.SetCam((int)scriptCmdData.cmd_param[0], (int)scriptCmdData.cmd_param[1]);
 			Inq(sc_line);
 			return false;
@@ -912,8 +911,8 @@ public class ScriptEngine : ClassBase
 			Mgr.RainVol.Set(cInter.eInter.eFlat, 0.75f, 0.5f);
 			OutCam();
 			ScCamTrain = -1;
-			SetFlg(8uL, false);
-			SetFlg(8192uL);
+			SetFlg(Define.COMIC_SCRIPT_FLG_CAM_CTRL, false);
+			SetFlg(Define.COMIC_SCRIPT_FLG_D2_SC_CAM);
 			mScriptCam.SetCam((int)scriptCmdData.cmd_param[0], (int)scriptCmdData.cmd_param[5], scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[6], new Vector3(scriptCmdData.cmd_param[2], scriptCmdData.cmd_param[3], scriptCmdData.cmd_param[4]), new Vector3(scriptCmdData.cmd_param[7], scriptCmdData.cmd_param[8], scriptCmdData.cmd_param[9]), 0.5f);
 			Inq(sc_line);
 			return false;
@@ -921,21 +920,21 @@ public class ScriptEngine : ClassBase
 			Mgr.RainVol.Set(cInter.eInter.eFlat, 0.75f, 0.5f);
 			OutCam();
 			ScCamTrain = -1;
-			SetFlg(8uL, false);
-			SetFlg(8192uL);
+			SetFlg(Define.COMIC_SCRIPT_FLG_CAM_CTRL, false);
+			SetFlg(Define.COMIC_SCRIPT_FLG_D2_SC_CAM);
 			mScriptCam.SetKoteiCam();
 			Inq(sc_line);
 			return false;
 		case 478:
-			mScriptCam.SetKoteiBlend(scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1] / 60f, (cInter.eInter)scriptCmdData.cmd_param[2]);
+			mScriptCam.SetKoteiBlend(scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1] / Define.FRAME_RATE, (cInter.eInter)scriptCmdData.cmd_param[2]);
 			Inq(sc_line);
 			return false;
 		case 274:
-			mScriptCam.SetCamPer((cInter.eInter)scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[2] / 60f);
+			mScriptCam.SetCamPer((cInter.eInter)scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[2] / Define.FRAME_RATE);
 			Inq(sc_line);
 			return false;
 		case 275:
-			mScriptCam.SetCamTargetPer((cInter.eInter)scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[2] / 60f);
+			mScriptCam.SetCamTargetPer((cInter.eInter)scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[2] / Define.FRAME_RATE);
 			Inq(sc_line);
 			return false;
 		case 483:
@@ -1027,7 +1026,7 @@ public class ScriptEngine : ClassBase
 					
 					if (trainOrg.BodyList[0].mTrainBodyData.FireTree != null)
 					{
-						SingletonMonoBehaviour<cGameMgr>.Instance.ChangeParent(trainOrg.BodyList[0].mTrainBodyData.FireTree, trainOrg.BodyList[0].mTrainBodyData.BodyFireParticle.transform);
+						cGameMgr.Instance.ChangeParent(trainOrg.BodyList[0].mTrainBodyData.FireTree, trainOrg.BodyList[0].mTrainBodyData.BodyFireParticle.transform);
 					}
 					
 					trainOrg.BodyList[0].mTrainBodyData.PlayFireParticle();
@@ -1089,14 +1088,14 @@ public class ScriptEngine : ClassBase
 		case 488:
 			if (scriptCmdData.cmd_param[0] < 0f)
 			{
-				if ((double)Mgr.mControll.mPadAxis[0].Digital.x < 0.0 || (double)Mgr.mControll.mPadAxis[0].Left.x < 0.0 || (double)Mgr.mControll.mPadAxis[0].Right.x < 0.0 || Mgr.mControll.KeyBordX < 0)
+				if (Mgr.mControll.mPadAxis[0].Digital.x < 0f || Mgr.mControll.mPadAxis[0].Left.x < 0f || Mgr.mControll.mPadAxis[0].Right.x < 0f || Mgr.mControll.KeyBordX < 0)
 				{
 					GotoLabel(sc_line, scriptCmdData.cmd_param[2].ToString());
 					Inq(sc_line);
 					return false;
 				}
 			}
-			else if (scriptCmdData.cmd_param[1] > 0f && ((double)Mgr.mControll.mPadAxis[0].Digital.x > 0.0 || (double)Mgr.mControll.mPadAxis[0].Left.x > 0.0 || (double)Mgr.mControll.mPadAxis[0].Right.x > 0.0 || Mgr.mControll.KeyBordX > 0))
+			else if (scriptCmdData.cmd_param[1] > 0f && (Mgr.mControll.mPadAxis[0].Digital.x > 0f || Mgr.mControll.mPadAxis[0].Left.x > 0f || Mgr.mControll.mPadAxis[0].Right.x > 0f || Mgr.mControll.KeyBordX > 0))
 			{
 				GotoLabel(sc_line, scriptCmdData.cmd_param[2].ToString());
 				Inq(sc_line);
@@ -1107,10 +1106,10 @@ public class ScriptEngine : ClassBase
 			{
 				if (sc_line.WaitTime <= 0f)
 				{
-					sc_line.WaitTime = scriptCmdData.cmd_param[1] / 60f;
+					sc_line.WaitTime = scriptCmdData.cmd_param[1] / Define.FRAME_RATE;
 				}
 
-				sc_line.WaitTime -= SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate;
+				sc_line.WaitTime -= cGameMgr.Instance.MgrUpdate;
 				if (sc_line.WaitTime < 0f)
 				{
 					GotoLabel(sc_line, scriptCmdData.cmd_param[3].ToString());
@@ -1141,8 +1140,8 @@ public class ScriptEngine : ClassBase
 		case 472:
 			Mgr.RainVol.Set(cInter.eInter.eFlat, 1f, 0.5f);
 			InCam();
-			SetFlg(8uL, false);
-			SetFlg(8192uL);
+			SetFlg(Define.COMIC_SCRIPT_FLG_CAM_CTRL, false);
+			SetFlg(Define.COMIC_SCRIPT_FLG_D2_SC_CAM);
 			if (Mgr.mTrainOrg == null || Mgr.mTrainOrg.Length <= (int)scriptCmdData.cmd_param[0])
 			{
 				Debug.Log("TrainErr!!");
@@ -1163,15 +1162,15 @@ public class ScriptEngine : ClassBase
 			Inq(sc_line);
 			return false;
 		case 276:
-			mScriptCam.ChangeLength((int)scriptCmdData.cmd_param[0], (cInter.eInter)scriptCmdData.cmd_param[2], (int)scriptCmdData.cmd_param[1], (int)scriptCmdData.cmd_param[3] / 60f);
+			mScriptCam.ChangeLength((int)scriptCmdData.cmd_param[0], (cInter.eInter)scriptCmdData.cmd_param[2], (int)scriptCmdData.cmd_param[1], (int)scriptCmdData.cmd_param[3] / Define.FRAME_RATE);
 			Inq(sc_line);
 			return false;
 		case 277:
-			mScriptCam.SetOffset((int)scriptCmdData.cmd_param[0], (cInter.eInter)scriptCmdData.cmd_param[4], new Vector3(scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[2], scriptCmdData.cmd_param[3]), scriptCmdData.cmd_param[5] / 60f);
+			mScriptCam.SetOffset((int)scriptCmdData.cmd_param[0], (cInter.eInter)scriptCmdData.cmd_param[4], new Vector3(scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[2], scriptCmdData.cmd_param[3]), scriptCmdData.cmd_param[5] / Define.FRAME_RATE);
 			Inq(sc_line);
 			return false;
 		case 301:
-			mScriptCam.SetTargetOffset((int)scriptCmdData.cmd_param[0], (cInter.eInter)scriptCmdData.cmd_param[4], new Vector3(scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[2], scriptCmdData.cmd_param[3]), scriptCmdData.cmd_param[5] / 60f);
+			mScriptCam.SetTargetOffset((int)scriptCmdData.cmd_param[0], (cInter.eInter)scriptCmdData.cmd_param[4], new Vector3(scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[2], scriptCmdData.cmd_param[3]), scriptCmdData.cmd_param[5] / Define.FRAME_RATE);
 			Inq(sc_line);
 			return false;
 		// Copies a rail line's transform into anchor slot cmd_param[2] and remembers its rail.
@@ -1183,7 +1182,7 @@ public class ScriptEngine : ClassBase
 				RailLine railLine = Mgr.mRailMgr.GetRailLine((int)scriptCmdData.cmd_param[0], (int)scriptCmdData.cmd_param[1]);
 				if (railLine != null)
 				{
-					SingletonMonoBehaviour<cGameMgr>.Instance.InitTransform(railLine.transform, RailBuffPos[(int)scriptCmdData.cmd_param[2]]);
+					cGameMgr.Instance.InitTransform(railLine.transform, RailBuffPos[(int)scriptCmdData.cmd_param[2]]);
 					BuffPosRail[(int)scriptCmdData.cmd_param[2]] = railLine.Parent;
 				}
 				else
@@ -1199,12 +1198,12 @@ public class ScriptEngine : ClassBase
 			Inq(sc_line);
 			return false;
 		case 316:
-			mScriptCam.SetKoteiCamPos((cInter.eInter)scriptCmdData.cmd_param[5], new Vector3(scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[2], scriptCmdData.cmd_param[3]), scriptCmdData.cmd_param[4] / 60f, RailBuffPos[(int)scriptCmdData.cmd_param[0]]);
+			mScriptCam.SetKoteiCamPos((cInter.eInter)scriptCmdData.cmd_param[5], new Vector3(scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[2], scriptCmdData.cmd_param[3]), scriptCmdData.cmd_param[4] / Define.FRAME_RATE, RailBuffPos[(int)scriptCmdData.cmd_param[0]]);
 			Mgr.mRailMgr.mRailBlockMgr.ChangeBlock(BuffPosRail[(int)scriptCmdData.cmd_param[0]].BlockNo, 1, 3);
 			Inq(sc_line);
 			return false;
 		case 250:
-			mScriptCam.SetKoteiCamTargetPos((cInter.eInter)scriptCmdData.cmd_param[5], new Vector3(scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[2], scriptCmdData.cmd_param[3]), scriptCmdData.cmd_param[4] / 60f, RailBuffPos[(int)scriptCmdData.cmd_param[0]]);
+			mScriptCam.SetKoteiCamTargetPos((cInter.eInter)scriptCmdData.cmd_param[5], new Vector3(scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[2], scriptCmdData.cmd_param[3]), scriptCmdData.cmd_param[4] / Define.FRAME_RATE, RailBuffPos[(int)scriptCmdData.cmd_param[0]]);
 			Inq(sc_line);
 			return false;
 		case 476:
@@ -1214,7 +1213,7 @@ public class ScriptEngine : ClassBase
 			{
 				if (trainOrg.mTrainSound != null)
 				{
-					trainOrg.mTrainSound.RainSE(scriptCmdData.cmd_param[1] / 100f ,scriptCmdData.cmd_param[2] / 60f );
+					trainOrg.mTrainSound.RainSE(scriptCmdData.cmd_param[1] / 100f ,scriptCmdData.cmd_param[2] / Define.FRAME_RATE );
 				}
 			}
 
@@ -1227,50 +1226,50 @@ public class ScriptEngine : ClassBase
 		case 479:
 			if (scriptCmdData.cmd_param[0] < 0f)
 			{
-				SingletonMonoBehaviour<cGameMgr>.Instance.mSceneMgr.IsScriptRain = false;
-				if (SingletonMonoBehaviour<cGameMgr>.Instance.mSceneMgr.IsStartRain)
+				cGameMgr.Instance.mSceneMgr.IsScriptRain = false;
+				if (cGameMgr.Instance.mSceneMgr.IsStartRain)
 				{
-					SingletonMonoBehaviour<cGameMgr>.Instance.mSceneMgr.StartRain();
+					cGameMgr.Instance.mSceneMgr.StartRain();
 				}
 				else
 				{
-					SingletonMonoBehaviour<cGameMgr>.Instance.mSceneMgr.StopRain();
+					cGameMgr.Instance.mSceneMgr.StopRain();
 				}
 			}
 			else if (scriptCmdData.cmd_param[0] == 0f)
 			{
-				Bk_Scene_Rain = SingletonMonoBehaviour<cGameMgr>.Instance.mSceneMgr.IsStartRain;
-				SingletonMonoBehaviour<cGameMgr>.Instance.mSceneMgr.StopRain();
-				SingletonMonoBehaviour<cGameMgr>.Instance.mSceneMgr.IsScriptRain = true;
+				Bk_Scene_Rain = cGameMgr.Instance.mSceneMgr.IsStartRain;
+				cGameMgr.Instance.mSceneMgr.StopRain();
+				cGameMgr.Instance.mSceneMgr.IsScriptRain = true;
 			}
 			else
 			{
-				Bk_Scene_Rain = SingletonMonoBehaviour<cGameMgr>.Instance.mSceneMgr.IsStartRain;
-				SingletonMonoBehaviour<cGameMgr>.Instance.mSceneMgr.StartRain();
-				SingletonMonoBehaviour<cGameMgr>.Instance.mSceneMgr.IsScriptRain = true;
+				Bk_Scene_Rain = cGameMgr.Instance.mSceneMgr.IsStartRain;
+				cGameMgr.Instance.mSceneMgr.StartRain();
+				cGameMgr.Instance.mSceneMgr.IsScriptRain = true;
 			}
 
 			Inq(sc_line);
 			return false;
 		case 493:
-			SingletonMonoBehaviour<cGameMgr>.Instance.SetMgrFlg(1uL, scriptCmdData.cmd_param[0] > 0f);
+			cGameMgr.Instance.SetMgrFlg(Define.MGR_FLG_RAIN, scriptCmdData.cmd_param[0] > 0f);
 			if (scriptCmdData.cmd_param[0] > 0f)
 			{
-				for (int num13 = 0; num13 < SingletonMonoBehaviour<cGameMgr>.Instance.mAmbMgr.AmbList.Count; num13++)
+				for (int i = 0; i < cGameMgr.Instance.mAmbMgr.AmbList.Count; i++)
 				{
-					if (SingletonMonoBehaviour<cGameMgr>.Instance.mAmbMgr.AmbList[num13].gameObject.activeInHierarchy)
+					if (cGameMgr.Instance.mAmbMgr.AmbList[i].gameObject.activeInHierarchy)
 					{
-						SingletonMonoBehaviour<cGameMgr>.Instance.mAmbMgr.AmbList[num13].StartParticle();
+						cGameMgr.Instance.mAmbMgr.AmbList[i].StartParticle();
 					}
 				}
 			}
 			else
 			{
-				for (int num14 = 0; num14 < SingletonMonoBehaviour<cGameMgr>.Instance.mAmbMgr.AmbList.Count; num14++)
+				for (int i = 0; i < cGameMgr.Instance.mAmbMgr.AmbList.Count; i++)
 				{
-					if (SingletonMonoBehaviour<cGameMgr>.Instance.mAmbMgr.AmbList[num14].gameObject.activeInHierarchy)
+					if (cGameMgr.Instance.mAmbMgr.AmbList[i].gameObject.activeInHierarchy)
 					{
-						SingletonMonoBehaviour<cGameMgr>.Instance.mAmbMgr.AmbList[num14].StopParticle();
+						cGameMgr.Instance.mAmbMgr.AmbList[i].StopParticle();
 					}
 				}
 			}
@@ -1304,14 +1303,14 @@ public class ScriptEngine : ClassBase
 		case 78:
 		{
 			int bgm_no = (int)scriptCmdData.cmd_param[0];
-			Mgr.ChangeBGMVol(sc_line.sc.ScriptNo * 100 + bgm_no, scriptCmdData.cmd_param[1] / 100f, scriptCmdData.cmd_param[2] / 60f);
+			Mgr.ChangeBGMVol(sc_line.sc.ScriptNo * 100 + bgm_no, scriptCmdData.cmd_param[1] / 100f, scriptCmdData.cmd_param[2] / Define.FRAME_RATE);
 			Inq(sc_line);
 			return false;
 		}
 		case 77:
 		{
 			int bgm_no = (int)scriptCmdData.cmd_param[0];
-			Mgr.StopBGM(sc_line.sc.ScriptNo * 100 + bgm_no, scriptCmdData.cmd_param[1] / 60f);
+			Mgr.StopBGM(sc_line.sc.ScriptNo * 100 + bgm_no, scriptCmdData.cmd_param[1] / Define.FRAME_RATE);
 			Inq(sc_line);
 			return false;
 		}
@@ -1333,7 +1332,7 @@ public class ScriptEngine : ClassBase
 			if (bgmLine != null)
 			{
 				int bgm_no = (int)scriptCmdData.cmd_param[1];
-				Mgr.ChangeBGMVol(bgmLine.sc.ScriptNo * 100 + bgm_no, scriptCmdData.cmd_param[2] / 100f, scriptCmdData.cmd_param[3] / 60f);
+				Mgr.ChangeBGMVol(bgmLine.sc.ScriptNo * 100 + bgm_no, scriptCmdData.cmd_param[2] / 100f, scriptCmdData.cmd_param[3] / Define.FRAME_RATE);
 			}
 
 			Inq(sc_line);
@@ -1345,7 +1344,7 @@ public class ScriptEngine : ClassBase
 			if (bgmLine != null)
 			{
 				int bgm_no = (int)scriptCmdData.cmd_param[1];
-				Mgr.StopBGM(bgmLine.sc.ScriptNo * 100 + bgm_no, scriptCmdData.cmd_param[2] / 60f);
+				Mgr.StopBGM(bgmLine.sc.ScriptNo * 100 + bgm_no, scriptCmdData.cmd_param[2] / Define.FRAME_RATE);
 			}
 
 			Inq(sc_line);
@@ -1429,7 +1428,7 @@ public class ScriptEngine : ClassBase
 			Inq(sc_line);
 			return false;
 		case 498:
-			SingletonMonoBehaviour<cGameMgr>.Instance.ChangeFadeSprite("fade_d" + ((int)scriptCmdData.cmd_param[0]).ToString());
+			cGameMgr.Instance.ChangeFadeSprite("fade_d" + ((int)scriptCmdData.cmd_param[0]).ToString());
 			Inq(sc_line);
 			return false;
 		case 113:
@@ -1437,11 +1436,11 @@ public class ScriptEngine : ClassBase
 			Color tocol = new Color(scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[2], scriptCmdData.cmd_param[3]);
 			if ((int)scriptCmdData.cmd_param[0] == 0)
 			{
-				Mgr.FadeIn(tocol, cInter.eInter.eFlat, scriptCmdData.cmd_param[4] / 60f);
+				Mgr.FadeIn(tocol, cInter.eInter.eFlat, scriptCmdData.cmd_param[4] / Define.FRAME_RATE);
 			}
 			else
 			{
-				Mgr.FadeOut(tocol, cInter.eInter.eFlat, scriptCmdData.cmd_param[4] / 60f);
+				Mgr.FadeOut(tocol, cInter.eInter.eFlat, scriptCmdData.cmd_param[4] / Define.FRAME_RATE);
 			}
 
 			Inq(sc_line);
@@ -1461,11 +1460,11 @@ public class ScriptEngine : ClassBase
 			Inq(sc_line);
 			return false;
 		case 61:
-			sc_line.SetEyePos(new Vector3(scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1], 0f), scriptCmdData.cmd_param[2] / 60f, (cInter.eInter)scriptCmdData.cmd_param[3]);
+			sc_line.SetEyePos(new Vector3(scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1], 0f), scriptCmdData.cmd_param[2] / Define.FRAME_RATE, (cInter.eInter)scriptCmdData.cmd_param[3]);
 			Inq(sc_line);
 			return false;
 		case 62:
-			sc_line.SetZoom(scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1] / 60f, (cInter.eInter)scriptCmdData.cmd_param[2]);
+			sc_line.SetZoom(scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1] / Define.FRAME_RATE, (cInter.eInter)scriptCmdData.cmd_param[2]);
 			Inq(sc_line);
 			return false;
 		case 50:
@@ -1473,15 +1472,15 @@ public class ScriptEngine : ClassBase
 			Inq(sc_line);
 			return false;
 		case 51:
-			sc_line.SetComicPos((int)scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[2] * (float)comic_dir, scriptCmdData.cmd_param[3] / 60f, (cInter.eInter)scriptCmdData.cmd_param[4]);
+			sc_line.SetComicPos((int)scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[2] * (float)comic_dir, scriptCmdData.cmd_param[3] / Define.FRAME_RATE, (cInter.eInter)scriptCmdData.cmd_param[4]);
 			Inq(sc_line);
 			return false;
 		case 52:
-			sc_line.SetComicAlpha((int)scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1] / 255f, scriptCmdData.cmd_param[2] / 255f, scriptCmdData.cmd_param[3] / 60f, (cInter.eInter)scriptCmdData.cmd_param[4]);
+			sc_line.SetComicAlpha((int)scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1] / 255f, scriptCmdData.cmd_param[2] / 255f, scriptCmdData.cmd_param[3] / Define.FRAME_RATE, (cInter.eInter)scriptCmdData.cmd_param[4]);
 			Inq(sc_line);
 			return false;
 		case 190:
-			sc_line.SetComicScale((int)scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[2], scriptCmdData.cmd_param[3] / 60f, (cInter.eInter)scriptCmdData.cmd_param[4]);
+			sc_line.SetComicScale((int)scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1], scriptCmdData.cmd_param[2], scriptCmdData.cmd_param[3] / Define.FRAME_RATE, (cInter.eInter)scriptCmdData.cmd_param[4]);
 			Inq(sc_line);
 			return false;
 		case 163:
@@ -1534,10 +1533,10 @@ public class ScriptEngine : ClassBase
 		case 105:
 			if (Mgr.WinTrain != (int)scriptCmdData.cmd_param[0])
 			{
-				int num10 = SearchCmdNext(sc_line, 106);
-				if (num10 >= 0)
+				int marker = SearchCmdNext(sc_line, 106);
+				if (marker >= 0)
 				{
-					sc_line.PutScliptNo = num10;
+					sc_line.PutScliptNo = marker;
 					Inq(sc_line);
 					return false;
 				}
@@ -1558,7 +1557,7 @@ public class ScriptEngine : ClassBase
 			return false;
 		case 63:
 			BG.gameObject.SetActive(true);
-			BGAlpha.Set((cInter.eInter)scriptCmdData.cmd_param[2], scriptCmdData.cmd_param[0] / 255f, scriptCmdData.cmd_param[1] / 60f);
+			BGAlpha.Set((cInter.eInter)scriptCmdData.cmd_param[2], scriptCmdData.cmd_param[0] / 255f, scriptCmdData.cmd_param[1] / Define.FRAME_RATE);
 			BG.alpha = BGAlpha.Get();
 			Inq(sc_line);
 			return false;
@@ -1609,8 +1608,7 @@ public class ScriptEngine : ClassBase
 			return true;
 		case 291:
 		{
-			Color color = new Color(scriptCmdData.cmd_param[0] / 255f, scriptCmdData.cmd_param[1] / 255f, scriptCmdData.cmd_param[2] / 255f);
-			BG.color = color;
+			BG.color = new Color(scriptCmdData.cmd_param[0] / 255f, scriptCmdData.cmd_param[1] / 255f, scriptCmdData.cmd_param[2] / 255f);
 			Inq(sc_line);
 			return false;
 		}
@@ -1636,7 +1634,7 @@ public class ScriptEngine : ClassBase
 				return true;
 			}
 
-			sc_line.WaitTime -= SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate / (float)SingletonMonoBehaviour<cGameMgr>.Instance.GameSpeed();
+			sc_line.WaitTime -= cGameMgr.Instance.MgrUpdate / cGameMgr.Instance.GameSpeed();
 			if (sc_line.WaitTime < 0f)
 			{
 				StopFVT(sc_line.Play_FVT, true);
@@ -1666,7 +1664,7 @@ public class ScriptEngine : ClassBase
 			Inq(sc_line);
 			return false;
 		case 70:
-			SingletonMonoBehaviour<cGameMgr>.Instance.mMsgWnd.Hide();
+			cGameMgr.Instance.mMsgWnd.Hide();
 			Inq(sc_line);
 			return false;
 		case 81:
@@ -1677,19 +1675,19 @@ public class ScriptEngine : ClassBase
 		// so player trains are left alone.
 		case 82:
 		{
-			Define.eCPU cpu_info = (Define.eCPU)(int)scriptCmdData.cmd_param[1];
-			float[] array = new float[5];
-			for (int num16 = 0; num16 < 5; num16++)
+			Define.eCPU cpu_info = (Define.eCPU)scriptCmdData.cmd_param[1];
+			float[] cpu_param = new float[5];
+			for (int i = 0; i < 5; i++)
 			{
-				array[num16] = scriptCmdData.cmd_param[2 + num16];
+				cpu_param[i] = scriptCmdData.cmd_param[2 + i];
 			}
 
-			for (int num17 = Mgr.HumanCnt; num17 < Mgr.mTrainOrg.Length; num17++)
+			for (int train_no = Mgr.HumanCnt; train_no < Mgr.mTrainOrg.Length; train_no++)
 			{
-				TrainOrg trainOrg = Mgr.GetTrainOrg(num17);
+				TrainOrg trainOrg = Mgr.GetTrainOrg(train_no);
 				if (trainOrg != null)
 				{
-					trainOrg.mBtlTrain.SetCPUMode(cpu_info, array);
+					trainOrg.mBtlTrain.SetCPUMode(cpu_info, cpu_param);
 				}
 			}
 
@@ -1697,9 +1695,9 @@ public class ScriptEngine : ClassBase
 			return false;
 		}
 		case 495:
-			if (SingletonMonoBehaviour<cGameMgr>.Instance.mControll != null && SingletonMonoBehaviour<cGameMgr>.Instance.mControll.mCPURoot != null)
+			if (cGameMgr.Instance.mControll != null && cGameMgr.Instance.mControll.mCPURoot != null)
 			{
-				SingletonMonoBehaviour<cGameMgr>.Instance.mControll.mCPURoot.SetSpdMax(scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1]);
+				cGameMgr.Instance.mControll.mCPURoot.SetSpdMax(scriptCmdData.cmd_param[0], scriptCmdData.cmd_param[1]);
 			}
 
 			Inq(sc_line);
@@ -1721,10 +1719,10 @@ public class ScriptEngine : ClassBase
 		case 83:
 			if (sc_line.WaitTime <= 0f)
 			{
-				sc_line.WaitTime = scriptCmdData.cmd_param[2] / 60f;
+				sc_line.WaitTime = scriptCmdData.cmd_param[2] / Define.FRAME_RATE;
 			}
 
-			if (SingletonMonoBehaviour<cGameMgr>.Instance.mControll.mCPURoot != null && SingletonMonoBehaviour<cGameMgr>.Instance.mControll.mCPURoot.train_len < scriptCmdData.cmd_param[0])
+			if (cGameMgr.Instance.mControll.mCPURoot != null && cGameMgr.Instance.mControll.mCPURoot.train_len < scriptCmdData.cmd_param[0])
 			{
 				Inq(sc_line);
 				return false;
@@ -1732,14 +1730,14 @@ public class ScriptEngine : ClassBase
 
 			if (0f <= sc_line.WaitTime)
 			{
-				sc_line.WaitTime -= SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate;
+				sc_line.WaitTime -= cGameMgr.Instance.MgrUpdate;
 				if (sc_line.WaitTime <= 0f)
 				{
 					float[] p = new float[1] { scriptCmdData.cmd_param[1] };
-					int num15 = SearchCmdNext(sc_line, 84, p);
-					if (num15 >= 0)
+					int marker = SearchCmdNext(sc_line, 84, p);
+					if (marker >= 0)
 					{
-						sc_line.PutScliptNo = num15;
+						sc_line.PutScliptNo = marker;
 						Inq(sc_line);
 						return false;
 					}
@@ -1843,17 +1841,17 @@ public class ScriptEngine : ClassBase
 				return i;
 			}
 
-			bool flag = true;
+			bool match = true;
 			for (int j = 0; j < p.Length; j++)
 			{
 				if (sc_line.sc.ScriptCmdList[i].cmd_param[j] != p[j])
 				{
-					flag = false;
+					match = false;
 					break;
 				}
 			}
 
-			if (flag)
+			if (match)
 			{
 				return i;
 			}
@@ -1881,22 +1879,22 @@ public class ScriptEngine : ClassBase
 
 	private float GetTimeLine(ScriptLine sc_line)
 	{
-		return (Time.realtimeSinceStartup - sc_line.mTimeLine) * 60f;
+		return (Time.realtimeSinceStartup - sc_line.mTimeLine) * Define.FRAME_RATE;
 	}
 
 	private void PlayFVT(int fvt_no, int prev = -1)
 	{
-		SingletonMonoBehaviour<cGameMgr>.Instance.FVTMgr.StartFVT(fvt_no, prev);
+		cGameMgr.Instance.FVTMgr.StartFVT(fvt_no, prev);
 	}
 
 	private void StopFVT(int fvt_no, bool flg)
 	{
-		SingletonMonoBehaviour<cGameMgr>.Instance.FVTMgr.StopFVT(fvt_no, flg);
+		cGameMgr.Instance.FVTMgr.StopFVT(fvt_no, flg);
 	}
 
 	private bool IsStopFVT(int fvt_no)
 	{
-		return SingletonMonoBehaviour<cGameMgr>.Instance.FVTMgr.IsStop(fvt_no);
+		return cGameMgr.Instance.FVTMgr.IsStop(fvt_no);
 	}
 
 	private void InCam()
@@ -1931,15 +1929,15 @@ public class ScriptEngine : ClassBase
 
 		RenderSettings.ambientIntensity = blind_per;
 		RenderSettings.reflectionIntensity = blind_per;
-		SingletonMonoBehaviour<cGameMgr>.Instance.mSceneMgr.mLightCamera.bloom.threshold = 0.02f + blind_per * 0.38f;
-		SingletonMonoBehaviour<cGameMgr>.Instance.mSceneMgr.mLightCamera.bloom.intensity = 1.2f - blind_per * 0.45f;
-		SingletonMonoBehaviour<cGameMgr>.Instance.mSceneMgr.mLightCamera.bloom.blurSize = 1f - blind_per * 0.75f;
+		cGameMgr.Instance.mSceneMgr.mLightCamera.bloom.threshold = 0.02f + blind_per * 0.38f;
+		cGameMgr.Instance.mSceneMgr.mLightCamera.bloom.intensity = 1.2f - blind_per * 0.45f;
+		cGameMgr.Instance.mSceneMgr.mLightCamera.bloom.blurSize = 1f - blind_per * 0.75f;
 	}
 
 	private void UpdateAMBBox()
 	{
 		AMB_BOX_Color.a = AMBBlackBoxAlpha.Get();
-		SingletonMonoBehaviour<cGameMgr>.Instance.mSceneMgr.mSkyObjectCam.SkyBlackBox.material.SetColor(Define.Shader_Color, AMB_BOX_Color);
+		cGameMgr.Instance.mSceneMgr.mSkyObjectCam.SkyBlackBox.material.SetColor(Define.Shader_Color, AMB_BOX_Color);
 	}
 
 	private IEnumerator ChangeScene()
