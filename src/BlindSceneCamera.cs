@@ -9,7 +9,7 @@ public class BlindSceneCamera : ClassBase {
 	public float BlindFogDensity=0.08f;
 	void Awake(){
 		if (Mgr == null) {
-			SetGameMgr(SingletonMonoBehaviour<cGameMgr>.Instance);
+			SetGameMgr(cGameMgr.Instance);
 		}
 	}
 	public void Create(RenderTexture main_cam_color, RenderTexture main_cam_depth){

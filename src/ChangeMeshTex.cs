@@ -23,9 +23,9 @@ public class ChangeMeshTex : ClassBase {
         }
         // Lookup order: material manager, then a loaded bundle with the same name, then loading
         // the bundle by name.
-        Texture tex = SingletonMonoBehaviour<cGameMgr>.Instance.mMaterialMgr.LoadTex(TexName[no], FilterMode.Point);
+        Texture tex = cGameMgr.Instance.mMaterialMgr.LoadTex(TexName[no], FilterMode.Point);
         if (tex == null) {
-            System.Collections.Generic.List<AssetBundle> list = SingletonMonoBehaviour<cGameMgr>.Instance.mMaterialMgr.AssetBundleList;
+            System.Collections.Generic.List<AssetBundle> list = cGameMgr.Instance.mMaterialMgr.AssetBundleList;
             if (list != null) {
                 int i=list.FindIndex(x => x.name == asset_name);
                 if (i >= 0) {

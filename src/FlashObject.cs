@@ -153,7 +153,7 @@ public class FlashObject : MonoBehaviour {
 		}
 		if(!LightPow.IsEnd())
 		{
-			LightPow.UpDate(SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate);
+			LightPow.UpDate(cGameMgr.Instance.MgrUpdate);
 			for(int j = 0;j < FlashList.Length;j++)
 			{
 				FlashList[j].SetLightPow(LightPow.Get());

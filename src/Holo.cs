@@ -39,7 +39,7 @@ public class Holo : MonoBehaviour {
 
 		// Angles are normalised before clamping. Raw eulerAngles lie in 0–360, so a tilt of -5
 		// degrees would read as 355 and clamp wrongly.
-		r = SingletonMonoBehaviour<cGameMgr>.Instance.NormAngle(TargetCenter.localRotation.eulerAngles);
+		r = cGameMgr.Instance.NormAngle(TargetCenter.localRotation.eulerAngles);
 		r.x = Mathf.Clamp(r.x, MinDir.x, MaxDir.x);
 		r.y = Mathf.Clamp(r.y, MinDir.y, MaxDir.y);
 		r.z = Mathf.Clamp(r.z, MinDir.z, MaxDir.z);

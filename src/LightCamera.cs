@@ -159,7 +159,7 @@ public class LightCamera : ClassBase {
 		}
 		if(obj.WaitTime > 0)
 		{
-			obj.WaitTime -= SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate;
+			obj.WaitTime -= cGameMgr.Instance.MgrUpdate;
 			if(obj.WaitTime > 0)
 			{
 				obj.gameObject.SetActive(false);

@@ -132,10 +132,10 @@ public class MainCamera : MonoBehaviour {
 	{
 		// Clears only depth, keeping the color already drawn, for example by SkyCam.
 		GL.Clear(true, false, Color.clear);
-		if(SingletonMonoBehaviour<cGameMgr>.Instance.IsFog)
+		if(cGameMgr.Instance.IsFog)
 		{
 			// Puts back the normal fog density, which the long-distance cameras change.
-			RenderSettings.fogDensity = SingletonMonoBehaviour<cGameMgr>.Instance.FogDensity;
+			RenderSettings.fogDensity = cGameMgr.Instance.FogDensity;
 		}
 	}
 

@@ -61,7 +61,7 @@ public class MoveWindowRain : MonoBehaviour
 		for (int i = 0; i < RainWndMesh.Length; ++i)
 		{
 			//ブルーマネキン出す奴はこのカラーがいい
-			RainWndMesh[i].materials[0].SetTexture("_BlueMaskTex", SingletonMonoBehaviour<cGameMgr>.Instance.LightCam.m_LightCamColorTex);
+			RainWndMesh[i].materials[0].SetTexture("_BlueMaskTex", cGameMgr.Instance.LightCam.m_LightCamColorTex);
 
 			BaseColor[i] = RainWndMesh[i].materials[0].GetColor(Define.Shader_Color);
 		}
@@ -69,7 +69,7 @@ public class MoveWindowRain : MonoBehaviour
 		for (int i = 0; i < BlueParticle.Length; ++i)
 		{
 			//ブルーマネキン出す奴はこのカラーがいい
-			BlueParticle[i].GetComponent<ParticleSystemRenderer>().material.SetTexture("_BlueMaskTex", SingletonMonoBehaviour<cGameMgr>.Instance.LightCam.m_LightCamColorTex);
+			BlueParticle[i].GetComponent<ParticleSystemRenderer>().material.SetTexture("_BlueMaskTex", cGameMgr.Instance.LightCam.m_LightCamColorTex);
 		}
 	}
 

@@ -10,7 +10,7 @@ public class TransYRot : MonoBehaviour
 		if (IsStop) return;
 
 		// Scales the spin by the manager's update factor, so it pauses when that factor is 0.
-		transform.Rotate(0, Add * SingletonMonoBehaviour<cGameMgr>.Instance.MgrUpdate, 0);
+		transform.Rotate(0, Add * cGameMgr.Instance.MgrUpdate, 0);
 
 	}
 }
