@@ -51,22 +51,22 @@ public class WindowRainMgr : ClassBase
     {
         SetGameMgr(p);
         // The loaded prefab is only a template; it is cloned ListMax times and then destroyed.
-        GameObject material = Mgr.CreateObject("Prefab/WindowRain1");
-        RainDrop mat = material.GetComponent<RainDrop>();
+        GameObject template_obj = Mgr.CreateObject("Prefab/WindowRain1");
+        RainDrop template = template_obj.GetComponent<RainDrop>();
         // ParentMgr is set before cloning so every copy carries the same manager reference.
-        mat.ParentMgr = this;
-        mat.transform.parent = transform;
-        mat.transform.localPosition = Vector3.zero;
-        mat.transform.localRotation = Quaternion.Euler(Vector3.zero);
+        template.ParentMgr = this;
+        template.transform.parent = transform;
+        template.transform.localPosition = Vector3.zero;
+        template.transform.localRotation = Quaternion.Euler(Vector3.zero);
         for (int i = 0; i < ListMax; i++)
         {
-            RainDrop df = Instantiate(mat);
-            df.transform.parent = transform;
-            df.transform.localPosition = Vector3.zero;
-            df.transform.localRotation = Quaternion.Euler(Vector3.zero);
-            mRainDropList.Add(df);
+            RainDrop drop = Instantiate(template);
+            drop.transform.parent = transform;
+            drop.transform.localPosition = Vector3.zero;
+            drop.transform.localRotation = Quaternion.Euler(Vector3.zero);
+            mRainDropList.Add(drop);
         }
-        Destroy(material.gameObject);
+        Destroy(template_obj.gameObject);
         CreateWaitTime = 0;
     }
     void Update()
