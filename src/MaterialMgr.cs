@@ -80,16 +80,16 @@ public class MaterialMgr : SingletonMonoBehaviour<MaterialMgr>
 	{
 		for(int i=0;i<asset_list.Count;i++)
 		{
-			bool addFlg = false;
+			bool found = false;
 			for(int j=0;j<AssetBundleList.Count;j++)
 			{
 				if(AssetBundleList[j].name.CompareTo(asset_list[i].name)==0)
 				{
-					addFlg = true;
+					found = true;
 					break;
 				}
 			}
-			if(!addFlg)
+			if(!found)
 			{
 				AssetBundleList.Add(asset_list[i]);
 			}
@@ -154,10 +154,10 @@ public class MaterialMgr : SingletonMonoBehaviour<MaterialMgr>
 		{
 			// A texture is found by searching each bundle's asset paths for "/name.bytes"; the
 			// first match that loads wins.
-			string[] str = AssetBundleList[i].GetAllAssetNames();
-			for(int j=0;j<str.Length;j++)
+			string[] asset_names = AssetBundleList[i].GetAllAssetNames();
+			for(int j=0;j<asset_names.Length;j++)
 			{
-				if(str[j].Contains("/"+tex_name+".bytes"))
+				if(asset_names[j].Contains("/"+tex_name+".bytes"))
 				{				
 					Texture2D loadTex = cGameMgr.Instance.Loader.LoadTex(AssetBundleList[i],tex_name,fil);
 					if(loadTex!=null)
