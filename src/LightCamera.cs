@@ -48,7 +48,7 @@ public class LightCamera : ClassBase {
 	public IEnumerator CreateRenderTx()
 	{
 		// Each texture allocation yields a frame once 16 ms have passed, to spread the load.
-		float r = Time.realtimeSinceStartup;
+		float st = Time.realtimeSinceStartup;
 		// Rebuilt only when missing or the screen size changed.
 		if(m_LightCamColorTex==null || m_LightCamColorTex.width!=Screen.width || m_LightCamColorTex.height!=Screen.height)
 		{
@@ -57,10 +57,10 @@ public class LightCamera : ClassBase {
 				Screen.width, Screen.height, 
 				0, RenderTextureFormat.ARGB32
 			);
-			if(Time.realtimeSinceStartup - r >= 0.016f)
+			if(Time.realtimeSinceStartup - st >= 0.016f)
 			{
 				yield return null;
-				r = Time.realtimeSinceStartup;
+				st = Time.realtimeSinceStartup;
 			}
 			m_LightCamColorTex.Create();
 		}
@@ -71,10 +71,10 @@ public class LightCamera : ClassBase {
 				Screen.width, Screen.height, 
 				0, RenderTextureFormat.ARGB32
 			);
-			if(Time.realtimeSinceStartup - r >= 0.016f)
+			if(Time.realtimeSinceStartup - st >= 0.016f)
 			{
 				yield return null;
-				r = Time.realtimeSinceStartup;
+				st = Time.realtimeSinceStartup;
 			}
 			m_Dust.Create();
 		}

@@ -27,7 +27,7 @@ public class MainCamera : MonoBehaviour {
 	/// </summary>
 	public IEnumerator Create(cGameMgr mgr)
 	{
-		float r = Time.realtimeSinceStartup;
+		float st = Time.realtimeSinceStartup;
 		mgr.mLoadingBar.SetSub(0f,0.1f);
 		if(ThisCam == null)
 		{
@@ -43,10 +43,10 @@ public class MainCamera : MonoBehaviour {
 		mgr.mLoadingBar.SetSub(0.1f,0.1f);
 		// Yields a frame once 16 ms have passed since the last yield, so loading does not freeze a
 		// frame.
-		if(Time.realtimeSinceStartup - r >= 0.016f)
+		if(Time.realtimeSinceStartup - st >= 0.016f)
 		{
 			yield return null;
-			r = Time.realtimeSinceStartup;
+			st = Time.realtimeSinceStartup;
 		}
 		m_LastTex = new RenderTexture(
 			Screen.width, Screen.height, 
@@ -55,10 +55,10 @@ public class MainCamera : MonoBehaviour {
 		m_LastTex.Create();
 		
 		mgr.mLoadingBar.SetSub(0.2f,0.1f);
-		if(Time.realtimeSinceStartup - r >= 0.016f)
+		if(Time.realtimeSinceStartup - st >= 0.016f)
 		{
 			yield return null;
-			r = Time.realtimeSinceStartup;
+			st = Time.realtimeSinceStartup;
 		}
 		// The 24-bit depth buffer is shared by every camera that draws the scene.
 		m_depthTex = new RenderTexture(
@@ -67,10 +67,10 @@ public class MainCamera : MonoBehaviour {
 		);
 		m_depthTex.Create();
 		mgr.mLoadingBar.SetSub(0.3f,0.1f);
-		if(Time.realtimeSinceStartup - r >= 0.016f)
+		if(Time.realtimeSinceStartup - st >= 0.016f)
 		{
 			yield return null;
-			r = Time.realtimeSinceStartup;
+			st = Time.realtimeSinceStartup;
 		}
 		
 		if(SkyCam != null)
@@ -78,36 +78,36 @@ public class MainCamera : MonoBehaviour {
 			SkyCam.SetTargetBuffers(m_colorTex.colorBuffer, m_depthTex.depthBuffer);
 		}
 		mgr.mLoadingBar.SetSub(0.5f,0.1f);
-		if(Time.realtimeSinceStartup - r >= 0.016f)
+		if(Time.realtimeSinceStartup - st >= 0.016f)
 		{
 			yield return null;
-			r = Time.realtimeSinceStartup;
+			st = Time.realtimeSinceStartup;
 		}
 		ThisCam.SetTargetBuffers(m_colorTex.colorBuffer, m_depthTex.depthBuffer);
 		
 		BSCam.Create(m_colorTex,m_depthTex);
 		LSCam.Create(m_colorTex,m_depthTex);
 		mgr.mLoadingBar.SetSub(0.6f,0.1f);
-		if(Time.realtimeSinceStartup - r >= 0.016f)
+		if(Time.realtimeSinceStartup - st >= 0.016f)
 		{
 			yield return null;
-			r = Time.realtimeSinceStartup;
+			st = Time.realtimeSinceStartup;
 		}
 		// The light camera must exist after m_colorTex and m_depthTex are made, since it shares
 		// their buffers.
 		yield return StartCoroutine(m_LightCam.Create(m_colorTex,m_depthTex));
 
 		mgr.mLoadingBar.SetSub(0.85f,0.1f);
-		if(Time.realtimeSinceStartup - r >= 0.016f)
+		if(Time.realtimeSinceStartup - st >= 0.016f)
 		{
 			yield return null;
-			r = Time.realtimeSinceStartup;
+			st = Time.realtimeSinceStartup;
 		}
 		mgr.mLoadingBar.SetSub(0.9f,0.1f);
-		if(Time.realtimeSinceStartup - r >= 0.016f)
+		if(Time.realtimeSinceStartup - st >= 0.016f)
 		{
 			yield return null;
-			r = Time.realtimeSinceStartup;
+			st = Time.realtimeSinceStartup;
 		}
 
 		// Flash2DCam and RainCam draw into m_LastTex, which Flash2DCam fills from m_colorTex
