@@ -13,8 +13,8 @@ public class Holo : MonoBehaviour {
 	public Vector3 MaxDir;
 	public Vector3 MinDir;
 
-	private Vector3 v = Vector3.zero;
-	private Vector3 r = Vector3.zero;
+	private Vector3 local_pos = Vector3.zero;
+	private Vector3 local_rot = Vector3.zero;
 
 	/// <summary>
 	/// Links this bellows to its partner and places it straight away. UpdatePos(0) ignores the time
@@ -39,22 +39,22 @@ public class Holo : MonoBehaviour {
 
 		// Angles are normalised before clamping. Raw eulerAngles lie in 0–360, so a tilt of -5
 		// degrees would read as 355 and clamp wrongly.
-		r = cGameMgr.Instance.NormAngle(TargetCenter.localRotation.eulerAngles);
-		r.x = Mathf.Clamp(r.x, MinDir.x, MaxDir.x);
-		r.y = Mathf.Clamp(r.y, MinDir.y, MaxDir.y);
-		r.z = Mathf.Clamp(r.z, MinDir.z, MaxDir.z);
-		TargetCenter.localRotation = Quaternion.Euler(r);
+		local_rot = cGameMgr.Instance.NormAngle(TargetCenter.localRotation.eulerAngles);
+		local_rot.x = Mathf.Clamp(local_rot.x, MinDir.x, MaxDir.x);
+		local_rot.y = Mathf.Clamp(local_rot.y, MinDir.y, MaxDir.y);
+		local_rot.z = Mathf.Clamp(local_rot.z, MinDir.z, MaxDir.z);
+		TargetCenter.localRotation = Quaternion.Euler(local_rot);
 
 		Length = Vector3.Distance(Rot.position, TargetCenter.position);
 		// Stretch is held between 0.05 and MaxLen along local z. With MaxLen 3 and a gap of 4, the
 		// bellows stops at 3.
 		if (Length > MaxLen) {
-			v.z = MaxLen;
-			Pos.localPosition = v;
+			local_pos.z = MaxLen;
+			Pos.localPosition = local_pos;
 		}
 		else if (Length < 0.05f) {
-			v.z = 0.05f;
-			Pos.localPosition = v;
+			local_pos.z = 0.05f;
+			Pos.localPosition = local_pos;
 		}
 		else {
 			Pos.position = TargetCenter.position;
