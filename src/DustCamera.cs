@@ -90,8 +90,8 @@ public class DustCamera : MonoBehaviour
 		RenderTexture SourceRT = LensDistanceTex;
 		ScreenX = SourceRT.width;
 		ScreenY = SourceRT.height;
-		int Space = ScreenX;
-		int Chain = ScreenY;
+		int ChainWidth = ScreenX;
+		int ChainHeight = ScreenY;
 
 		Material_Dirtiness.SetFloat("_Gain", gain);
 		Material_Dirtiness.SetFloat("_Threshold", threshold);
@@ -112,10 +112,10 @@ public class DustCamera : MonoBehaviour
 		for (int i = 1; i <= Downsampling; i++)
 		{	// Downsampling moves between quality presets (0-4). This just means that
 			// we're taking a smaller buffer each time - each time a division of 2 x 2.
-			Space /= 2;
-			Chain /= 2;
+			ChainWidth /= 2;
+			ChainHeight /= 2;
 
-			RenderTexture Temp = RenderTexture.GetTemporary(Space, Chain, 0, SourceRT.format);
+			RenderTexture Temp = RenderTexture.GetTemporary(ChainWidth, ChainHeight, 0, SourceRT.format);
 			Graphics.Blit(Buffer, Temp, Material_Dirtiness, (int)Pass.Kawase);//Kawase
 			RenderTexture.ReleaseTemporary(Buffer);
 			Buffer = Temp;
@@ -130,14 +130,14 @@ public class DustCamera : MonoBehaviour
 
 				// Vertical. Our chain now is doing the blurring - we blur b each temporary
 				// chain, then return to the original.
-				RenderTexture New = RenderTexture.GetTemporary(Space, Chain, 0, SourceRT.format);
+				RenderTexture New = RenderTexture.GetTemporary(ChainWidth, ChainHeight, 0, SourceRT.format);
 				Material_Dirtiness.SetVector("_Offset", new Vector4(0.0f, height, 0.0f, 0.0f));
 				Graphics.Blit(Temp, New, Material_Dirtiness, (int)Pass.Gaussian);
 				RenderTexture.ReleaseTemporary(Temp);
 				Temp = New;
 
 				// Horizontal. Do the same thing, just letting each blurred size get applied.
-				New = RenderTexture.GetTemporary(Space, Chain, 0, SourceRT.format);
+				New = RenderTexture.GetTemporary(ChainWidth, ChainHeight, 0, SourceRT.format);
 				Material_Dirtiness.SetVector("_Offset", new Vector4(width, 0.0f, 0.0f, 0.0f));
 				Graphics.Blit(Temp, New, Material_Dirtiness, (int)Pass.Gaussian);
 				RenderTexture.ReleaseTemporary(Temp);
