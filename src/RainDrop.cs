@@ -35,7 +35,7 @@ public class RainDrop : MonoBehaviour {
             Child[i].material.SetFloat("_BumpAmt", BaseDistParam);
             // Each child sits 0.1 further toward -z than the one before it, so overlapping sprites
             // keep a fixed order.
-            Child[i].transform.localPosition = new Vector3( Random.Range( -3.0f  , 3.0f) , Random.Range(-3.0f, 3.0f), 0.0f - (float)i * 0.1f) ;
+            Child[i].transform.localPosition = new Vector3( Random.Range( -3.0f  , 3.0f) , Random.Range(-3.0f, 3.0f), 0.0f - i * 0.1f) ;
             Child[i].transform.localScale    = new Vector3( Random.Range( 0.8f , 1.2f ) , Random.Range( 0.8f , 1.2f ) , 1.0f ) ;
 
         }
