@@ -72,9 +72,9 @@ public class SceneCamera : MonoBehaviour {
 		RenderCam.enabled = false;
 
 		NoMaskTx.texture = RenderTx;
-		RectTransform parent = NoMaskTx.GetComponent<RectTransform>();
-		NoMaskTx.texture.width = (int)parent.rect.width;
-		NoMaskTx.texture.height = (int)parent.rect.height;
+		RectTransform tx_rect = NoMaskTx.GetComponent<RectTransform>();
+		NoMaskTx.texture.width = (int)tx_rect.rect.width;
+		NoMaskTx.texture.height = (int)tx_rect.rect.height;
 	}
 
 	public void SetImageColor()
