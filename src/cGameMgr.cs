@@ -318,8 +318,8 @@ public class cGameMgr : SingletonMonoBehaviour<cGameMgr>
 
         ScreenMax = 1;
         InitDataPath();
-        // -1 is Unity's never-sleep setting, so the screen stays on during play.
-        Screen.sleepTimeout = -1;
+        // The screen stays on during play.
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
         MgrUpdatePer.Set(1f);
         Application.targetFrameRate = 60;
 

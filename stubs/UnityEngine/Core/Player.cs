@@ -86,7 +86,7 @@ namespace UnityEngine
         }
     }
 
-    public static class SleepTimeout { public const int SystemSetting = -2; }
+    public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
     public static class Screen
     {
